@@ -92,3 +92,28 @@ public enum eAnalytics
 	Playnomics,
 	Facebook,
 };
+
+/// <summary>
+/// Hands each event to every analytics adapter at once; callers reuse their dictionary right after.
+/// </summary>
+public class AnalyticsManager
+{
+    System.Collections.Generic.Dictionary<eAnalytics, IAnalyticsAdapter> adapters;
+
+    public AnalyticsManager(System.Collections.Generic.Dictionary<eAnalytics, IAnalyticsAdapter> adapters)
+    {
+        this.adapters = adapters;
+    }
+
+    public void TrackEvent(eEvent e, System.Collections.Generic.Dictionary<string, string> par, bool timed)
+    {
+        foreach (IAnalyticsAdapter adapter in adapters.Values)
+            adapter.TrackEvent(e, par, timed);
+    }
+
+    public void TrackEvent(eEvent e, double value)
+    {
+        foreach (IAnalyticsAdapter adapter in adapters.Values)
+            adapter.TrackEvent(e, value);
+    }
+}

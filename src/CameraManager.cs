@@ -296,7 +296,7 @@ public class CameraManager : MonoBehaviour {
 		DT = Time.deltaTime;
 
 		//THIS CODE RESERVED FOR WHEN GAME STARTS
-		if (CGame.gameManager.State == GameManager.eState.ready)
+		if (CGame.gameManager.State == GameManager.eState.waitToStart)
         {
 			goalPos = Pos = camTransform.position;
 			

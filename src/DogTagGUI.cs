@@ -3,7 +3,6 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.UI.Extensions;
 using UnityEngine.UI;
 
 public class DogTagGUI : MonoBehaviour

@@ -74,7 +74,7 @@ public class EnemyController : SaveableObject
     void OnEnable()
     {
         if (CGame.gameManager)
-            CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_EnemyObjective : eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
     }
 
     class TransformSave
@@ -130,7 +130,7 @@ public class EnemyController : SaveableObject
         
         myCoins = destroyed.transform.GetComponentsInChildren<Coin>(true);
 
-        CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_EnemyObjective : eRelation.eR_Enemy);
+        CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
 
         GetTransforms(destroyed.transform);
 

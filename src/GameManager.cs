@@ -288,7 +288,7 @@ public class GameManager : SaveableObject
         {
             // Outside the tutorial, the newest unlocked airframe that matches the mission type is
             // chosen (attack versus transport) and stored as the active type.
-            HelicopterInfo helicopterInfo = GameSettings.SelectLastUnlockedHeliOfType(mission.IsAttackMission() ? HelicopterInfo.ePurpose.Attack : HelicopterInfo.ePurpose.Transport);
+            HelicopterInfo helicopterInfo = GameSettings.SelectLastUnlockedHeliOfType(mission.IsAttackMission() ? HelicopterInfo.ePurpose.Attack : HelicopterInfo.ePurpose.Cargo);
             User.ActHelicopterType = helicopterInfo.Type;
             ChangeHelicopter(helicopterInfo.Type);
         }
@@ -1845,9 +1845,6 @@ public class GameManager : SaveableObject
                 case HelicopterInfo.eType.Apache:
                     index = 1;
                     break;
-                case HelicopterInfo.eType.Comanche:
-                    index = 1;
-                    break;
                 default:
                     break;
             }
@@ -1943,14 +1940,14 @@ public class GameManager : SaveableObject
                     {
                         // Transport door guns alternate facing by index: even slots at -90
                         // degrees, odd slots turned a further 180 to the opposite door.
-                        Vector3 r = helicopter.Purpose == HelicopterInfo.ePurpose.Transport ? (i % 2 == 0 ? rot : rot + new Vector3(0, 180, 0)) : attackRot;
+                        Vector3 r = helicopter.Purpose == HelicopterInfo.ePurpose.Cargo ? (i % 2 == 0 ? rot : rot + new Vector3(0, 180, 0)) : attackRot;
                         HeliWeapon weapon = Instantiate(Storage.Instance.GetWeaponPrefab(type), helicopter.transform.position + helicopter.MainWeaponPositions[i], Quaternion.Euler(r)) as HeliWeapon;
                         weapon.transform.parent = helicopter.playable.transform;
                         weapon.transform.localPosition = helicopter.MainWeaponPositions[i];
                         weapon.transform.localRotation = Quaternion.Euler(r);
-                        weapon.originalRotation = helicopter.Purpose == HelicopterInfo.ePurpose.Transport ? new Vector3(30, 0, 0) : r;
+                        weapon.originalRotation = helicopter.Purpose == HelicopterInfo.ePurpose.Cargo ? new Vector3(30, 0, 0) : r;
                         weapon.heli = helicopter;
-                        weapon.slot = helicopter.Purpose == HelicopterInfo.ePurpose.Attack ? WeaponCard.eWeaponSlot.MainAttack : WeaponCard.eWeaponSlot.MainTransport;
+                        weapon.slot = helicopter.Purpose == HelicopterInfo.ePurpose.Attack ? WeaponCard.eWeaponSlot.Nose : WeaponCard.eWeaponSlot.Door;
                         mainWeapons.Add(weapon);
                     }
                 }
@@ -2918,7 +2915,7 @@ public class GameManager : SaveableObject
                 User.gamestartend = true;
                 User.CheckStarAchi();
 
-                if(helicopter.Purpose == HelicopterInfo.ePurpose.Transport)
+                if(helicopter.Purpose == HelicopterInfo.ePurpose.Cargo)
                     if (!(mission.Mode == Mission.eMissionMode.Build || mission.Mode == Mission.eMissionMode.Cargo || mission.Mode == Mission.eMissionMode.Deploy || mission.Mode == Mission.eMissionMode.DeployFastRope || mission.Mode == Mission.eMissionMode.Soldier))
                         if(PluginManager.social != null)
                             PluginManager.social.ReportAchievement(eAchievement.CompleteAttackWithCargo, 100);

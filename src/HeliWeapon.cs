@@ -96,7 +96,7 @@ public class HeliWeapon : MonoBehaviour {
         StopAudioShoot();
         
         // korrekció, hogy az helikopter rotorja jusson vissza a helyére
-        if(heli != null && heli.Purpose == Helicopter.ePurpose.Transfer){
+        if(heli != null && heli.Purpose == HelicopterInfo.ePurpose.Cargo){
             tr.localEulerAngles = Vector3.zero;
         }
       
@@ -157,7 +157,7 @@ public class HeliWeapon : MonoBehaviour {
             attacking = false;
         }
         
-        if(attacking && CGame.gameManager.State != GameManager.eGameState.NewEnemy) {
+        if(attacking) {
             rotSpeed += Time.deltaTime;
             
             // The clamp keeps turn speed between 10 and 20, and the reset to 4 while idle is
@@ -179,7 +179,7 @@ public class HeliWeapon : MonoBehaviour {
                 
                 }
             }
-            if(heli.ammo[Type] > 0 && CGame.gameManager.helicopter.Purpose != Helicopter.ePurpose.Transfer) {
+            if(heli.ammo[Type] > 0 && CGame.gameManager.helicopter.Purpose != HelicopterInfo.ePurpose.Cargo) {
                 // The target must still be in range, because target is kept after its trigger exit
                 // until another one is chosen.
                 if(target != null && availableTargets.Contains(target)) {
@@ -206,7 +206,7 @@ public class HeliWeapon : MonoBehaviour {
                 if(!SoundManager.Instance.IsPlayingOutOfAmmo()) SoundManager.Instance.PlayOutOfAmmo();
             }
             
-            if(CGame.gameManager.helicopter.Purpose == Helicopter.ePurpose.Transfer) {
+            if(CGame.gameManager.helicopter.Purpose == HelicopterInfo.ePurpose.Cargo) {
                 if(heli.ammo[Type] != 0){
                     if(target != null && availableTargets.Contains(target)){
                     bool isRotatedToTarget = false;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using P31;
 #if UNITY_5
 using UnityEngine.SceneManagement;
 #endif

@@ -52,6 +52,12 @@ public class HelicopterInfo
     /// </summary>    
     [Space(4f)]
 	public int Price;
+
+    /// <summary>
+    /// The unlock level of the helicopters earned after the missions: with UnlockLevel &lt; ActLevel
+    /// they open once every mission is done, or earlier for three times the price.
+    /// </summary>
+    public const int requiredPostMissions = CGame.LEVELCOUNT;
 	
 	public HelicopterInfo(eType type, string name, int slots, float handling, float health, int unlocklevel, int price = 0 )
 	{

@@ -81,9 +81,9 @@ public class JeepConvoy : SaveableObject
         // In Escort missions a player-tagged convoy shows on radar as a friend; in other modes it
         // shows as neutral.
         if (CGame.gameManager.mission.Mode == Mission.eMissionMode.Escort)
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.FRIEND : eRelation.ENEMY);
+            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Friendly : eRelation.eR_Enemy);
         else
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.NEUTRAL : eRelation.ENEMY);          
+            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Neutral : eRelation.eR_Enemy);          
     }
 
     private Rigidbody body;
@@ -468,7 +468,7 @@ public class JeepConvoy : SaveableObject
 
         // When restored, the radar shows a player-tagged convoy as neutral, even in Escort mode.
         if (!isKilled && saved_active)            
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.NEUTRAL : eRelation.ENEMY);
+            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Neutral : eRelation.eR_Enemy);
         else
             CGame.gameManager.radar.Remove(gameObject.transform);
 

@@ -89,7 +89,7 @@ public class SafeZone : MonoBehaviour
             bool valid = othe == CGame.gameManager.helicopter.gameObject ;
 			if ( !calledSave )
 			{
-				if ( CGame.gameManager.mission.Mode == Mission.eMissionMode.sentinel || 
+				if ( CGame.gameManager.mission.Mode == Mission.eMissionMode.Soldier || 
                     CGame.gameManager.mission.Mode == Mission.eMissionMode.Convoj
                     || CGame.gameManager.mission.Mode == Mission.eMissionMode.Deploy
                     || CGame.gameManager.mission.Mode == Mission.eMissionMode.DeployFastRope

@@ -3,7 +3,6 @@ using System.Collections;
 using FMOD;
 using FMOD.Studio;
 using FMODUnity;
-using Logic;
 using UnityEngine;
 
 /// <summary>

@@ -300,7 +300,7 @@ public class Tutorial : MonoBehaviour
 	    // Only the first awake trigger of the Soldier type is kept; soldierTrigger stays null if
 	    // none exists, and PickUpMethod would then throw.
 	    for(int i = 0; i < CGame.gameManager.helicopter.awakeTriggers.Count; i++)
-	        if(CGame.gameManager.helicopter.awakeTriggers[i].awakeType == AwakeTrigger.eAwakeType.Soldier)
+	        if(CGame.gameManager.helicopter.awakeTriggers[i].awakeType == AwakeTrigger.tType.Soldiers)
 	        {
 	            soldierTrigger = CGame.gameManager.helicopter.awakeTriggers[i].GetComponent<SphereCollider>();
 	            break;

@@ -1,0 +1,181 @@
+// The start's scene builder: there are no scene files, so for each build index it creates the root
+// objects that the game's code looks up, in the order their Awake needs, with blank placeholders
+// (no mesh, no art) where the code indexes a list or finds a child by name. No level design.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    /// <summary>Level content a caller adds to a mission scene while it is built (soldiers, zones...).</summary>
+    public static Action<int> Content;
+
+    public static void Register()
+    {
+        EngineHost.SceneBuilder = Build;
+        Resources.Provider = Blank;
+    }
+
+    // Fonts and the weapon preview objects are asked for by name; each gets a blank one.
+    static UnityEngine.Object Blank(string path, Type type)
+    {
+        if (type == typeof(Font)) return new Font { name = path };
+        if (type == typeof(GameObject) || type == typeof(UnityEngine.Object)) return EngineHost.Prefab(path);
+        return null;
+    }
+
+    public static void Build(int index)
+    {
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>();
+        camera.AddComponent<PostEffect>();
+
+        var storage = new GameObject("Storage").AddComponent<Storage>();
+        storage.p_helicopters = Enum.GetValues(typeof(HelicopterInfo.eType)).Cast<HelicopterInfo.eType>()
+            .Where(t => t != HelicopterInfo.eType.None).Select(HelicopterPrefab).ToList();
+        storage.p_weapons = Enum.GetValues(typeof(WeaponInfo.eType)).Cast<WeaponInfo.eType>().Select(WeaponPrefab).ToList();
+        storage.p_sprites = Enumerable.Range(0, 12).Select(i => new Sprite { name = "sprite" + i }).ToList();
+
+        new GameObject("GameSettings").AddComponent<GameSettings>();
+        new GameObject("SoundManager").AddComponent<SoundManager>();
+        var localization = new GameObject("Localization").AddComponent<Localization>();
+        localization.languages = Enum.GetValues(typeof(Language.eLanguage)).Cast<Language.eLanguage>()
+            .Where(l => l != Language.eLanguage.MAX).Select(l => new Language { language = l }).ToList();
+        new GameObject("LocalNotification").AddComponent<LocalNotification>();
+        new GameObject("PluginManager").AddComponent<PluginManager>();
+        new GameObject("UserAnalytics").AddComponent<UserAnalytics>();
+
+        if (index >= 1) BuildGameManager(index);
+
+        var game = new GameObject("CGame").AddComponent<CGame>();
+        game.p_PopupLayer = PopupLayerPrefab();
+        game.p_MenuLayer = MenuLayerPrefab();
+        game.p_timeManager = EngineHost.Prefab("TimeManager", typeof(TimeManager)).GetComponent<TimeManager>();
+        game.materialQueue = new Material[0];
+        if (index == 1)
+        {
+            var tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
+            new GameObject("enemies").transform.SetParent(tutorial.transform);
+            game.p_Tutorial = tutorial;
+        }
+        Content?.Invoke(index);
+    }
+
+    static void BuildGameManager(int index)
+    {
+        var root = new GameObject("GameManager");
+        var gm = root.AddComponent<GameManager>();
+        root.AddComponent<CameraManager>();
+        gm.helicopter = null;
+        gm.hud = null;
+        gm.thunder = null;
+        gm.rope = null;
+        gm.p_HUD = HudPrefab();
+        gm.ropePrefabs = Enumerable.Range(0, 4).Select(RopePrefab).ToList();
+        Resources.Register("RopeCollector", CollectorPrefab("RopeCollector", 2));
+        var map = new GameObject("map");
+        new GameObject("entities").transform.SetParent(map.transform);
+    }
+
+    // ---- prefabs ----
+    static Helicopter HelicopterPrefab(HelicopterInfo.eType type)
+    {
+        var go = EngineHost.Prefab(type.ToString(), typeof(Rigidbody), typeof(BoxCollider));
+        go.tag = "Player";
+        var playable = Child(go, "playable");
+        var heli = go.AddComponent<Helicopter>();
+        heli.soldierCollector = CollectorPrefab("soldierCollector", GameSettings.Helicopters == null ? 4 : 4).GetComponent<SoldierCollector>();
+        heli.soldierCollector.transform.SetParent(go.transform, false);
+        heli.ropeSoldierCollector1 = heli.ropeSoldierCollector2 = null;
+        return heli;
+    }
+
+    static HeliWeapon WeaponPrefab(WeaponInfo.eType type)
+    {
+        var go = EngineHost.Prefab(type.ToString());
+        var w = go.AddComponent<HeliWeapon>();
+        return w;
+    }
+
+    static GameObject CollectorPrefab(string name, int seats)
+    {
+        var go = EngineHost.Prefab(name, typeof(BoxCollider));
+        go.GetComponent<BoxCollider>().isTrigger = true;
+        var c = go.AddComponent<SoldierCollector>();
+        c.slots = Enumerable.Range(0, seats).Select(i => new SoldierCollector.Slot { position = Child(go, "slot" + i).transform }).ToArray();
+        return go;
+    }
+
+    static GameObject RopePrefab(int i)
+    {
+        var go = EngineHost.Prefab("rope" + i);
+        var hook = Child(go, "hook");
+        Child(hook, "hookModel");
+        hook.AddComponent<Rigidbody>();
+        hook.AddComponent<BoxCollider>().isTrigger = true;
+        hook.AddComponent<CargoCollector>();
+        return go;
+    }
+
+    static HUD HudPrefab()
+    {
+        var go = EngineHost.Prefab("HUD", typeof(Canvas));
+        var hud = go.AddComponent<HUD>();
+        var radar = Child(go, "radar").AddComponent<Radar>();
+        Child(radar.gameObject, "leftarrow");
+        hud.radar = radar;
+        return hud;
+    }
+
+    static PopupLayer PopupLayerPrefab()
+    {
+        var go = EngineHost.Prefab("PopupLayer");
+        var layer = go.AddComponent<PopupLayer>();
+        // Screens the layer opens at run time start empty, as in the scene data.
+        layer.dialogGUI = null; layer.outOfFuelGUI = null; layer.checkpointGUI = null; layer.missionCompletedGUI = null;
+        layer.missionFailedGUI = null; layer.congratPopupGUI = null; layer.tutorialGUI = null; layer.tutorialSuccessGUI = null;
+        layer.StartGameGUI = null;
+        return layer;
+    }
+
+    static MenuLayer MenuLayerPrefab()
+    {
+        var layer = EngineHost.Prefab("MenuLayer").AddComponent<MenuLayer>();
+        layer.StartGameGUI = null;
+        Nest(layer.p_MainMenuGUI.Timeleft, "TimeleftPanel");
+        return layer;
+    }
+
+    // ---- helpers ----
+    /// <summary>Moves a screen's part under a holder of its own, for code that reads part.transform.parent.</summary>
+    static void Nest(Component part, string holder)
+    {
+        var parent = part.transform.parent;
+        var h = Child(parent.gameObject, holder);
+        part.transform.SetParent(h.transform, false);
+    }
+
+    public static GameObject Child(GameObject parent, string path)
+    {
+        var t = parent.transform;
+        foreach (var name in path.Split('/'))
+        {
+            var next = t.Find(name);
+            if (next == null)
+            {
+                var go = new GameObject(name);
+                go.transform.SetParent(t, false);
+                next = go.transform;
+            }
+            t = next;
+        }
+        return t.gameObject;
+    }
+
+    /// <summary>The screens open under the menu and popup layers.</summary>
+    public static string[] OpenScreens() =>
+        UnityEngine.Object.FindObjectsOfType<GUILayer>().Select(g => g.GetType().Name).ToArray();
+}
