@@ -23,6 +23,7 @@ public static class Program
         Console.WriteLine("Playing: " + string.Join(", ", music));
         if (args.Length > 0) foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>()) if (go.transform.parent == null) { Console.WriteLine(" root " + go.name + " children " + go.transform.childCount); foreach (Transform c in go.transform) Console.WriteLine("   " + c.name + " " + c.gameObject.activeInHierarchy + " " + string.Join(",", c.gameObject.GetComponents<Component>().Select(x => x.GetType().Name + (x is Behaviour b ? b.enabled.ToString() : "")))); }
         Console.WriteLine("Exceptions: " + EngineHost.Exceptions.Count);
+        if (args.Length > 0 && EngineHost.Exceptions.Count > 0) Console.WriteLine(EngineHost.Exceptions[0]);
         EngineHost.Quit();
     }
 }

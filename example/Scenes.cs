@@ -87,6 +87,7 @@ public static class Scenes
         go.tag = "Player";
         var playable = Child(go, "playable");
         var heli = go.AddComponent<Helicopter>();
+        heli.Type = type;
         heli.soldierCollector = CollectorPrefab("soldierCollector", GameSettings.Helicopters == null ? 4 : 4).GetComponent<SoldierCollector>();
         heli.soldierCollector.transform.SetParent(go.transform, false);
         heli.ropeSoldierCollector1 = heli.ropeSoldierCollector2 = null;
@@ -97,6 +98,7 @@ public static class Scenes
     {
         var go = EngineHost.Prefab(type.ToString());
         var w = go.AddComponent<HeliWeapon>();
+        w.Type = type;
         return w;
     }
 
@@ -138,6 +140,11 @@ public static class Scenes
         layer.dialogGUI = null; layer.outOfFuelGUI = null; layer.checkpointGUI = null; layer.missionCompletedGUI = null;
         layer.missionFailedGUI = null; layer.congratPopupGUI = null; layer.tutorialGUI = null; layer.tutorialSuccessGUI = null;
         layer.StartGameGUI = null;
+        NamePrefabs(layer);
+        var details = layer.p_MissionDetailsGUI;
+        details.photos = Enumerable.Range(0, 8).Select(i => new Sprite { name = "photo" + i }).ToArray();
+        Child(details.gameObject, "Folder/Reward");
+        Child(details.gameObject, "Folder/Time");
         return layer;
     }
 
@@ -145,11 +152,29 @@ public static class Scenes
     {
         var layer = EngineHost.Prefab("MenuLayer").AddComponent<MenuLayer>();
         layer.StartGameGUI = null;
+        NamePrefabs(layer);
         Nest(layer.p_MainMenuGUI.Timeleft, "TimeleftPanel");
+        var map = layer.p_SelectMissionGUI.gameObject;
+        for (int level = 1; level <= 33; level++)
+        {
+            var item = Child(map, "mission" + level);
+            item.AddComponent<RectTransform>();
+            var gui = item.AddComponent<SelectMissionItemGUI>();
+            gui.stars = Enumerable.Range(0, 3).Select(i => Child(item, "star" + i)).ToArray();
+            Child(item, "completed.Image");
+            Child(item, "marker").AddComponent<Image>();
+        }
         return layer;
     }
 
     // ---- helpers ----
+    /// <summary>Names each prefab a layer holds after its screen's class, as the prefab assets are.</summary>
+    static void NamePrefabs(MonoBehaviour layer)
+    {
+        foreach (var f in layer.GetType().GetFields())
+            if (f.Name.StartsWith("p_") && f.GetValue(layer) is Component c) c.gameObject.name = c.GetType().Name;
+    }
+
     /// <summary>Moves a screen's part under a holder of its own, for code that reads part.transform.parent.</summary>
     static void Nest(Component part, string holder)
     {

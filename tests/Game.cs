@@ -57,5 +57,8 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
-    protected static void NoExceptions() => Assert.Empty(EngineHost.Exceptions.Select(e => e.ToString()));
+    protected static void NoExceptions()
+    {
+        if (EngineHost.Exceptions.Count > 0) Assert.Fail(EngineHost.Exceptions.Count + " exceptions, first: " + EngineHost.Exceptions[0]);
+    }
 }

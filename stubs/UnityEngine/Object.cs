@@ -97,6 +97,9 @@ namespace UnityEngine
                 {
                     var old = transformComponent;
                     t.CopyTransform(old);
+                    t.parentTransform = old.parentTransform;
+                    if (t.parentTransform != null) t.parentTransform.children[t.parentTransform.children.IndexOf(old)] = t;
+                    foreach (var child in old.children) { child.parentTransform = t; t.children.Add(child); }
                     components[components.IndexOf(old)] = t;
                     old.isDestroyed = true;
                 }
