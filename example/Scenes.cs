@@ -74,6 +74,7 @@ public static class Scenes
         gm.thunder = null;
         gm.rope = null;
         gm.p_HUD = HudPrefab();
+        gm.yForce = 1f;
         gm.ropePrefabs = Enumerable.Range(0, 4).Select(RopePrefab).ToList();
         Resources.Register("RopeCollector", CollectorPrefab("RopeCollector", 2));
         var map = new GameObject("map");
@@ -88,6 +89,12 @@ public static class Scenes
         var playable = Child(go, "playable");
         var heli = go.AddComponent<Helicopter>();
         heli.Type = type;
+        heli.liftForce = 20f;
+        heli.torqueForce = heli.proTorqueForce = 2f;
+        heli.maxRot = 30f;
+        heli.maxDeTorque = 2f;
+        heli.maxHealth = 100f;
+        heli.MainWeaponPositions = new[] { Vector3.forward };
         heli.soldierCollector = CollectorPrefab("soldierCollector", GameSettings.Helicopters == null ? 4 : 4).GetComponent<SoldierCollector>();
         heli.soldierCollector.transform.SetParent(go.transform, false);
         heli.ropeSoldierCollector1 = heli.ropeSoldierCollector2 = null;
@@ -99,6 +106,8 @@ public static class Scenes
         var go = EngineHost.Prefab(type.ToString());
         var w = go.AddComponent<HeliWeapon>();
         w.Type = type;
+        w.muzzleMesh.gameObject.AddComponent<MeshRenderer>();
+        w.otherTransform = null;
         return w;
     }
 
@@ -129,6 +138,14 @@ public static class Scenes
         var radar = Child(go, "radar").AddComponent<Radar>();
         Child(radar.gameObject, "leftarrow");
         hud.radar = radar;
+        // Each ammo gauge sits in a group of its own and has an empty marker as child 0.
+        foreach (var gauge in new[] { hud.minimi, hud.m60, hud.minigun, hud.grenadedoor, hud.gatling, hud.chaingun, hud.grenade, hud.gunpod, hud.chaingunGunpod, hud.rockets, hud.tow })
+        {
+            Nest(gauge, gauge.name + "Panel");
+            Nest(gauge.transform.parent, gauge.name + "Group");
+            Child(gauge.gameObject, "empty");
+        }
+        Nest(hud.carrying.transform, "carryingPanel");
         return hud;
     }
 
@@ -141,6 +158,8 @@ public static class Scenes
         layer.missionFailedGUI = null; layer.congratPopupGUI = null; layer.tutorialGUI = null; layer.tutorialSuccessGUI = null;
         layer.StartGameGUI = null;
         NamePrefabs(layer);
+        Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
+        Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
         var details = layer.p_MissionDetailsGUI;
         details.photos = Enumerable.Range(0, 8).Select(i => new Sprite { name = "photo" + i }).ToArray();
         Child(details.gameObject, "Folder/Reward");
@@ -154,6 +173,20 @@ public static class Scenes
         layer.StartGameGUI = null;
         NamePrefabs(layer);
         Nest(layer.p_MainMenuGUI.Timeleft, "TimeleftPanel");
+        var start = layer.p_StartGameGUI;
+        Nest(start.EarlyBuyLabel, "EarlyBuy");
+        Nest(start.TimeLabel, "TimePanel");
+        foreach (var info in new GameSettings().Weapons())
+        {
+            var card = Child(start.WeaponPickerHolder.gameObject, "card_" + info.Type).AddComponent<WeaponCard>();
+            card.Type = info.Type;
+            Child(card.Equipped.gameObject, "label").AddComponent<Text>();
+            Child(card.UnEquipButton.gameObject, "label").AddComponent<Text>();
+            string n = info.Type.ToString();
+            card.Slot = n.EndsWith("DoorMounted") ? WeaponCard.eWeaponSlot.Door
+                : n.StartsWith("Gunpod") || n == "Rocket" || n == "TOW" ? WeaponCard.eWeaponSlot.WingInner : WeaponCard.eWeaponSlot.Nose;
+        }
+        Child(start.WeaponPicker, "scroll").AddComponent<ScrollRect>();
         var map = layer.p_SelectMissionGUI.gameObject;
         for (int level = 1; level <= 33; level++)
         {
@@ -166,6 +199,9 @@ public static class Scenes
         }
         return layer;
     }
+
+    static IEnumerable<WeaponInfo> Weapons(this GameSettings settings) =>
+        (List<WeaponInfo>)typeof(GameSettings).GetField("weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
 
     // ---- helpers ----
     /// <summary>Names each prefab a layer holds after its screen's class, as the prefab assets are.</summary>

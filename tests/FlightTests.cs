@@ -1,0 +1,98 @@
+using UnityEngine;
+using Xunit;
+
+public class FlightTests : GameTest
+{
+    static StartGameGUI Prepare(int scene = 2)
+    {
+        Load(scene);
+        var start = CGame.menuLayer.StartGameGUI;
+        Assert.NotNull(start);
+        return start;
+    }
+
+    [Fact]
+    public void NextHelicopterIsChosenAndGrantedWhenFree()
+    {
+        var start = Prepare();
+        Assert.Equal(HelicopterInfo.eType.Cobra, CGame.gameManager.helicopter.Type);
+        start.OnPreviousCopter();
+        EngineHost.Step();
+        Assert.Equal(HelicopterInfo.eType.Ninja, CGame.gameManager.helicopter.Type);
+        Assert.True(User.isHelicopterOwned(HelicopterInfo.eType.Ninja));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void HelicopterBoughtWithCoinsOrRefusedWithTooFew()
+    {
+        var start = Prepare();
+        // NH90 opens after the missions; before that it costs three times its price.
+        GameSettings.GetHelicopterInfo(HelicopterInfo.eType.NH90).Price = 200;
+        start.OnNextCopter();
+        Assert.Equal(HelicopterInfo.eType.NH90, CGame.gameManager.helicopter.Type);
+        Assert.False(User.isHelicopterOwned(HelicopterInfo.eType.NH90));
+
+        User.coins = 500;
+        start.OnBuyHelicpoterEarly();
+        Assert.False(User.isHelicopterOwned(HelicopterInfo.eType.NH90));
+        Assert.Equal(500, User.coins);
+        Assert.NotNull(CGame.popupLayer.dialogGUI);
+        CGame.popupLayer.CloseDialogGUI();
+
+        User.coins = 700;
+        start.OnBuyHelicpoterEarly();
+        Assert.True(User.isHelicopterOwned(HelicopterInfo.eType.NH90));
+        Assert.Equal(100, User.coins);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void WeaponEquippedOnTheDoorMountsOnTheHelicopter()
+    {
+        var start = Prepare();
+        User.ActLevel = 5;
+        start.OnWeaponSlot((int)WeaponCard.eWeaponSlot.Door);
+        EngineHost.Step();
+        User.BuyWeapon(WeaponInfo.eType.M60DoorMounted);
+        var card = System.Array.Find(start.GetComponentsInChildren<WeaponCard>(true), c => c.Type == WeaponInfo.eType.M60DoorMounted);
+        User.coins = 1000;
+        card.OnEquip();
+        EngineHost.Step();
+        Assert.Equal(WeaponInfo.eType.M60DoorMounted, User.ActDoorWeaponType);
+        Assert.Contains(CGame.gameManager.helicopter.GetComponentsInChildren<HeliWeapon>(true), w => w.Type == WeaponInfo.eType.M60DoorMounted);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void TakeOffSpendsALifeAndStartsTheMission()
+    {
+        var start = Prepare();
+        start.OnPlay();
+        EngineHost.Step();
+        var dialog = CGame.popupLayer.dialogGUI;
+        if (dialog != null) dialog.OnNo();
+        EngineHost.Step();
+        Assert.Equal(User.MaxLifes - 1, User.Lifes);
+        Assert.Equal(GameManager.eState.inprogress, CGame.gameManager.State);
+        Assert.Null(CGame.menuLayer.StartGameGUI);
+        Assert.True(User.NextLifeDate > System.DateTime.Now);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ThrustOnBothKeysRaisesTheHelicopter()
+    {
+        var start = Prepare();
+        start.OnPlay();
+        EngineHost.Step();
+        if (CGame.popupLayer.dialogGUI != null) CGame.popupLayer.dialogGUI.OnNo();
+        EngineHost.Step();
+        float y = CGame.gameManager.helicopter.transform.position.y;
+        Input.SetKey(KeyCode.LeftControl, true);
+        Input.SetKey(KeyCode.RightControl, true);
+        EngineHost.Run(1f);
+        Assert.True(CGame.gameManager.helicopter.transform.position.y > y + 1f, "y " + CGame.gameManager.helicopter.transform.position.y);
+        NoExceptions();
+    }
+}
