@@ -81,6 +81,46 @@ public static class Scenes
         new GameObject("entities").transform.SetParent(map.transform);
     }
 
+    // ---- level content: blank objects a mission's code looks for, placed by a caller's Content ----
+    /// <summary>A flat ground on the layer that soldiers stand on.</summary>
+    public static GameObject Ground()
+    {
+        var go = new GameObject("ground") { tag = "Ground", layer = 9 };
+        go.transform.position = new Vector3(0, -0.5f, 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 20);
+        return go;
+    }
+
+    public static Soldier Soldier(Vector3 position)
+    {
+        var go = new GameObject("soldier") { tag = "Soldier" };
+        go.transform.position = position;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<CapsuleCollider>().height = 1.8f;
+        go.AddComponent<Animation>();
+        var s = go.AddComponent<Soldier>();
+        s.animIdle = new[] { new AnimationClip { name = "idle" } };
+        s.animRunToHeli = new[] { new AnimationClip { name = "run" } };
+        s.animRunToSave.name = "runToSave";
+        s.tr = null; s.rb = null; s.cc = null; s.trP = null;
+        return s;
+    }
+
+    /// <summary>A landing zone; tag BaseZone for the mission's base, Checkpoint for a checkpoint.</summary>
+    public static SafeZone Zone(Vector3 position, string tag, string name = "zone")
+    {
+        var go = new GameObject(name) { tag = tag };
+        go.transform.position = position;
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(6, 6, 6);
+        Child(go, "door").transform.localPosition = new Vector3(2, 0, 0);
+        var zone = go.AddComponent<SafeZone>();
+        zone.isCheckpoint = tag == "Checkpoint";
+        zone.checkpointSmokes = null;
+        return zone;
+    }
+
     // ---- prefabs ----
     static Helicopter HelicopterPrefab(HelicopterInfo.eType type)
     {
@@ -160,6 +200,10 @@ public static class Scenes
         NamePrefabs(layer);
         Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
         Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
+        var completed = layer.p_MissionCompletedGUI;
+        completed.stars = Enumerable.Range(0, 3).Select(i => Child(completed.gameObject, "star" + i)).ToArray();
+        completed.Helicopters = Enum.GetNames(typeof(HelicopterInfo.eType)).Select(n => new Sprite { name = n }).ToArray();
+        completed.Weapons = Enum.GetNames(typeof(WeaponInfo.eType)).Select(n => new Sprite { name = n }).ToArray();
         var details = layer.p_MissionDetailsGUI;
         details.photos = Enumerable.Range(0, 8).Select(i => new Sprite { name = "photo" + i }).ToArray();
         Child(details.gameObject, "Folder/Reward");

@@ -174,6 +174,8 @@ namespace UnityEngine
                     now.Add((a, b));
                 }
             foreach (var p in now)
+                if (!p.Item1.isTrigger && !p.Item2.isTrigger) Resolve(p.Item1, p.Item2);
+            foreach (var p in now)
             {
                 bool trigger = p.Item1.isTrigger || p.Item2.isTrigger;
                 bool stay = contacts.Contains(p);
@@ -187,6 +189,28 @@ namespace UnityEngine
                 if (p.Item1.isTrigger || p.Item2.isTrigger) Send(p, "OnTriggerExit"); else SendCollision(p, "OnCollisionExit");
             }
             contacts = now;
+        }
+
+        // A moving body that overlaps a static collider is pushed out along the shallowest axis and
+        // stops moving into it, so bodies rest on the ground.
+        static void Resolve(Collider a, Collider b)
+        {
+            Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            bool da = ra != null && !ra.isKinematic, db = rb != null && !rb.isKinematic;
+            if (da == db) return;
+            if (db) { (a, b) = (b, a); ra = rb; }
+            Bounds ba = a.bounds, bb = b.bounds;
+            float best = float.MaxValue; int axis = 0; float sign = 1;
+            for (int i = 0; i < 3; i++)
+            {
+                float up = bb.max[i] - ba.min[i], down = ba.max[i] - bb.min[i];
+                if (up < best) { best = up; axis = i; sign = 1; }
+                if (down < best) { best = down; axis = i; sign = -1; }
+            }
+            var push = Vector3.zero; push[axis] = best * sign;
+            ra.transform.position += push;
+            var v = ra.velocity;
+            if (v[axis] * sign < 0) { v[axis] = 0; ra.velocity = v; }
         }
 
         static void Send((Collider a, Collider b) p, string msg)
