@@ -37,6 +37,8 @@ public static class Scenes
         storage.p_helicopters = Enum.GetValues(typeof(HelicopterInfo.eType)).Cast<HelicopterInfo.eType>()
             .Where(t => t != HelicopterInfo.eType.None).Select(HelicopterPrefab).ToList();
         storage.p_weapons = Enum.GetValues(typeof(WeaponInfo.eType)).Cast<WeaponInfo.eType>().Select(WeaponPrefab).ToList();
+        storage.p_enemy_soldier = EngineHost.Prefab("Vietcong", typeof(Rigidbody), typeof(Animation)).AddComponent<Vietcong>();
+        storage.p_enemy_soldier.animRun = new[] { new AnimationClip { name = "run" } };
         storage.p_sprites = Enumerable.Range(0, 12).Select(i => new Sprite { name = "sprite" + i }).ToList();
 
         new GameObject("GameSettings").AddComponent<GameSettings>();
@@ -77,6 +79,7 @@ public static class Scenes
         gm.yForce = 1f;
         gm.ropePrefabs = Enumerable.Range(0, 4).Select(RopePrefab).ToList();
         Resources.Register("RopeCollector", CollectorPrefab("RopeCollector", 2));
+        Resources.Register("coin", EngineHost.Prefab("coin", typeof(Rigidbody), typeof(SphereCollider), typeof(Coin)));
         var map = new GameObject("map");
         new GameObject("entities").transform.SetParent(map.transform);
     }
@@ -121,6 +124,34 @@ public static class Scenes
         return zone;
     }
 
+    /// <summary>A jeep; mustBeDestroyed makes it a precision strike target.</summary>
+    public static JeepController Jeep(Vector3 position, bool mustBeDestroyed = false)
+    {
+        var go = new GameObject("jeep") { tag = "Jeep" };
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        var jeep = go.AddComponent<JeepController>();
+        jeep.stationary = true;
+        jeep.mustBeDestroyed = mustBeDestroyed;
+        jeep.enemyMG = null;
+        jeep.alive = Child(go, "alive");
+        jeep.destroyed = Child(go, "destroyed");
+        jeep.destroyed.SetActive(false);
+        jeep.waypoints = new Transform[0];
+        return jeep;
+    }
+
+    public static Cargo Cargo(Vector3 position)
+    {
+        var go = new GameObject("cargo") { tag = "Cargo" };
+        go.transform.position = position;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>();
+        var cargo = go.AddComponent<Cargo>();
+        cargo.Helper = null;
+        return cargo;
+    }
+
     // ---- prefabs ----
     static Helicopter HelicopterPrefab(HelicopterInfo.eType type)
     {
@@ -129,7 +160,7 @@ public static class Scenes
         var playable = Child(go, "playable");
         var heli = go.AddComponent<Helicopter>();
         heli.Type = type;
-        heli.liftForce = 20f;
+        heli.liftForce = 15f;
         heli.torqueForce = heli.proTorqueForce = 2f;
         heli.maxRot = 30f;
         heli.maxDeTorque = 2f;
@@ -163,11 +194,16 @@ public static class Scenes
     static GameObject RopePrefab(int i)
     {
         var go = EngineHost.Prefab("rope" + i);
+        var segment = Child(go, "segment");
+        segment.AddComponent<Rigidbody>().isKinematic = true;
+        segment.AddComponent<CharacterJoint>();
         var hook = Child(go, "hook");
-        Child(hook, "hookModel");
-        hook.AddComponent<Rigidbody>();
+        hook.AddComponent<Rigidbody>().isKinematic = true;
         hook.AddComponent<BoxCollider>().isTrigger = true;
-        hook.AddComponent<CargoCollector>();
+        hook.AddComponent<LineRenderer>();
+        var collector = hook.AddComponent<CargoCollector>();
+        collector.hookModel = Child(hook, "hookModel").transform;
+        collector.ropes = new[] { segment.transform };
         return go;
     }
 

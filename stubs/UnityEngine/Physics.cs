@@ -99,7 +99,8 @@ namespace UnityEngine
         bool enabledFlag = true;
         public bool enabled { get => enabledFlag; set => enabledFlag = value; }
         public bool isTrigger { get; set; }
-        public PhysicMaterial material { get; set; }
+        PhysicMaterial mat;
+        public PhysicMaterial material { get => mat ?? (mat = new PhysicMaterial()); set => mat = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         internal abstract Vector3 LocalSize { get; }
         internal virtual Vector3 LocalCenter => Vector3.zero;
