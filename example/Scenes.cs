@@ -78,7 +78,9 @@ public static class Scenes
         gm.p_HUD = HudPrefab();
         gm.yForce = 1f;
         gm.ropePrefabs = Enumerable.Range(0, 4).Select(RopePrefab).ToList();
-        Resources.Register("RopeCollector", CollectorPrefab("RopeCollector", 2));
+        var ropeCollector = CollectorPrefab("RopeCollector", 2);
+        ropeCollector.tag = "Player";
+        Resources.Register("RopeCollector", ropeCollector);
         Resources.Register("coin", EngineHost.Prefab("coin", typeof(Rigidbody), typeof(SphereCollider), typeof(Coin)));
         var map = new GameObject("map");
         new GameObject("entities").transform.SetParent(map.transform);
@@ -152,13 +154,50 @@ public static class Scenes
         return cargo;
     }
 
+    /// <summary>A cage holding captives, with its collector seats.</summary>
+    public static Cage Cage(Vector3 position)
+    {
+        var go = new GameObject("cage") { tag = "Cage" };
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        var cage = go.AddComponent<Cage>();
+        cage.alive = Child(go, "alive");
+        cage.destroyed = Child(go, "destroyed");
+        cage.destroyed.SetActive(false);
+        var seats = Child(go, "collector");
+        seats.AddComponent<BoxCollider>().isTrigger = true;
+        seats.AddComponent<Rigidbody>().isKinematic = true;
+        cage.collector = seats.AddComponent<SoldierCollector>();
+        cage.collector.slots = Enumerable.Range(0, 2).Select(i => new SoldierCollector.Slot { position = Child(seats, "slot" + i).transform }).ToArray();
+        return cage;
+    }
+
+    /// <summary>A projectile as a helicopter weapon fires it.</summary>
+    public static Ammo Projectile(Vector3 position, float damage)
+    {
+        var go = new GameObject("projectile") { tag = "Projectile" };
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<MeshRenderer>();
+        var ammo = go.AddComponent<Ammo>();
+        ammo.damage = damage;
+        ammo.life = 5f;
+        ammo.hitParticle = null;
+        ammo.myParticle = null;
+        return ammo;
+    }
+
     // ---- prefabs ----
     static Helicopter HelicopterPrefab(HelicopterInfo.eType type)
     {
-        var go = EngineHost.Prefab(type.ToString(), typeof(Rigidbody), typeof(BoxCollider));
+        var go = EngineHost.Prefab(type.ToString(), typeof(Rigidbody));
         go.tag = "Player";
+        // The body's collider sits one level down: zones and pickups look at the collider's parent.
         var playable = Child(go, "playable");
+        playable.AddComponent<BoxCollider>();
         var heli = go.AddComponent<Helicopter>();
+        heli.playable = playable;
         heli.Type = type;
         heli.liftForce = 15f;
         heli.torqueForce = heli.proTorqueForce = 2f;

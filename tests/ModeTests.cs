@@ -102,4 +102,90 @@ public class ModeTests : MissionTest
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
+
+    [Fact]
+    public void DeploySoldiersLeaveOnlyAtTheirOwnZone()
+    {
+        Soldier soldier = null;
+        SafeZone target = null, wrong = null;
+        TakeOff(30, () =>
+        {
+            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
+            target = Scenes.Zone(new Vector3(60, 0.5f, 0), "BaseZone", "target");
+            wrong = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone", "wrong");
+            soldier.safeZones.Add(target.gameObject);
+        });
+        Assert.Equal(Mission.eMissionMode.Deploy, GM.mission.Mode);
+        LandAt(soldier.transform.position);
+        Assert.Equal(1, GM.onHeli);
+
+        LandAt(wrong.transform.position, 1.5f);
+        Assert.Equal(0, GM.saved);
+        Assert.Equal(1, GM.onHeli);
+
+        Heli.transform.position += Vector3.up * 10;
+        EngineHost.Step();
+        LandAt(target.transform.position, 1.5f);
+        Assert.Equal(1, GM.saved);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void DeployFastRopeSoldiersRideTheRopeToTheZone()
+    {
+        Soldier soldier = null;
+        SafeZone zone = null;
+        TakeOff(33, () =>
+        {
+            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
+            zone = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone");
+        });
+        Assert.Equal(Mission.eMissionMode.DeployFastRope, GM.mission.Mode);
+        var rope = Heli.ropeSoldierCollector1;
+        Assert.NotNull(rope);
+        var hook = rope.transform.parent.parent;
+
+        hook.position = soldier.transform.position;
+        EngineHost.Run(0.2f);
+        Assert.False(rope.isEmpty);
+        Assert.True(Heli.soldierCollector.isEmpty);
+
+        hook.position = zone.transform.position;
+        EngineHost.Run(1f);
+        Assert.Equal(1, GM.saved);
+        LandAt(zone.transform.position);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ConvojCaptivesAreFreedByDestroyingTheCage()
+    {
+        Soldier soldier = null;
+        Cage cage = null;
+        SafeZone zone = null;
+        TakeOff(7, () =>
+        {
+            cage = Scenes.Cage(new Vector3(20, 0.9f, 0));
+            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
+            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+        });
+        Assert.Equal(Mission.eMissionMode.Convoj, GM.mission.Mode);
+        Assert.False(cage.collector.isEmpty);
+        Assert.Equal(0, GM.onHeli);
+
+        var shot = Scenes.Projectile(cage.transform.position, 1000f);
+        EngineHost.Run(0.2f);
+        Object.Destroy(shot.gameObject);
+        EngineHost.Step();
+        Assert.True(cage.collector.isEmpty);
+        Assert.Equal("Soldier", soldier.tag);
+
+        LandAt(soldier.transform.position);
+        Assert.Equal(1, GM.onHeli);
+        LandAt(zone.transform.position, 2f);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
 }
