@@ -57,6 +57,7 @@ public static class Scenes
         game.p_MenuLayer = MenuLayerPrefab();
         game.p_timeManager = EngineHost.Prefab("TimeManager", typeof(TimeManager)).GetComponent<TimeManager>();
         game.materialQueue = new Material[0];
+        game.p_Tutorial = null;
         if (index == 1)
         {
             var tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
@@ -274,6 +275,7 @@ public static class Scenes
         layer.StartGameGUI = null;
         NamePrefabs(layer);
         Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
+        layer.p_CheckpointGUI.TakeOFFButtons = new[] { Child(layer.p_CheckpointGUI.gameObject, "lightgray"), Child(layer.p_CheckpointGUI.gameObject, "takeoff") };
         Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
         var completed = layer.p_MissionCompletedGUI;
         completed.stars = Enumerable.Range(0, 3).Select(i => Child(completed.gameObject, "star" + i)).ToArray();

@@ -29,6 +29,7 @@ public abstract class GameTest : IDisposable
         User.started = false;
         User.ShowMissionSelect = false;
         User.watchingvideo = false;
+        SaveableObject.Init();
     }
 
     public void Dispose()

@@ -1,0 +1,97 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MissionEndTests : MissionTest
+{
+    Soldier soldier;
+    SafeZone start, checkpoint, zone;
+
+    void FlySoldierMission()
+    {
+        TakeOff(2, () =>
+        {
+            start = Scenes.Zone(new Vector3(0, 0.5f, 0), "BaseZone", "start");
+            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
+            checkpoint = Scenes.Zone(new Vector3(60, 0.5f, 0), "Checkpoint", "checkpoint");
+            zone = Scenes.Zone(new Vector3(100, 0.5f, 0), "BaseZone");
+        });
+    }
+
+    static void Crash()
+    {
+        Heli.AddHealth(-10000f, GameManager.eDeathType.crash);
+        EngineHost.Run(1.5f);
+        Assert.Equal(GameManager.eState.failed, GM.State);
+    }
+
+    [Fact]
+    public void CompletedMissionGivesStarsAndUnlocksAndOpensTheNext()
+    {
+        FlySoldierMission();
+        LandAt(soldier.transform.position);
+        LandAt(zone.transform.position, 2f);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        EngineHost.Run(1.5f);
+
+        var completed = CGame.popupLayer.missionCompletedGUI;
+        Assert.True(completed != null && completed.gameObject.activeInHierarchy);
+        Assert.Equal(3, User.ActLevel);
+        // One star for completing, one for no continue; the time star needs the limit.
+        Assert.Equal(User.CurrentMissionrewards, User.Missionrewards[2]);
+        Assert.True((User.Missionrewards[2] & 4) == 4);
+        Assert.True(User.GetMissionTime(2) < float.MaxValue);
+
+        completed.OnNext();
+        EngineHost.Run(1f);
+        Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void FailedMissionShowsTheCauseAndRestartsTheScene()
+    {
+        FlySoldierMission();
+        Crash();
+        var failed = CGame.popupLayer.missionFailedGUI;
+        Assert.True(failed != null && failed.gameObject.activeInHierarchy);
+        Assert.False(failed.btn_checkpoint.gameObject.activeSelf);
+
+        failed.OnRestart();
+        EngineHost.Run(1f);
+        Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+        Assert.NotNull(CGame.menuLayer.StartGameGUI);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void CheckpointServiceSavesForCoinsAndContinueReturnsThere()
+    {
+        FlySoldierMission();
+        LandAt(checkpoint.transform.position, 1f);
+        var cp = CGame.popupLayer.checkpointGUI;
+        Assert.NotNull(cp);
+
+        cp.OnCheckpointButton();
+        Assert.Equal(0f, Time.timeScale);
+        User.coins = 500;
+        cp.OnCheckpoint();
+        Assert.Equal(400, User.coins);
+        cp.OnTakeoff(new PointerEventData { pointerEnter = new GameObject("lightgray") });
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(SaveableObject.Saved);
+
+        Heli.transform.position = new Vector3(80, 10, 0);
+        EngineHost.Step();
+        Crash();
+        var failed = CGame.popupLayer.missionFailedGUI;
+        Assert.True(failed.btn_checkpoint.gameObject.activeSelf);
+        failed.OnLastCheckPoint();
+        EngineHost.Run(0.5f);
+        Assert.Equal(GameManager.eState.inprogress, GM.State);
+        Assert.Equal(1, GM.continues);
+        Assert.True(Mathf.Abs(Heli.transform.position.x - checkpoint.transform.position.x) < 3f);
+        NoExceptions();
+    }
+}
