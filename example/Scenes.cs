@@ -277,6 +277,10 @@ public static class Scenes
         Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
         layer.p_CheckpointGUI.TakeOFFButtons = new[] { Child(layer.p_CheckpointGUI.gameObject, "lightgray"), Child(layer.p_CheckpointGUI.gameObject, "takeoff") };
         Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
+        var options = layer.p_OptionsGUI.gameObject;
+        options.AddComponent<TextLocalizer>().isOptions = true;
+        Child(options, "btn_cloudsave/button2").AddComponent<Image>();
+        Child(options, "btn_cloudsave/led").AddComponent<Image>();
         var completed = layer.p_MissionCompletedGUI;
         completed.stars = Enumerable.Range(0, 3).Select(i => Child(completed.gameObject, "star" + i)).ToArray();
         completed.Helicopters = Enum.GetNames(typeof(HelicopterInfo.eType)).Select(n => new Sprite { name = n }).ToArray();
