@@ -1,0 +1,102 @@
+using UnityEngine;
+using Xunit;
+
+public class StoreTests : MissionTest
+{
+    static OutOfFuelGUI OutOfFuel()
+    {
+        Load(2);
+        User.Lifes = 0;
+        User.NextLifeDate = System.DateTime.Now.AddHours(1);
+        CGame.menuLayer.StartGameGUI.OnPlay();
+        EngineHost.Step();
+        var oof = CGame.popupLayer.outOfFuelGUI;
+        Assert.NotNull(oof);
+        Assert.Equal(GameManager.eState.waitToStart, GM.State);
+        return oof;
+    }
+
+    [Fact]
+    public void OutOfFuelRewardedVideoGivesALife()
+    {
+        var oof = OutOfFuel();
+        Assert.True(PluginManager.ads.IsVideoAdAvailable());
+        oof.OnBuyFuelVideo();
+        Assert.Equal(0, User.Lifes);
+        EngineHost.Run(0.2f);
+        Assert.Equal(1, User.Lifes);
+        Assert.Equal(1, Supersonic.Agent.VideosShown);
+        Assert.False(User.watchingvideo);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void OutOfFuelBuysThreeLivesWithCoinsOnlyWhenTheyAreThere()
+    {
+        var oof = OutOfFuel();
+        User.coins = User.LifePrice - 1;
+        oof.OnBuyFuelCoins5();
+        Assert.Equal(0, User.Lifes);
+        User.coins = User.LifePrice + 10;
+        oof.OnBuyFuelCoins5();
+        Assert.Equal(3, User.Lifes);
+        Assert.Equal(10, User.coins);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ShopPurchaseRefusedByTheStoreGrantsNothing()
+    {
+        Load(0);
+        EngineHost.Step();
+        CGame.popupLayer.ShowShopPopupGUI();
+        var shop = Find<ShopPopupGUI>();
+        shop.OnBuy((int)eIAP.Fuel);
+        EngineHost.Run(0.2f);
+        Assert.False(User.HasIAP_fuel);
+        Assert.NotNull(CGame.popupLayer.dialogGUI);
+
+        // NoAds has no store id: it fails too, on a later frame.
+        CGame.popupLayer.CloseDialogGUI();
+        shop.OnBuyNoAds();
+        EngineHost.Run(0.2f);
+        Assert.False(User.hasIAP_noads);
+        Assert.NotNull(CGame.popupLayer.dialogGUI);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void ShopPurchaseApprovedByTheStoreGrantsItsItemAndSaves()
+    {
+        Load(0);
+        EngineHost.Step();
+        GameSettings.IAPItems.Add(new IAPItem { id = PluginManager.IAP_Ids[eIAP.CoinPack1], eid = eIAP.CoinPack1, ammount = 5000 });
+        CGame.popupLayer.ShowShopPopupGUI();
+        var shop = Find<ShopPopupGUI>();
+        int coins = User.coins;
+        GooglePlayBilling.Billing.ApproveNextPurchase();
+        shop.OnBuy((int)eIAP.CoinPack1);
+        Assert.Equal(coins, User.coins);
+        EngineHost.Run(0.2f);
+        Assert.Equal(coins + 5000, User.coins);
+        Assert.Contains((coins + 5000).ToString(), PlayerPrefs.GetString("saveData"));
+        Assert.Null(CGame.popupLayer.dialogGUI);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void EveryThirdInterstitialIsShownPastMissionFour()
+    {
+        Load(2);
+        User.ActLevel = 5;
+        EngineHost.Run(0.2f);
+        GM.ShowInterstitial();
+        EngineHost.Run(0.2f);
+        GM.ShowInterstitial();
+        EngineHost.Run(0.2f);
+        GM.ShowInterstitial();
+        EngineHost.Run(0.2f);
+        Assert.Equal(1, Supersonic.Agent.InterstitialsShown);
+        NoExceptions();
+    }
+}
