@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
         EngineHost.Reset();
         PlayerPrefs.FilePath = prefs;
         Prime31.PlayGameServices.Reset();
+        Prime31.EtceteraAndroid.Reset();
+        Prime31.FacebookAndroid.Reset();
         Supersonic.Agent.Reset();
         GooglePlayBilling.Billing.Reset();
         Scenes.Content = null;

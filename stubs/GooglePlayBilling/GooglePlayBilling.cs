@@ -42,6 +42,10 @@ namespace GooglePlayBilling
         /// <summary>Test side only: the store approves the next purchase.</summary>
         public static void ApproveNextPurchase() => approveNext = true;
         /// <summary>Test side only: a fresh store.</summary>
-        public static void Reset() { supported = approveNext = false; owned.Clear(); }
+        public static void Reset()
+        {
+            supported = approveNext = false; owned.Clear();
+            billingSupportedEvent = null; purchaseSucceededEvent = null; purchaseFailedEvent = null; restoreFinishedEvent = null;
+        }
     }
 }

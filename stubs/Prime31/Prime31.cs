@@ -27,6 +27,7 @@ namespace Prime31
         public static event Action alertCancelledEvent;
         internal static void Clicked(string button) => alertButtonClickedEvent?.Invoke(button);
         internal static void Cancelled() => alertCancelledEvent?.Invoke();
+        internal static void Clear() { alertButtonClickedEvent = null; alertCancelledEvent = null; }
     }
 
     public static class EtceteraAndroid
@@ -47,6 +48,8 @@ namespace Prime31
         public static void cancelNotification(int requestCode) => Scheduled.RemoveAll(n => n.requestCode == requestCode);
         public static void cancelAllNotifications() => Scheduled.Clear();
         public static void enableImmersiveMode(bool shouldEnable) => ImmersiveMode = shouldEnable;
+        /// <summary>Host or test side: a fresh device.</summary>
+        public static void Reset() { OpenAlert = null; Scheduled.Clear(); ImmersiveMode = false; EtceteraAndroidManager.Clear(); }
     }
 
     public enum GPGSnapshotConflictPolicy { LAST_KNOWN_GOOD }
@@ -78,6 +81,7 @@ namespace Prime31
         internal static void Saved() => saveSnapshotSucceededEvent?.Invoke();
         internal static void Loaded(GPGSnapshot s) => loadSnapshotSucceededEvent?.Invoke(s);
         internal static void LoadFailed(string e) => loadSnapshotFailedEvent?.Invoke(e);
+        internal static void Clear() { saveSnapshotSucceededEvent = null; saveSnapshotFailedEvent = null; loadSnapshotSucceededEvent = null; loadSnapshotFailedEvent = null; }
     }
 
     /// <summary>The player is not signed in until authenticate; the service keeps snapshots and achievements.</summary>
@@ -131,7 +135,7 @@ namespace Prime31
             else EngineHost.Later(() => GPGManager.LoadFailed("No snapshot named " + snapshotName));
         }
         /// <summary>Host or test side: a fresh service.</summary>
-        public static void Reset() { signedIn = false; snapshots.Clear(); Steps.Clear(); Unlocked.Clear(); Revealed.Clear(); Scores.Clear(); Showing = null; }
+        public static void Reset() { signedIn = false; snapshots.Clear(); Steps.Clear(); Unlocked.Clear(); Revealed.Clear(); Scores.Clear(); Showing = null; GPGManager.Clear(); }
     }
 
     public class P31Error
@@ -148,6 +152,7 @@ namespace Prime31
         public static event Action<P31Error> loginFailedEvent;
         public static event Action preLoginSucceededEvent;
         public static event Action sessionOpenedEvent;
+        internal static void Clear() { gameDialogFailedEvent = null; gameDialogSucceededEvent = null; loginFailedEvent = null; preLoginSucceededEvent = null; sessionOpenedEvent = null; }
     }
 
     public static class FacebookAndroid
@@ -162,5 +167,7 @@ namespace Prime31
             Logged.Add(new KeyValuePair<string, Dictionary<string, object>>(eventName, parameters));
         public static void logEvent(string eventName, double valueToSum, Dictionary<string, object> parameters) =>
             Logged.Add(new KeyValuePair<string, Dictionary<string, object>>(eventName, parameters ?? new Dictionary<string, object> { ["_valueToSum"] = valueToSum }));
+        /// <summary>Host or test side: a fresh SDK.</summary>
+        public static void Reset() { Logged.Clear(); Initialized = false; FacebookManager.Clear(); }
     }
 }

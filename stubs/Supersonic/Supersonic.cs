@@ -41,7 +41,7 @@ namespace Supersonic
             EngineHost.Later(SupersonicEvents.VideoPlayed);
         }
         /// <summary>Host or test side: a fresh SDK.</summary>
-        public static void Reset() { interstitialReady = videoAvailable = false; VideosShown = InterstitialsShown = 0; Paused = false; }
+        public static void Reset() { interstitialReady = videoAvailable = false; VideosShown = InterstitialsShown = 0; Paused = false; SupersonicEvents.Clear(); }
     }
 }
 
@@ -80,6 +80,11 @@ public static class SupersonicEvents
     public static event Action onVideoEndEvent;
     public static event Action<SupersonicPlacement> onRewardedVideoAdRewardedEvent;
 
+    internal static void Clear()
+    {
+        foreach (var f in typeof(SupersonicEvents).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+    }
     internal static void InterstitialInit() => onInterstitialInitSuccessEvent?.Invoke();
     internal static void InterstitialReady() => onInterstitialReadyEvent?.Invoke();
     internal static void InterstitialShowFailed(SupersonicError e) => onInterstitialShowFailedEvent?.Invoke(e);

@@ -56,7 +56,9 @@ namespace UnityEngine
                     if (ft == typeof(string)) f.SetValue(c, "");
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
-                    else if (placeholders && typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && !filling.Contains(ft))
+                    // A field hidden from the inspector was never set in scene data: it stays null.
+                    else if (placeholders && typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && !filling.Contains(ft)
+                             && !f.IsDefined(typeof(HideInInspector), false))
                         f.SetValue(c, Placeholder(c, f.Name, ft));
                 }
             }
