@@ -277,6 +277,8 @@ public static class Scenes
         Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
         layer.p_CheckpointGUI.TakeOFFButtons = new[] { Child(layer.p_CheckpointGUI.gameObject, "lightgray"), Child(layer.p_CheckpointGUI.gameObject, "takeoff") };
         Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
+        // The tutorial looks its popup up among the loaded assets.
+        Resources.Register("TutorialGUI", layer.p_TutorialGUI.gameObject);
         var options = layer.p_OptionsGUI.gameObject;
         options.AddComponent<TextLocalizer>().isOptions = true;
         Child(options, "btn_cloudsave/button2").AddComponent<Image>();

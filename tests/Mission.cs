@@ -20,13 +20,14 @@ public abstract class MissionTest : GameTest
         Assert.Equal(GameManager.eState.inprogress, GM.State);
     }
 
-    /// <summary>Puts the helicopter down at a place and lets it settle.</summary>
+    /// <summary>Puts the helicopter gently down at a place and lets it settle.</summary>
     protected static void LandAt(Vector3 position, float seconds = 1f)
     {
         var rb = Heli.GetComponent<Rigidbody>();
         Heli.transform.position = position;
         rb.velocity = Vector3.zero;
         rb.angularVelocity = Vector3.zero;
+        Heli.velocity = 0f;
         Heli.transform.rotation = Quaternion.identity;
         EngineHost.Run(seconds);
     }
