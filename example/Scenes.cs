@@ -155,6 +155,56 @@ public static class Scenes
         return cargo;
     }
 
+    /// <summary>An enemy convoy of jeeps driving along two waypoints.</summary>
+    public static EnemyConvoyManager EnemyConvoy(Vector3 position, int count)
+    {
+        var go = new GameObject("enemyConvoy");
+        go.transform.position = position;
+        var wps = Child(go, "waypoints");
+        var manager = go.AddComponent<EnemyConvoyManager>();
+        manager.waypoints = Enumerable.Range(0, 2).Select(i =>
+        {
+            var wp = Child(wps, "wp" + i);
+            wp.tag = "Waypoint";
+            wp.transform.position = position + new Vector3(-10 * (i + 1), 0, 0);
+            return wp.transform;
+        }).ToArray();
+        manager.members = Enumerable.Range(0, count).Select(i =>
+        {
+            var jeep = Jeep(position + new Vector3(4 * i, 0, 0));
+            jeep.stationary = false;
+            jeep.gameObject.AddComponent<Rigidbody>();
+            jeep.transform.SetParent(go.transform);
+            return jeep.gameObject;
+        }).ToArray();
+        manager.fireAllowedTrigger = null;
+        manager.convoySpawnPoint = null;
+        return manager;
+    }
+
+    /// <summary>A trigger that wakes an object (a convoy) when something passes.</summary>
+    public static ConvoyActivator Activator(Vector3 position, GameObject target)
+    {
+        var go = new GameObject("activator");
+        go.transform.position = position;
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(2, 20, 20);
+        var a = go.AddComponent<ConvoyActivator>();
+        a.objectToActivate = target;
+        return a;
+    }
+
+    /// <summary>Defended buildings: a container of target parts.</summary>
+    public static TargetOjectContainer Buildings(Vector3 position, int parts)
+    {
+        var go = new GameObject("buildings");
+        go.transform.position = position;
+        var c = go.AddComponent<TargetOjectContainer>();
+        for (int i = 0; i < parts; i++) Child(go, "part" + i).AddComponent<TargetObject>();
+        return c;
+    }
+
     /// <summary>A cage holding captives, with its collector seats.</summary>
     public static Cage Cage(Vector3 position)
     {

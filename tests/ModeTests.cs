@@ -188,4 +188,56 @@ public class ModeTests : MissionTest
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
+
+    static EnemyConvoyManager CloseAirSupport(out TargetOjectContainer buildings, out SafeZone zone)
+    {
+        EnemyConvoyManager convoy = null;
+        TargetOjectContainer b = null;
+        SafeZone z = null;
+        TakeOff(27, () =>
+        {
+            b = Scenes.Buildings(new Vector3(-60, 0.5f, 0), 2);
+            convoy = Scenes.EnemyConvoy(new Vector3(40, 0.5f, 0), 2);
+            Scenes.Activator(new Vector3(100, 0, 0), convoy.gameObject);
+            z = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            Object.FindObjectOfType<GameManager>().enemiConvoys = new ConvoyManager[] { convoy };
+        });
+        buildings = b;
+        zone = z;
+        Assert.Equal(Mission.eMissionMode.CloseAirSupport, GM.mission.Mode);
+        Assert.False(convoy.gameObject.activeSelf);
+        return convoy;
+    }
+
+    [Fact]
+    public void CloseAirSupportIsWonWhenTheConvoyWokenOnTheWayIsDestroyed()
+    {
+        var convoy = CloseAirSupport(out var buildings, out var zone);
+        Heli.transform.position = new Vector3(100, 5, 0);
+        EngineHost.Step();
+        Assert.True(convoy.gameObject.activeSelf);
+        foreach (var m in convoy.members) m.GetComponent<EnemyController>().AddDamage(-1000);
+        EngineHost.Run(0.3f);
+        Assert.False(convoy.IsAlive());
+        LandAt(zone.transform.position, 1.5f);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void CloseAirSupportFailsWhenTheBuildingsAreDestroyed()
+    {
+        CloseAirSupport(out var buildings, out _);
+        Assert.Equal(200f, buildings.GetFullHealth());
+        var parts = buildings.GetComponentsInChildren<TargetObject>();
+        parts[0].AddHealth(-150f);
+        EngineHost.Step();
+        Assert.Equal(100f, buildings.GetHealth());
+        Assert.Equal(GameManager.eState.inprogress, GM.State);
+        parts[1].AddHealth(-100f);
+        EngineHost.Step();
+        Assert.Equal(GameManager.eState.failed, GM.State);
+        Assert.Equal(GameManager.eDeathType.FriendlyBuildingsDestroyed, GM.deathType);
+        NoExceptions();
+    }
 }
