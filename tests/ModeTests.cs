@@ -240,4 +240,98 @@ public class ModeTests : MissionTest
         Assert.Equal(GameManager.eDeathType.FriendlyBuildingsDestroyed, GM.deathType);
         NoExceptions();
     }
+
+    [Fact]
+    public void AttackSupplyTargetsStayWantedOnTheRadarAndWinWhenAllAreDown()
+    {
+        EnemyConvoyManager supply = null;
+        SafeZone zone = null;
+        TakeOff(29, () =>
+        {
+            supply = Scenes.EnemyConvoy(new Vector3(60, 0.5f, 0), 2);
+            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { supply };
+        });
+        Assert.Equal(Mission.eMissionMode.AttackSupply, GM.mission.Mode);
+        EngineHost.Step();
+        // Marked wanted before the members came on the radar as plain enemies.
+        Assert.Contains(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_WantedEnemy), supply.members);
+        Assert.Null(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
+
+        supply.members[0].GetComponent<EnemyController>().AddDamage(-1000);
+        EngineHost.Step();
+        Assert.Equal(1, GM.destroyed);
+        supply.members[1].GetComponent<EnemyController>().AddDamage(-1000);
+        EngineHost.Run(0.3f);
+        LandAt(zone.transform.position, 1.5f);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void EscortFailsWhenTheEscortedConvoyIsLost()
+    {
+        EnemyConvoyManager escorted = null;
+        TakeOff(28, () =>
+        {
+            escorted = Scenes.EnemyConvoy(new Vector3(60, 0.5f, 0), 1);
+            escorted.members[0].tag = "Player";
+            Scenes.Jeep(new Vector3(80, 0.5f, 0));
+            Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { escorted };
+        });
+        Assert.Equal(Mission.eMissionMode.Escort, GM.mission.Mode);
+        Assert.Equal(1, GM.saved);
+        EngineHost.Step();
+
+        escorted.members[0].GetComponent<EnemyController>().AddDamage(-1000);
+        EngineHost.Run(0.3f);
+        Assert.Equal(GameManager.eState.failed, GM.State);
+        Assert.Equal(GameManager.eDeathType.FriendlyConvoyDestroyed, GM.deathType);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void BuildMissionIsWonWhenTheCrateIsSetAtItsBuildingSite()
+    {
+        Cargo cargo = null;
+        BuildPoint site = null;
+        SafeZone zone = null;
+        TakeOff(31, () =>
+        {
+            var gm = Object.FindObjectOfType<GameManager>();
+            var building = new GameObject("building");
+            building.transform.position = new Vector3(60, 0.5f, 0);
+            cargo = Scenes.Cargo(new Vector3(60, 0.5f, 0));
+            cargo.transform.SetParent(building.transform);
+            var pointGo = new GameObject("buildPoint");
+            pointGo.transform.position = new Vector3(60, 0.5f, 0);
+            var box = pointGo.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6, 6, 6);
+            Scenes.Child(pointGo, "door");
+            site = pointGo.AddComponent<BuildPoint>();
+            site.matchingCargo = cargo.gameObject;
+            site.checkpointSmokes = null;
+            cargo.safeZones.Add(pointGo);
+            gm.cargos = new System.Collections.Generic.List<GameObject> { cargo.gameObject };
+            gm.cargoStartPoint = Scenes.Child(new GameObject("start"), "point").transform;
+            gm.cargoStartPoint.position = new Vector3(20, 0.5f, 0);
+            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+        });
+        Assert.Equal(Mission.eMissionMode.Build, GM.mission.Mode);
+        Assert.True(site.gameObject.activeSelf);
+        Assert.True(Mathf.Abs(cargo.transform.position.x - 20f) < 1f);
+
+        var hook = Heli.cargoCollector;
+        cargo.transform.position = hook.transform.position;
+        EngineHost.Run(0.2f);
+        Assert.True(hook.IsTaken());
+        cargo.GetComponent<Rigidbody>().isKinematic = true;
+        cargo.transform.position = site.transform.position;
+        EngineHost.Run(0.5f);
+        Assert.Empty(GM.cargos);
+        LandAt(zone.transform.position, 1.5f);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
 }
