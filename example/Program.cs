@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static class Program
 {
@@ -19,11 +18,9 @@ public static class Program
         var menu = UnityEngine.Object.FindObjectOfType<MainMenuGUI>();
         if (menu != null)
             Console.WriteLine("Main menu: lives " + menu.Lifes.text + ", coins " + menu.Money.text + ", slogan " + menu.lbl_slogan.text);
-        var music = FMODUnity.RuntimeManager.Created.Where(e => e.State == FMOD.Studio.PLAYBACK_STATE.PLAYING).Select(e => e.Path);
-        Console.WriteLine("Playing: " + string.Join(", ", music));
-        if (args.Length > 0) foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>()) if (go.transform.parent == null) { Console.WriteLine(" root " + go.name + " children " + go.transform.childCount); foreach (Transform c in go.transform) Console.WriteLine("   " + c.name + " " + c.gameObject.activeInHierarchy + " " + string.Join(",", c.gameObject.GetComponents<Component>().Select(x => x.GetType().Name + (x is Behaviour b ? b.enabled.ToString() : "")))); }
+        var playing = FMODUnity.RuntimeManager.Created.Where(e => e.State == FMOD.Studio.PLAYBACK_STATE.PLAYING).Select(e => e.Path);
+        Console.WriteLine("Playing: " + string.Join(", ", playing));
         Console.WriteLine("Exceptions: " + EngineHost.Exceptions.Count);
-        if (args.Length > 0 && EngineHost.Exceptions.Count > 0) Console.WriteLine(EngineHost.Exceptions[0]);
         EngineHost.Quit();
     }
 }

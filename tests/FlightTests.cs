@@ -60,7 +60,8 @@ public class FlightTests : GameTest
         card.OnEquip();
         EngineHost.Step();
         Assert.Equal(WeaponInfo.eType.M60DoorMounted, User.ActDoorWeaponType);
-        Assert.Contains(CGame.gameManager.helicopter.GetComponentsInChildren<HeliWeapon>(true), w => w.Type == WeaponInfo.eType.M60DoorMounted);
+        // A transport helicopter carries its main gun in the door slot.
+        Assert.Contains(CGame.gameManager.mainWeapons, w => w.Type == WeaponInfo.eType.M60DoorMounted && w.slot == WeaponCard.eWeaponSlot.Door);
         NoExceptions();
     }
 
