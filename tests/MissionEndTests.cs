@@ -30,6 +30,7 @@ public class MissionEndTests : MissionTest
     public void CompletedMissionGivesStarsAndUnlocksAndOpensTheNext()
     {
         FlySoldierMission();
+        PluginManager.social.Login();
         LandAt(soldier.transform.position);
         LandAt(zone.transform.position, 2f);
         Assert.Equal(GameManager.eState.success, GM.State);
@@ -42,6 +43,10 @@ public class MissionEndTests : MissionTest
         Assert.Equal(User.CurrentMissionrewards, User.Missionrewards[2]);
         Assert.True((User.Missionrewards[2] & 4) == 4);
         Assert.True(User.GetMissionTime(2) < float.MaxValue);
+        // The time goes to the mission's leaderboard, the new stars to the star achievements.
+        Assert.True(Prime31.PlayGameServices.Scores.ContainsKey(PluginManager.Leaderboards[(int)eLeaderboard.mission1]));
+        Assert.True(Prime31.PlayGameServices.Steps[PluginManager.Achievements[(int)eAchievement.stars10]] >= 2);
+        Assert.Equal(1, Prime31.PlayGameServices.Steps[PluginManager.Achievements[(int)eAchievement.Transport200Soldiers]]);
 
         completed.OnNext();
         EngineHost.Run(1f);

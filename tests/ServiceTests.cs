@@ -17,27 +17,22 @@ public class ServiceTests : MissionTest
     }
 
     [Fact]
-    public void AchievementsAndLeaderboardsGoToTheSignedInService()
+    public void AchievementsAndLeaderboardsShowOnlyWhenSignedIn()
     {
-        Soldier soldier = null;
-        SafeZone zone = null;
-        TakeOff(2, () =>
-        {
-            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
-            zone = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone");
-        });
+        Load(0);
+        PlayerPrefs.SetInt("TUTORIAL_PLAYED", 1);
+        Find<MainMenuGUI>().OnStart();
+        EngineHost.Step();
+        var map = Find<SelectMissionGUI>();
+        map.OnAchievements();
+        Assert.Null(Prime31.PlayGameServices.Showing);
+
         PluginManager.social.Login();
-        LandAt(soldier.transform.position);
-        LandAt(zone.transform.position, 2f);
-        Assert.Equal(GameManager.eState.success, GM.State);
-
-        // The mission's time goes to its leaderboard, the new stars to the star achievements.
-        Assert.True(Prime31.PlayGameServices.Scores.ContainsKey(PluginManager.Leaderboards[(int)eLeaderboard.mission1]));
-        Assert.True(Prime31.PlayGameServices.Steps[PluginManager.Achievements[(int)eAchievement.stars10]] >= 2);
-        Assert.Equal(1, Prime31.PlayGameServices.Steps[PluginManager.Achievements[(int)eAchievement.Transport200Soldiers]]);
-
-        PluginManager.social.ShowLeaderboards();
+        map.OnLeaderboards();
         Assert.Equal("leaderboards", Prime31.PlayGameServices.Showing);
+        map.OnAchievements();
+        Assert.Equal("achievements", Prime31.PlayGameServices.Showing);
+
         PluginManager.social.Logout();
         PluginManager.social.ReportAchievement(eAchievement.Bunda, 100);
         Assert.DoesNotContain(PluginManager.Achievements[(int)eAchievement.Bunda], Prime31.PlayGameServices.Unlocked);
