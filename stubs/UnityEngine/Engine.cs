@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = value; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         internal static void Advance(float real)
         {
@@ -62,10 +61,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => mouseHeld.Contains(button);
-        public static bool GetMouseButtonDown(int button) => mouseDown.Contains(button);
         public static bool GetMouseButtonUp(int button) => mouseUp.Contains(button);
-        public static Vector3 mousePosition { get; set; }
         public static int touchCount => touchList.Length;
         public static Touch[] touches => touchList.ToArray();
         public static Touch GetTouch(int index) => touchList[index];
@@ -112,13 +108,8 @@ namespace UnityEngine
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) =>
             Values.TryGetValue(key, out var v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.StartsWith("f:") && float.TryParse(v.Substring(2), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = "i:" + value;
         public static void SetString(string key, string value) => Values[key] = "s:" + value;
-        public static void SetFloat(string key, float value) => Values[key] = "f:" + value.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
@@ -181,7 +172,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; }
         public static int targetFrameRate { get; set; }
         public static int loadedLevel => EngineHost.activeScene;
-        public static bool isEditor => false;
         /// <summary>What the game asked to open, and whether it asked to quit.</summary>
         public static string LastOpenedURL { get; private set; }
         public static bool QuitRequested { get; private set; }

@@ -90,7 +90,6 @@ namespace UnityEngine
                 {
                     Broadcast("FixedUpdate");
                     Physics.Simulate(Time.fixedDeltaTime);
-                    RunCoroutines(0);
                 }
                 finally { Time.inFixed = false; }
             }

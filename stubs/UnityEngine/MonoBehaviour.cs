@@ -8,16 +8,10 @@ namespace UnityEngine
 {
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
     public class AsyncOperation : YieldInstruction { public bool isDone => true; }
 
@@ -51,7 +45,6 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 wait = y;
                 if (y is WaitForSeconds ws) resumeAt = Time.time + ws.seconds;
-                else if (y is WaitForSecondsRealtime wr) resumeAt = Time.unscaledTime + wr.seconds;
                 return;
             }
         }
@@ -61,9 +54,7 @@ namespace UnityEngine
             switch (wait)
             {
                 case WaitForEndOfFrame _: return phase == 2;
-                case WaitForFixedUpdate _: return phase == 0;
                 case WaitForSeconds _: return phase == 1 && Time.time >= resumeAt;
-                case WaitForSecondsRealtime _: return phase == 1 && Time.unscaledTime >= resumeAt;
                 case Coroutine c: return phase == 1 && c.done;
                 default: return phase == 1;
             }
@@ -108,8 +99,5 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time));
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.Key == methodName);
         public void CancelInvoke() => invokes.Clear();
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.Key == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
     {
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
+        internal float angularDrag = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public bool freezeRotation { get; set; }
@@ -101,7 +101,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         PhysicMaterial mat;
         public PhysicMaterial material { get => mat ?? (mat = new PhysicMaterial()); set => mat = value; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => owner.GetComponentInParent<Rigidbody>();
         internal abstract Vector3 LocalSize { get; }
         internal virtual Vector3 LocalCenter => Vector3.zero;
         public Bounds bounds
@@ -136,7 +136,6 @@ namespace UnityEngine
         internal override Vector3 LocalSize => new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2);
         internal override Vector3 LocalCenter => center;
     }
-    public sealed class MeshCollider : Collider { internal override Vector3 LocalSize => Vector3.one; }
 
     public class Collision
     {
@@ -144,8 +143,6 @@ namespace UnityEngine
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public static class Physics

@@ -52,14 +52,12 @@ namespace UnityEngine
     public sealed class Mesh : Object { }
     public sealed class AnimationClip : Object { public float length { get; set; } }
 
-    public sealed class MeshFilter : Component { public Mesh sharedMesh { get; set; } public Mesh mesh { get; set; } }
+    public sealed class MeshFilter : Component { public Mesh sharedMesh { get; set; } }
     public class Renderer : Component
     {
         Material mat;
         public bool enabled { get; set; } = true;
         public Material material { get => mat ?? (mat = new Material(Shader.Find("Standard"))); set => mat = value; }
-        public Material sharedMaterial { get => material; set => material = value; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public sealed class MeshRenderer : Renderer { }
     public sealed class LineRenderer : Renderer
@@ -73,12 +71,11 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public static Camera main =>
             EngineHost.SceneObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
     }
-    public sealed class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1; }
+    public sealed class Light : Behaviour { }
     public sealed class LightmapData { }
     public static class RenderSettings { public static Color ambientLight { get; set; } = Color.gray; }
     public sealed class Canvas : Behaviour { }
@@ -117,20 +114,15 @@ namespace UnityEngine
         {
             get { if (!states.TryGetValue(name, out var s)) states[name] = s = new AnimationState { name = name }; return s; }
         }
-        public bool Play() { LastPlayed = clip?.name; return true; }
         public bool Play(string animation) { LastPlayed = animation; return true; }
         public void CrossFade(string animation, float fadeLength) => LastPlayed = animation;
-        public void CrossFade(string animation) => LastPlayed = animation;
-        public void Stop() { }
         public bool IsPlaying(string name) => false;
         public System.Collections.IEnumerator GetEnumerator() => states.Values.GetEnumerator();
     }
     public sealed class Animator : Behaviour
     {
         public string LastState { get; private set; }
-        public float speed { get; set; } = 1;
         public void Play(string stateName, int layer, float normalizedTime) => LastState = stateName;
-        public void Play(string stateName) => LastState = stateName;
     }
 
     public sealed class ParticleSystem : Component
@@ -142,12 +134,9 @@ namespace UnityEngine
         public bool enableEmission { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
         public float startSize { get; set; } = 1;
-        public bool loop { get; set; }
         public int PlayCount { get; private set; }
         public void Play() { playing = true; PlayCount++; }
-        public void Play(bool withChildren) => Play();
         public void Stop() => playing = false;
         public void Stop(bool withChildren) => Stop();
-        public void Clear() { }
     }
 }

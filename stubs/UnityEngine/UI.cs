@@ -18,19 +18,13 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData() { }
-        public BaseEventData(EventSystem eventSystem) { }
         public GameObject selectedObject { get; set; }
     }
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData() { }
-        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
         public GameObject pointerEnter { get; set; }
     }
-    public class EventSystem : Behaviour { public static EventSystem current { get; set; } }
     public class UIBehaviour : MonoBehaviour { }
 }
 
@@ -42,17 +36,13 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public void SetAllDirty() { }
-        public RectTransform rectTransform => transform as RectTransform;
     }
     public class MaskableGraphic : Graphic { }
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
         public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
         public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
     }
@@ -60,9 +50,7 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
-        public enum Type { Simple, Sliced, Tiled, Filled }
     }
-    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
     public class Selectable : EventSystems.UIBehaviour
     {
         public bool interactable { get; set; } = true;
@@ -89,7 +77,6 @@ namespace UnityEngine.UI
     {
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1f;
-        public RectTransform content { get; set; }
         public void OnScroll(PointerEventData data)
         {
             horizontalNormalizedPosition = Mathf.Clamp01(horizontalNormalizedPosition - data.delta.x / 1000f);
