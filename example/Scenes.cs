@@ -182,6 +182,40 @@ public static class Scenes
         return manager;
     }
 
+    /// <summary>The scene's convoy route (the root /ConvoyManager) and a vehicle driving it.</summary>
+    public static JeepConvoy ConvoyJeep(Vector3 position, string tag)
+    {
+        var route = GameObject.Find("/ConvoyManager");
+        if (route == null)
+        {
+            route = new GameObject("ConvoyManager");
+            var manager = route.AddComponent<ConvoyManager>();
+            var wps = Child(route, "waypoints");
+            manager.waypoints = Enumerable.Range(0, 2).Select(i =>
+            {
+                var wp = Child(wps, "wp" + i);
+                wp.transform.position = position + new Vector3(-20 * (i + 1), 0, 0);
+                return wp.transform;
+            }).ToArray();
+            manager.convoySpawnPoint = null;
+            manager.fireAllowedTrigger = null;
+        }
+        var go = new GameObject("convoyJeep") { tag = tag };
+        go.transform.position = position;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>();
+        var jeep = go.AddComponent<JeepConvoy>();
+        jeep.enemyMG = null;
+        jeep.collector = null;
+        jeep.soldierTrigger = null;
+        jeep.target = null;
+        jeep.life = 100f;
+        jeep.alive = Child(go, "alive");
+        jeep.destroyed = Child(go, "destroyed");
+        jeep.destroyed.SetActive(false);
+        return jeep;
+    }
+
     /// <summary>A trigger that wakes an object (a convoy) when something passes.</summary>
     public static ConvoyActivator Activator(Vector3 position, GameObject target)
     {

@@ -16,13 +16,14 @@ public class Radar : MonoBehaviour
         public GameObject blip;
     }
 
-    [HideInInspector] public eRadarMode radarMode = eRadarMode.eRM_ShowTargets;
+    public eRadarMode radarMode = eRadarMode.eRM_ShowTargets;
     /// <summary>
-    /// World distance at the radar's rim, and the rim's radius on screen.
+    /// World distance at the radar's rim, the rim's radius on screen, and the seconds each half of
+    /// the alternating mode lasts.
     /// </summary>
-    public float range = 150f;
-    public float radius = 50f;
-    public float alternatingPeriod = 1f;
+    const float range = 150f;
+    const float radius = 50f;
+    const float alternatingPeriod = 1f;
 
     List<RadarObject> objects = new List<RadarObject>();
     Dictionary<GameObject, eRelation> relations = new Dictionary<GameObject, eRelation>();

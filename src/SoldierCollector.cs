@@ -24,7 +24,7 @@ public class SoldierCollector : MonoBehaviour
             get { return position != null && position.childCount > 0; }
         }
 
-        public Soldier soldier
+        internal Soldier soldier
         {
             get { return isTaken ? position.GetChild(0).GetComponent<Soldier>() : null; }
         }
@@ -34,7 +34,7 @@ public class SoldierCollector : MonoBehaviour
     /// <summary>
     /// Seconds between two soldiers leaving in a zone.
     /// </summary>
-    public float unloadInterval = 0.5f;
+    const float unloadInterval = 0.5f;
 
     Coroutine saving;
 

@@ -334,4 +334,24 @@ public class ModeTests : MissionTest
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
+
+    [Fact]
+    public void ConvojVehiclesShowOnTheRadarByTheirSideAndLeaveItWhenDestroyed()
+    {
+        JeepConvoy enemy = null, ours = null;
+        TakeOff(7, () =>
+        {
+            enemy = Scenes.ConvoyJeep(new Vector3(60, 0.5f, 0), "Convoy");
+            ours = Scenes.ConvoyJeep(new Vector3(70, 0.5f, 0), "Player");
+        });
+        EngineHost.Step();
+        Assert.Same(enemy.gameObject, GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
+        Assert.Same(ours.gameObject, GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Neutral));
+
+        enemy.AddDamage(-1000f);
+        EngineHost.Run(0.2f);
+        Assert.True(enemy.IsKilled());
+        Assert.Null(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
+        NoExceptions();
+    }
 }
