@@ -243,6 +243,14 @@ public class CGame : MonoBehaviour
 
 		ControlManager.ControlManagerUpdateInput = false;
 		Resources.UnloadUnusedAssets();
+
+		if(PluginManager.iap != null)
+		{
+			PluginManager.iap.OnPurchaseSuccess += OnIAPPurchasedGeneral;
+			PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelledGeneral;
+			PluginManager.iap.OnPurchaseFailed += OnPurchaseFailedGeneral;
+			PluginManager.iap.OnProductsSet += OnIAPProductsSet;
+		}
     }
 
 	public void UpdateQualitySettings()

@@ -81,6 +81,7 @@ public class StoreTests : MissionTest
         Assert.Equal(coins + 5000, User.coins);
         Assert.Contains((coins + 5000).ToString(), PlayerPrefs.GetString("saveData"));
         Assert.Null(CGame.popupLayer.dialogGUI);
+        Assert.NotNull(Find<InfoPopupGUI>());
         NoExceptions();
     }
 
