@@ -10,7 +10,6 @@ namespace GooglePlayBilling
     public static class Billing
     {
         static bool supported, approveNext;
-        static readonly List<string> owned = new List<string>();
 
         public static event Action billingSupportedEvent;
         public static event Action<string> purchaseSucceededEvent;
@@ -27,24 +26,20 @@ namespace GooglePlayBilling
             approveNext = false;
             EngineHost.Later(() =>
             {
-                if (!approved) { purchaseFailedEvent?.Invoke(sku, "Payment declined"); return; }
-                owned.Add(sku);
-                purchaseSucceededEvent?.Invoke(sku);
+                if (approved) purchaseSucceededEvent?.Invoke(sku);
+                else purchaseFailedEvent?.Invoke(sku, "Payment declined");
             });
         }
 
-        public static void restoreTransactions()
-        {
-            var list = new List<string>(owned);
-            EngineHost.Later(() => restoreFinishedEvent?.Invoke(list));
-        }
+        /// <summary>Nothing was ever paid for here, so a restore finds nothing.</summary>
+        public static void restoreTransactions() => EngineHost.Later(() => restoreFinishedEvent?.Invoke(new List<string>()));
 
         /// <summary>Test side only: the store approves the next purchase.</summary>
         public static void ApproveNextPurchase() => approveNext = true;
         /// <summary>Test side only: a fresh store.</summary>
         public static void Reset()
         {
-            supported = approveNext = false; owned.Clear();
+            supported = approveNext = false;
             billingSupportedEvent = null; purchaseSucceededEvent = null; purchaseFailedEvent = null; restoreFinishedEvent = null;
         }
     }
