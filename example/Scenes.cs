@@ -50,7 +50,7 @@ public static class Scenes
         new GameObject("PluginManager").AddComponent<PluginManager>();
         new GameObject("UserAnalytics").AddComponent<UserAnalytics>();
 
-        if (index >= 1) BuildGameManager(index);
+        if (index >= 1) BuildGameManager();
 
         var game = new GameObject("CGame").AddComponent<CGame>();
         game.p_PopupLayer = PopupLayerPrefab();
@@ -67,7 +67,7 @@ public static class Scenes
         Content?.Invoke(index);
     }
 
-    static void BuildGameManager(int index)
+    static void BuildGameManager()
     {
         var root = new GameObject("GameManager");
         var gm = root.AddComponent<GameManager>();
@@ -77,7 +77,6 @@ public static class Scenes
         gm.thunder = null;
         gm.rope = null;
         gm.p_HUD = HudPrefab();
-        gm.yForce = 1f;
         gm.ropePrefabs = Enumerable.Range(0, 4).Select(RopePrefab).ToList();
         var ropeCollector = CollectorPrefab("RopeCollector", 2);
         ropeCollector.tag = "Player";
@@ -290,7 +289,7 @@ public static class Scenes
         heli.maxDeTorque = 2f;
         heli.maxHealth = 100f;
         heli.MainWeaponPositions = new[] { Vector3.forward };
-        heli.soldierCollector = CollectorPrefab("soldierCollector", GameSettings.Helicopters == null ? 4 : 4).GetComponent<SoldierCollector>();
+        heli.soldierCollector = CollectorPrefab("soldierCollector", 4).GetComponent<SoldierCollector>();
         heli.soldierCollector.transform.SetParent(go.transform, false);
         heli.ropeSoldierCollector1 = heli.ropeSoldierCollector2 = null;
         return heli;
