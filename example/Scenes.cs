@@ -159,15 +159,8 @@ public static class Scenes
     {
         var go = new GameObject("enemyConvoy");
         go.transform.position = position;
-        var wps = Child(go, "waypoints");
         var manager = go.AddComponent<EnemyConvoyManager>();
-        manager.waypoints = Enumerable.Range(0, 2).Select(i =>
-        {
-            var wp = Child(wps, "wp" + i);
-            wp.tag = "Waypoint";
-            wp.transform.position = position + new Vector3(-10 * (i + 1), 0, 0);
-            return wp.transform;
-        }).ToArray();
+        manager.waypoints = Waypoints(go, position);
         manager.members = Enumerable.Range(0, count).Select(i =>
         {
             var jeep = Jeep(position + new Vector3(4 * i, 0, 0));
@@ -189,13 +182,7 @@ public static class Scenes
         {
             route = new GameObject("ConvoyManager");
             var manager = route.AddComponent<ConvoyManager>();
-            var wps = Child(route, "waypoints");
-            manager.waypoints = Enumerable.Range(0, 2).Select(i =>
-            {
-                var wp = Child(wps, "wp" + i);
-                wp.transform.position = position + new Vector3(-20 * (i + 1), 0, 0);
-                return wp.transform;
-            }).ToArray();
+            manager.waypoints = Waypoints(route, position);
             manager.convoySpawnPoint = null;
             manager.fireAllowedTrigger = null;
         }
@@ -214,6 +201,16 @@ public static class Scenes
         jeep.destroyed.SetActive(false);
         return jeep;
     }
+
+    // Two waypoints under a child named "waypoints", leading back towards the start.
+    static Transform[] Waypoints(GameObject route, Vector3 from) =>
+        Enumerable.Range(0, 2).Select(i =>
+        {
+            var wp = Child(route, "waypoints/wp" + i);
+            wp.tag = "Waypoint";
+            wp.transform.position = from + new Vector3(-20 * (i + 1), 0, 0);
+            return wp.transform;
+        }).ToArray();
 
     /// <summary>A trigger that wakes an object (a convoy) when something passes.</summary>
     public static ConvoyActivator Activator(Vector3 position, GameObject target)

@@ -58,6 +58,18 @@ public abstract class GameTest : IDisposable
         typeof(User).GetField("lifes", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
     }
 
+    /// <summary>From the main menu to the mission map, as a player who has played the tutorial.</summary>
+    protected static SelectMissionGUI OpenMap()
+    {
+        Load(0);
+        PlayerPrefs.SetInt("TUTORIAL_PLAYED", 1);
+        Find<MainMenuGUI>().OnStart();
+        EngineHost.Step();
+        var map = Find<SelectMissionGUI>();
+        Assert.NotNull(map);
+        return map;
+    }
+
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     protected static void NoExceptions()

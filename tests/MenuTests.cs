@@ -8,13 +8,7 @@ public class MenuTests : GameTest
     [Fact]
     public void MissionSelectOpensBriefingOfUnlockedAndRefusesLocked()
     {
-        Load(0);
-        PlayerPrefs.SetInt("TUTORIAL_PLAYED", 1);
-        Find<MainMenuGUI>().OnStart();
-        EngineHost.Step();
-        var map = Find<SelectMissionGUI>();
-        NoExceptions();
-        Assert.NotNull(map);
+        var map = OpenMap();
 
         map.OnSelectMission(User.ActLevel + 1);
         Assert.NotNull(CGame.popupLayer.dialogGUI);

@@ -19,11 +19,7 @@ public class ServiceTests : MissionTest
     [Fact]
     public void AchievementsAndLeaderboardsShowOnlyWhenSignedIn()
     {
-        Load(0);
-        PlayerPrefs.SetInt("TUTORIAL_PLAYED", 1);
-        Find<MainMenuGUI>().OnStart();
-        EngineHost.Step();
-        var map = Find<SelectMissionGUI>();
+        var map = OpenMap();
         map.OnAchievements();
         Assert.Null(Prime31.PlayGameServices.Showing);
 

@@ -54,7 +54,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly HashSet<int> mouseHeld = new HashSet<int>(), mouseDown = new HashSet<int>(), mouseUp = new HashSet<int>();
+        static readonly HashSet<int> mouseHeld = new HashSet<int>(), mouseUp = new HashSet<int>();
         static Touch[] touchList = new Touch[0];
         static string[] joysticks = new string[0];
         public static bool multiTouchEnabled { get; set; } = true;
@@ -76,12 +76,12 @@ namespace UnityEngine
         }
         public static void SetMouseButton(int button, bool pressed)
         {
-            if (pressed) { if (mouseHeld.Add(button)) mouseDown.Add(button); }
+            if (pressed) mouseHeld.Add(button);
             else if (mouseHeld.Remove(button)) mouseUp.Add(button);
         }
         public static void SetTouches(params Touch[] t) { touchList = t ?? new Touch[0]; }
         public static void SetJoystickNames(params string[] names) { joysticks = names ?? new string[0]; }
-        internal static void EndFrame() { down.Clear(); up.Clear(); mouseDown.Clear(); mouseUp.Clear(); }
+        internal static void EndFrame() { down.Clear(); up.Clear(); mouseUp.Clear(); }
         internal static void Reset() { held.Clear(); EndFrame(); mouseHeld.Clear(); touchList = new Touch[0]; joysticks = new string[0]; }
     }
 
