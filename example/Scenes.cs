@@ -17,6 +17,27 @@ public static class Scenes
     {
         EngineHost.SceneBuilder = Build;
         Resources.Provider = Blank;
+        Layers();
+    }
+
+    // ---- project settings: the layers the code names and which of them meet ----
+    public const int PlayerLayer = 8, GroundLayer = 9, DynamicEnemyLayer = 10, EnemyLayer = 11,
+        ProjectileLayer = 12, EnemyProjectileLayer = 13, SensorLayer = 14;
+
+    static void Layers()
+    {
+        string[] names = { "Player", "Ground", "DynamicEnemy", "Enemy", "Projectile", "EnemyProjectile", "Sensor" };
+        for (int i = 0; i < names.Length; i++) EngineHost.LayerNames[PlayerLayer + i] = names[i];
+        // Rounds miss their own side and each other; the helicopter's sensing triggers (hold, awake
+        // triggers, weapon ranges) are never hit.
+        foreach (int round in new[] { ProjectileLayer, EnemyProjectileLayer })
+            foreach (int other in new[] { ProjectileLayer, EnemyProjectileLayer, SensorLayer, DynamicEnemyLayer })
+                Physics.IgnoreLayerCollision(round, other);
+        Physics.IgnoreLayerCollision(ProjectileLayer, PlayerLayer);
+        Physics.IgnoreLayerCollision(EnemyProjectileLayer, EnemyLayer);
+        // The helicopter's collector of nearby enemies meets enemies only.
+        for (int layer = 0; layer < 32; layer++)
+            if (layer != EnemyLayer) Physics.IgnoreLayerCollision(DynamicEnemyLayer, layer);
     }
 
     // Fonts and the weapon preview objects are asked for by name; each gets a blank one.
@@ -41,7 +62,13 @@ public static class Scenes
         storage.p_enemy_soldier.animRun = new[] { new AnimationClip { name = "run" } };
         storage.p_sprites = Enumerable.Range(0, 12).Select(i => new Sprite { name = "sprite" + i }).ToList();
 
-        new GameObject("GameSettings").AddComponent<GameSettings>();
+        storage.p_dogtag.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+
+        var settings = new GameObject("GameSettings").AddComponent<GameSettings>();
+        // The settings' inspector data: each weapon's ammunition and the shop's catalogue.
+        foreach (var weapon in settings.Table<WeaponInfo>("weapons"))
+            weapon.Ammo = weapon.Type == WeaponInfo.eType.Rocket || weapon.Type == WeaponInfo.eType.TOW ? 12 : 100;
+        settings.Table<IAPItem>("iapItems").AddRange(Catalogue());
         new GameObject("SoundManager").AddComponent<SoundManager>();
         var localization = new GameObject("Localization").AddComponent<Localization>();
         localization.languages = Enum.GetValues(typeof(Language.eLanguage)).Cast<Language.eLanguage>()
@@ -86,13 +113,26 @@ public static class Scenes
         new GameObject("entities").transform.SetParent(map.transform);
     }
 
+    // One item for each product: what a purchase grants, as its name says.
+    static IEnumerable<IAPItem> Catalogue() =>
+        PluginManager.IAP_Ids.Select(product =>
+        {
+            string name = product.Key.ToString();
+            return new IAPItem
+            {
+                id = product.Value, eid = product.Key,
+                ammount = name.StartsWith("CoinPack") ? new[] { 1000, 3000, 7000, 20000 }[name[8] - '1'] : 0,
+                fuel = name.EndsWith("Fuel"), hind = name.StartsWith("Hind"), checkpoint = name == "Checkpoint" || name == "HindFullCPFuel"
+            };
+        });
+
     // ---- level content: blank objects a mission's code looks for, placed by a caller's Content ----
     /// <summary>A flat ground on the layer that soldiers stand on.</summary>
     public static GameObject Ground()
     {
-        var go = new GameObject("ground") { tag = "Ground", layer = 9 };
-        go.transform.position = new Vector3(0, -0.5f, 0);
-        go.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 20);
+        var go = new GameObject("ground") { tag = "Ground", layer = GroundLayer };
+        go.transform.position = new Vector3(0, -5f, 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(1000, 10, 20);
         return go;
     }
 
@@ -108,6 +148,11 @@ public static class Scenes
         s.animRunToHeli = new[] { new AnimationClip { name = "run" } };
         s.animRunToSave.name = "runToSave";
         s.tr = null; s.rb = null; s.cc = null; s.trP = null;
+        s.speed = 3f;
+        // Its model wakes the soldier when the camera sees it.
+        var model = Child(go, "model");
+        model.AddComponent<MeshRenderer>();
+        model.AddComponent<DisableIfNotVisible>().objectToDisable = s;
         return s;
     }
 
@@ -129,13 +174,13 @@ public static class Scenes
     /// <summary>A jeep; mustBeDestroyed makes it a precision strike target.</summary>
     public static JeepController Jeep(Vector3 position, bool mustBeDestroyed = false)
     {
-        var go = new GameObject("jeep") { tag = "Jeep" };
+        var go = new GameObject("jeep") { tag = "Jeep", layer = EnemyLayer };
         go.transform.position = position;
         go.AddComponent<BoxCollider>();
         var jeep = go.AddComponent<JeepController>();
         jeep.stationary = true;
         jeep.mustBeDestroyed = mustBeDestroyed;
-        jeep.enemyMG = null;
+        jeep.enemyMG = Gun(go);
         jeep.alive = Child(go, "alive");
         jeep.destroyed = Child(go, "destroyed");
         jeep.destroyed.SetActive(false);
@@ -174,43 +219,91 @@ public static class Scenes
         return manager;
     }
 
-    /// <summary>The scene's convoy route (the root /ConvoyManager) and a vehicle driving it.</summary>
-    public static JeepConvoy ConvoyJeep(Vector3 position, string tag)
+    /// <summary>
+    /// The scene's convoy (the root /ConvoyManager) with its route: one vehicle per tag ("Convoy" for
+    /// an enemy, "Player" for an escorted one), one behind the other, under the object the manager
+    /// reads its members from.
+    /// </summary>
+    public static ConvoyManager Convoy(Vector3 position, params string[] tags)
     {
-        var route = GameObject.Find("/ConvoyManager");
-        if (route == null)
+        var route = new GameObject("ConvoyManager");
+        var vehicles = Child(route, "convoy");
+        for (int i = 0; i < tags.Length; i++)
         {
-            route = new GameObject("ConvoyManager");
-            var manager = route.AddComponent<ConvoyManager>();
-            manager.waypoints = Waypoints(route, position);
-            manager.convoySpawnPoint = null;
-            manager.fireAllowedTrigger = null;
+            var go = Child(vehicles, "convoyJeep" + i);
+            go.tag = tags[i];
+            go.layer = tags[i] == "Player" ? 0 : EnemyLayer;
+            go.transform.position = position + new Vector3(5 * i, 0, 0);
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<BoxCollider>();
+            var jeep = go.AddComponent<JeepConvoy>();
+            jeep.enemyMG = tags[i] == "Player" ? null : Gun(go);
+            jeep.collector = null;
+            jeep.soldierTrigger = null;
+            jeep.target = null;
+            jeep.life = 100f;
+            jeep.alive = Child(go, "alive");
+            jeep.destroyed = Child(go, "destroyed");
+            jeep.destroyed.SetActive(false);
         }
-        var go = new GameObject("convoyJeep") { tag = tag };
-        go.transform.position = position;
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<BoxCollider>();
-        var jeep = go.AddComponent<JeepConvoy>();
-        jeep.enemyMG = null;
-        jeep.collector = null;
-        jeep.soldierTrigger = null;
-        jeep.target = null;
-        jeep.life = 100f;
-        jeep.alive = Child(go, "alive");
-        jeep.destroyed = Child(go, "destroyed");
-        jeep.destroyed.SetActive(false);
-        return jeep;
+        var manager = route.AddComponent<ConvoyManager>();
+        typeof(ConvoyManager).GetField("newConvoy", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, vehicles);
+        manager.members = vehicles.GetComponentsInChildren<JeepConvoy>(true).Select(j => j.gameObject).ToArray();
+        manager.waypoints = Waypoints(route, position);
+        manager.convoySpawnPoint = null;
+        manager.fireAllowedTrigger = null;
+        return manager;
     }
 
-    // Two waypoints under a child named "waypoints", leading back towards the start.
+    // Two waypoints under a child named "waypoints", leading back towards the start; a vehicle
+    // moves on when it drives through one.
     static Transform[] Waypoints(GameObject route, Vector3 from) =>
         Enumerable.Range(0, 2).Select(i =>
         {
             var wp = Child(route, "waypoints/wp" + i);
             wp.tag = "Waypoint";
             wp.transform.position = from + new Vector3(-20 * (i + 1), 0, 0);
+            var box = wp.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2, 4, 10);
             return wp.transform;
         }).ToArray();
+
+    // An enemy's machine gun, with its pool of rounds, aimed by its vehicle.
+    static EnemyMG Gun(GameObject vehicle)
+    {
+        var gun = Child(vehicle, "gun").AddComponent<EnemyMG>();
+        gun.transform.localPosition = new Vector3(0, 0.8f, 0);
+        gun.rateOfFire = 2f;
+        gun.fireCone = 1f;
+        gun.muzzleMesh = Child(gun.gameObject, "muzzle").transform;
+        gun.muzzleMesh.gameObject.AddComponent<MeshRenderer>();
+        gun.ammoBox = Child(gun.gameObject, "ammoBox").transform;
+        Rounds(gun.ammoBox, WeaponInfo.eType.Enemy_Shot, EnemyProjectileLayer, 5f);
+        return gun;
+    }
+
+    // A pool of inactive rounds under a weapon's ammo box; a shot takes the first one.
+    static void Rounds(Transform box, WeaponInfo.eType type, int layer, float damage)
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            var round = Child(box.gameObject, "round" + i);
+            round.tag = "Projectile";
+            round.layer = layer;
+            round.AddComponent<BoxCollider>();
+            round.AddComponent<Rigidbody>().isKinematic = true;
+            round.AddComponent<MeshRenderer>();
+            var ammo = round.AddComponent<Ammo>();
+            ammo.type = type;
+            ammo.damage = damage;
+            ammo.speed = 30f;
+            ammo.life = 2f;
+            ammo.hitParticle = null;
+            ammo.myParticle = null;
+            round.SetActive(false);
+        }
+    }
 
     /// <summary>A trigger that wakes an object (a convoy) when something passes.</summary>
     public static ConvoyActivator Activator(Vector3 position, GameObject target)
@@ -225,13 +318,28 @@ public static class Scenes
         return a;
     }
 
-    /// <summary>Defended buildings: a container of target parts.</summary>
+    /// <summary>
+    /// Defended buildings: a container of target parts, each hit through its collider and drawing
+    /// the fire of enemies that come near.
+    /// </summary>
     public static TargetOjectContainer Buildings(Vector3 position, int parts)
     {
         var go = new GameObject("buildings");
         go.transform.position = position;
         var c = go.AddComponent<TargetOjectContainer>();
-        for (int i = 0; i < parts; i++) Child(go, "part" + i).AddComponent<TargetObject>();
+        for (int i = 0; i < parts; i++)
+        {
+            var part = Child(go, "part" + i);
+            part.transform.localPosition = new Vector3(3 * i, 1, 0);
+            part.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+            part.AddComponent<TargetObject>();
+            var near = Child(part, "near");
+            near.AddComponent<SphereCollider>().isTrigger = true;
+            near.GetComponent<SphereCollider>().radius = 15f;
+            var trigger = near.AddComponent<AwakeTrigger>();
+            trigger.awakeType = AwakeTrigger.tType.Enemies;
+            trigger.awakeObject = part;
+        }
         return c;
     }
 
@@ -256,7 +364,7 @@ public static class Scenes
     /// <summary>A projectile as a helicopter weapon fires it.</summary>
     public static Ammo Projectile(Vector3 position, float damage)
     {
-        var go = new GameObject("projectile") { tag = "Projectile" };
+        var go = new GameObject("projectile") { tag = "Projectile", layer = ProjectileLayer };
         go.transform.position = position;
         go.AddComponent<BoxCollider>();
         go.AddComponent<Rigidbody>().isKinematic = true;
@@ -274,31 +382,66 @@ public static class Scenes
     {
         var go = EngineHost.Prefab(type.ToString(), typeof(Rigidbody));
         go.tag = "Player";
-        // The body's collider sits one level down: zones and pickups look at the collider's parent.
+        // The body's collider sits one level down (zones and pickups look at the collider's parent),
+        // under the pivot, so that the helicopter stands on the ground at its spawn point.
         var playable = Child(go, "playable");
-        playable.AddComponent<BoxCollider>();
+        playable.layer = PlayerLayer;
+        playable.AddComponent<BoxCollider>().center = new Vector3(0, -0.5f, 0);
         var heli = go.AddComponent<Helicopter>();
         heli.playable = playable;
         heli.Type = type;
+        heli.groundLayer = 1 << GroundLayer;
         heli.liftForce = 15f;
+        go.GetComponent<Rigidbody>().drag = 1f;
         heli.torqueForce = heli.proTorqueForce = 2f;
         heli.maxRot = 30f;
         heli.maxDeTorque = 2f;
         heli.maxHealth = 100f;
         heli.MainWeaponPositions = new[] { Vector3.forward };
-        heli.soldierCollector = CollectorPrefab("soldierCollector", 4).GetComponent<SoldierCollector>();
+        // The hold has the helicopter's seats.
+        int seats = new GameSettings().Table<HelicopterInfo>("helicopters").First(i => i.Type == type).Slots;
+        heli.soldierCollector = CollectorPrefab("soldierCollector", seats).GetComponent<SoldierCollector>();
         heli.soldierCollector.transform.SetParent(go.transform, false);
+        heli.soldierCollector.gameObject.layer = SensorLayer;
         heli.ropeSoldierCollector1 = heli.ropeSoldierCollector2 = null;
+        // Spheres that call soldiers aboard and set enemies on the helicopter; they sit a level
+        // deeper than the body, so that zones don't take them for the helicopter.
+        heli.awakeTriggers = new List<AwakeTrigger>
+        {
+            AwakeTriggerPrefab(go, AwakeTrigger.tType.Soldiers, 8f),
+            AwakeTriggerPrefab(go, AwakeTrigger.tType.Enemies, 20f),
+        };
         return heli;
+    }
+
+    static AwakeTrigger AwakeTriggerPrefab(GameObject heli, AwakeTrigger.tType type, float radius)
+    {
+        var go = Child(heli, "awakeTriggers/" + type);
+        go.layer = SensorLayer;
+        var sphere = go.AddComponent<SphereCollider>();
+        sphere.isTrigger = true;
+        sphere.radius = radius;
+        var trigger = go.AddComponent<AwakeTrigger>();
+        trigger.awakeType = type;
+        trigger.awakeObject = heli;
+        trigger.keepDistance = 10f;
+        return trigger;
     }
 
     static HeliWeapon WeaponPrefab(WeaponInfo.eType type)
     {
         var go = EngineHost.Prefab(type.ToString());
+        go.layer = SensorLayer;
+        // The range trigger: Start sizes it to fireDistance, and the targets are what it holds.
+        go.AddComponent<SphereCollider>().isTrigger = true;
         var w = go.AddComponent<HeliWeapon>();
         w.Type = type;
+        w.fireDistance = 25f;
+        w.fireCone = 1f;
+        w.rateOfFire = 5f;
         w.muzzleMesh.gameObject.AddComponent<MeshRenderer>();
         w.otherTransform = null;
+        Rounds(w.ammoBox, type, ProjectileLayer, 10f);
         return w;
     }
 
@@ -306,6 +449,7 @@ public static class Scenes
     {
         var go = EngineHost.Prefab(name, typeof(BoxCollider));
         go.GetComponent<BoxCollider>().isTrigger = true;
+        go.GetComponent<BoxCollider>().size = new Vector3(3, 3, 3);
         var c = go.AddComponent<SoldierCollector>();
         c.slots = Enumerable.Range(0, seats).Select(i => new SoldierCollector.Slot { position = Child(go, "slot" + i).transform }).ToArray();
         return go;
@@ -314,11 +458,14 @@ public static class Scenes
     static GameObject RopePrefab(int i)
     {
         var go = EngineHost.Prefab("rope" + i);
+        // The segment hangs from the helicopter once it carries; the hook hangs from the segment.
         var segment = Child(go, "segment");
         segment.AddComponent<Rigidbody>().isKinematic = true;
         segment.AddComponent<CharacterJoint>();
         var hook = Child(go, "hook");
-        hook.AddComponent<Rigidbody>().isKinematic = true;
+        hook.transform.localPosition = new Vector3(0, -3, 0);
+        hook.AddComponent<Rigidbody>();
+        hook.AddComponent<CharacterJoint>().connectedBody = segment.GetComponent<Rigidbody>();
         hook.AddComponent<BoxCollider>().isTrigger = true;
         hook.AddComponent<LineRenderer>();
         var collector = hook.AddComponent<CargoCollector>();
@@ -355,7 +502,15 @@ public static class Scenes
         layer.StartGameGUI = null;
         NamePrefabs(layer);
         Nest(layer.p_CheckpointGUI.LifesTimer, "LifesTimerPanel");
-        layer.p_CheckpointGUI.TakeOFFButtons = new[] { Child(layer.p_CheckpointGUI.gameObject, "lightgray"), Child(layer.p_CheckpointGUI.gameObject, "takeoff") };
+        var checkpoint = layer.p_CheckpointGUI;
+        checkpoint.TakeOFFButtons = new[] { Child(checkpoint.gameObject, "lightgray"), Child(checkpoint.gameObject, "takeoff") };
+        Child(checkpoint.gameObject, "lightgray/AmmoPanel/Money.Button/hand").SetActive(false);
+        checkpoint.IAP_Button_freeservice.AddComponent<Button>();
+        checkpoint.IAP_Button_freesave.AddComponent<Button>();
+        // The tutorial's frames hold their text at a "TextHolder".
+        var tutorialGUI = layer.p_TutorialGUI;
+        foreach (var border in new[] { tutorialGUI.border_capacity, tutorialGUI.border_money, tutorialGUI.border_time, tutorialGUI.border_mission, tutorialGUI.border_weapons })
+            Child(border, "TextHolder");
         Nest(layer.p_ShopPopupGUI.Timeleft, "TimeleftPanel");
         // The tutorial looks its popup up among the loaded assets.
         Resources.Register("TutorialGUI", layer.p_TutorialGUI.gameObject);
@@ -383,7 +538,7 @@ public static class Scenes
         var start = layer.p_StartGameGUI;
         Nest(start.EarlyBuyLabel, "EarlyBuy");
         Nest(start.TimeLabel, "TimePanel");
-        foreach (var info in new GameSettings().Weapons())
+        foreach (var info in new GameSettings().Table<WeaponInfo>("weapons"))
         {
             var card = Child(start.WeaponPickerHolder.gameObject, "card_" + info.Type).AddComponent<WeaponCard>();
             card.Type = info.Type;
@@ -407,8 +562,9 @@ public static class Scenes
         return layer;
     }
 
-    static IEnumerable<WeaponInfo> Weapons(this GameSettings settings) =>
-        (List<WeaponInfo>)typeof(GameSettings).GetField("weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
+    // A list of the settings' inspector data.
+    static List<T> Table<T>(this GameSettings settings, string name) =>
+        (List<T>)typeof(GameSettings).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
 
     // ---- helpers ----
     /// <summary>Names each prefab a layer holds after its screen's class, as the prefab assets are.</summary>

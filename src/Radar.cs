@@ -74,9 +74,18 @@ public class Radar : MonoBehaviour
         objects.Remove(o);
     }
 
+    /// <summary>
+    /// Highlighting an object that is not tracked yet (a base zone at the mission's end) puts it on
+    /// the radar as neutral.
+    /// </summary>
     public void HighLight(Transform t, bool on)
     {
         RadarObject o = Get(t);
+        if (o == null && on && t != null)
+        {
+            Add(t.gameObject, eRelation.eR_Neutral);
+            o = Get(t);
+        }
         if (o != null)
             o.highlighted = on;
     }

@@ -36,7 +36,7 @@ public class SoldierCollector : MonoBehaviour
     /// </summary>
     const float unloadInterval = 0.5f;
 
-    Coroutine saving;
+    IEnumerator saving;
 
     public bool isEmpty
     {
@@ -109,7 +109,11 @@ public class SoldierCollector : MonoBehaviour
     public void StartSave(Transform zone)
     {
         if (saving == null)
-            saving = StartCoroutine(Save(zone));
+        {
+            // Set before it starts: a routine with nothing to unload ends inside StartCoroutine.
+            saving = Save(zone);
+            StartCoroutine(saving);
+        }
     }
 
     IEnumerator Save(Transform zone)

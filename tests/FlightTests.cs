@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class FlightTests : GameTest
+public class FlightTests : MissionTest
 {
     static StartGameGUI Prepare(int scene = 2)
     {
@@ -82,18 +82,21 @@ public class FlightTests : GameTest
     }
 
     [Fact]
-    public void ThrustOnBothKeysRaisesTheHelicopter()
+    public void TheHelicopterFliesByTheKeysAndSetsDownWhereItIsFlown()
     {
-        var start = Prepare();
-        start.OnPlay();
-        EngineHost.Step();
-        if (CGame.popupLayer.dialogGUI != null) CGame.popupLayer.dialogGUI.OnNo();
-        EngineHost.Step();
-        float y = CGame.gameManager.helicopter.transform.position.y;
-        Input.SetKey(KeyCode.LeftControl, true);
-        Input.SetKey(KeyCode.RightControl, true);
-        EngineHost.Run(1f);
-        Assert.True(CGame.gameManager.helicopter.transform.position.y > y + 1f, "y " + CGame.gameManager.helicopter.transform.position.y);
+        TakeOff(2, () => { });
+        float y = Heli.transform.position.y;
+        Tap(true, true, 10);
+        Assert.True(Heli.transform.position.y > y + 1f, "y " + Heli.transform.position.y);
+
+        // Sideways, then down without thrust: it comes to rest on the ground and counts as landed.
+        FlyTo(30, 8);
+        Assert.True(Heli.transform.position.x > 28f);
+        SetDownAt(30);
+        Assert.True(GM.landed && Heli.isLanded);
+        Assert.True(Mathf.Abs(Heli.transform.position.x - 30f) < 2f);
+        Assert.Equal(1f, Heli.altitude, 1);
+        Assert.Equal(GM.maxHealth, GM.health);
         NoExceptions();
     }
 }

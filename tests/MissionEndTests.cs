@@ -8,7 +8,7 @@ public class MissionEndTests : MissionTest
     Soldier soldier;
     SafeZone start, checkpoint, zone;
 
-    void FlySoldierMission()
+    void FlySoldierMission(bool armed = false)
     {
         TakeOff(2, () =>
         {
@@ -16,6 +16,12 @@ public class MissionEndTests : MissionTest
             soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
             checkpoint = Scenes.Zone(new Vector3(60, 0.5f, 0), "Checkpoint", "checkpoint");
             zone = Scenes.Zone(new Vector3(100, 0.5f, 0), "BaseZone");
+            if (armed) Scenes.Jeep(new Vector3(48, 0.5f, 0));
+        }, start =>
+        {
+            if (!armed) return;
+            User.ActLevel = 3;
+            Equip(start, WeaponInfo.eType.M60DoorMounted, WeaponCard.eWeaponSlot.Door);
         });
     }
 
@@ -71,9 +77,13 @@ public class MissionEndTests : MissionTest
     }
 
     [Fact]
-    public void CheckpointServiceSavesForCoinsAndContinueReturnsThere()
+    public void CheckpointServiceRearmsAndSavesForCoinsAndContinueReturnsThere()
     {
-        FlySoldierMission();
+        FlySoldierMission(armed: true);
+        // On the way the door gun fires at a jeep by itself.
+        LandAt(new Vector3(35, 1, 0), 3f);
+        var gun = GM.mainWeapons[0];
+        Assert.True(gun.CurrentAmmo < gun.MaxAmmo);
         LandAt(checkpoint.transform.position, 1f);
         var cp = CGame.popupLayer.checkpointGUI;
         Assert.NotNull(cp);
@@ -81,8 +91,12 @@ public class MissionEndTests : MissionTest
         cp.OnCheckpointButton();
         Assert.Equal(0f, Time.timeScale);
         User.coins = 500;
+        cp.OnGetAmmo();
+        Assert.Equal(gun.MaxAmmo, gun.CurrentAmmo);
+        int left = User.coins;
+        Assert.True(left < 500);
         cp.OnCheckpoint();
-        Assert.Equal(400, User.coins);
+        Assert.Equal(left - 100, User.coins);
         cp.OnTakeoff(new PointerEventData { pointerEnter = new GameObject("lightgray") });
         Assert.Equal(1f, Time.timeScale);
         Assert.True(SaveableObject.Saved);

@@ -1,33 +1,50 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class ModeTests : MissionTest
 {
     [Fact]
-    public void SoldierMissionIsWonBySavingTheSoldierAtTheBase()
+    public void SoldiersRunToTheLandedHelicopterUpToItsSeatsAndAreSavedAtTheBase()
     {
-        Soldier soldier = null;
+        Soldier[] soldiers = null;
         SafeZone zone = null;
         TakeOff(2, () =>
         {
-            soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
+            soldiers = Enumerable.Range(0, 4).Select(i => Scenes.Soldier(new Vector3(20 + i, 0.9f, 0))).ToArray();
             zone = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone");
         });
         Assert.Equal(Mission.eMissionMode.Soldier, GM.mission.Mode);
+        Assert.Equal(HelicopterInfo.eType.Cobra, Heli.Type);
 
-        LandAt(soldier.transform.position);
-        Assert.Equal(1, GM.onHeli);
-        Assert.False(Heli.soldierCollector.isEmpty);
+        // Set down near them: they see it come, run to it and take the Cobra's three seats.
+        FlyTo(16, 6);
+        SetDownAt(16);
+        EngineHost.Run(3f);
+        Assert.Equal(3, GM.onHeli);
+        Assert.Equal("3/3", GM.hud.lbl_carrying.text);
+        Assert.Equal(1, soldiers.Count(s => s.CompareTag("Soldier")));
 
-        LandAt(zone.transform.position, 2f);
-        Assert.Equal(1, GM.saved);
+        FlyTo(40, 6);
+        SetDownAt(40);
+        EngineHost.Run(2f);
+        Assert.Equal(3, GM.saved);
         Assert.True(Heli.soldierCollector.isEmpty);
+        Assert.Equal(GameManager.eState.inprogress, GM.State);
+
+        FlyTo(16, 6);
+        SetDownAt(16);
+        EngineHost.Run(2f);
+        FlyTo(40, 6);
+        SetDownAt(40);
+        EngineHost.Run(1f);
+        Assert.Equal(4, GM.saved);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
 
     [Fact]
-    public void CargoMissionIsWonByBringingTheCrateToTheBase()
+    public void CargoMissionIsWonByCarryingTheCrateOnTheRopeToTheBase()
     {
         Cargo cargo = null;
         SafeZone zone = null;
@@ -38,67 +55,83 @@ public class ModeTests : MissionTest
         });
         Assert.Equal(Mission.eMissionMode.Cargo, GM.mission.Mode);
         var hook = Heli.cargoCollector;
-        Assert.NotNull(hook);
 
-        cargo.transform.position = hook.transform.position;
-        EngineHost.Run(0.2f);
-        Assert.Equal("SavedCargo", cargo.tag);
+        // Sinking over the crate until the hook takes it.
+        FlyTo(20, 8);
+        SetDownAt(20);
         Assert.True(hook.IsTaken());
+        Assert.Equal("SavedCargo", cargo.tag);
 
-        // The rope carries the crate along; the stand-in has no joints, so it is moved with the helicopter.
-        cargo.GetComponent<Rigidbody>().isKinematic = true;
-        cargo.transform.position = zone.transform.position;
-        LandAt(zone.transform.position + new Vector3(0, 0, 0), 1.5f);
+        FlyTo(40, 10);
+        Assert.True(cargo.transform.position.y > 3f, "carried at " + cargo.transform.position);
+        SetDownAt(40);
         Assert.Equal(1, GM.saved);
+        Assert.Equal("Saved", cargo.tag);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
 
+    /// <summary>Takes off in an attack mission with the M60 door gun bought and equipped.</summary>
+    static void TakeOffArmed(int scene, System.Action content) =>
+        TakeOff(scene, content, start =>
+        {
+            User.ActLevel = scene;
+            Equip(start, WeaponInfo.eType.M60DoorMounted, WeaponCard.eWeaponSlot.Door);
+        });
+
     [Fact]
-    public void SearchAndDestroyIsWonWhenEveryEnemyIsDownAndTheHelicopterIsBack()
+    public void SearchAndDestroyIsWonByTheGunThenLandingAtTheBase()
     {
         JeepController a = null, b = null;
         SafeZone zone = null;
-        TakeOff(5, () =>
+        TakeOffArmed(5, () =>
         {
             a = Scenes.Jeep(new Vector3(30, 0.5f, 0));
             b = Scenes.Jeep(new Vector3(35, 0.5f, 0));
-            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            zone = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
         });
         Assert.Equal(Mission.eMissionMode.SearchAndDestroy, GM.mission.Mode);
-        a.AddDamage(-1000);
-        EngineHost.Step();
-        Assert.Equal(1, GM.destroyed);
-        LandAt(zone.transform.position);
-        Assert.Equal(GameManager.eState.inprogress, GM.State);
+        int ammo = GM.mainWeapons[0].CurrentAmmo;
+        int coins = User.coins;
 
-        b.AddDamage(-1000);
-        EngineHost.Run(0.5f);
+        // The gun aims and fires by itself once the jeeps are in its range.
+        FlyTo(15, 8, () => a.IsKilled() && b.IsKilled());
         Assert.Equal(2, GM.destroyed);
+        Assert.True(GM.mainWeapons[0].CurrentAmmo < ammo);
+        // Each wreck's coins fly to the helicopter and are collected when they touch it.
+        EngineHost.Run(3f);
+        Assert.Equal(coins + 6, User.coins);
+
+        FlyTo(-20, 8);
+        SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
 
     [Fact]
-    public void PrecisionStrikeCountsOnlyTheWantedTargets()
+    public void PrecisionStrikeCountsOnlyTheWantedTargetAndTheRadarThenShowsTheBase()
     {
         JeepController target = null, other = null;
         SafeZone zone = null;
-        TakeOff(26, () =>
+        TakeOffArmed(26, () =>
         {
             target = Scenes.Jeep(new Vector3(30, 0.5f, 0), true);
             other = Scenes.Jeep(new Vector3(35, 0.5f, 0));
-            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            zone = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
         });
         Assert.Equal(Mission.eMissionMode.PrecisionStrike, GM.mission.Mode);
         Assert.Same(target.gameObject, GM.radar.GetFirstGameObjectByRelation(eRelation.eR_WantedEnemy));
-        other.AddDamage(-1000);
-        LandAt(zone.transform.position);
-        Assert.Equal(0, GM.destroyed);
-        Assert.Equal(GameManager.eState.inprogress, GM.State);
+        Assert.Null(GM.radar.GetRadarObject(zone.transform));
 
-        target.AddDamage(-1000);
-        EngineHost.Run(0.5f);
+        FlyTo(15, 8, () => target.IsKilled() && other.IsKilled());
+        Assert.Equal(1, GM.destroyed);
+        // Once the goal is met, the radar turns to the landing zones and shows the base.
+        EngineHost.Run(3f);
+        Assert.Equal(eRadarMode.eRM_ShowLandingZone, GM.radar.radarMode);
+        Assert.True(GM.radar.GetRadarObject(zone.transform).activeSelf);
+
+        FlyTo(-20, 8);
+        SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
@@ -132,29 +165,32 @@ public class ModeTests : MissionTest
     }
 
     [Fact]
-    public void DeployFastRopeSoldiersRideTheRopeToTheZone()
+    public void FastRopeSoldiersRideTheRopePastAZoneNotTheirsAndLeaveAtTheirOwn()
     {
         Soldier soldier = null;
-        SafeZone zone = null;
+        SafeZone target = null, wrong = null;
         TakeOff(33, () =>
         {
             soldier = Scenes.Soldier(new Vector3(20, 0.9f, 0));
-            zone = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone");
+            wrong = Scenes.Zone(new Vector3(40, 0.5f, 0), "BaseZone", "wrong");
+            target = Scenes.Zone(new Vector3(60, 0.5f, 0), "BaseZone", "target");
+            soldier.safeZones.Add(target.gameObject);
         });
         Assert.Equal(Mission.eMissionMode.DeployFastRope, GM.mission.Mode);
-        var rope = Heli.ropeSoldierCollector1;
-        Assert.NotNull(rope);
-        var hook = rope.transform.parent.parent;
+        var ropes = new[] { Heli.ropeSoldierCollector1, Heli.ropeSoldierCollector2 };
 
-        hook.position = soldier.transform.position;
-        EngineHost.Run(0.2f);
-        Assert.False(rope.isEmpty);
+        // Hovering low over the soldier: he runs under the helicopter and grabs a rope.
+        FlyTo(20, 4, () => ropes.Any(r => !r.isEmpty));
         Assert.True(Heli.soldierCollector.isEmpty);
-
-        hook.position = zone.transform.position;
+        // Low over the wrong zone the ropes touch it, and nobody lets go.
+        var carrying = ropes.First(r => !r.isEmpty).GetComponent<Collider>();
+        FlyTo(40, 4, () => carrying.bounds.Intersects(wrong.GetComponent<Collider>().bounds));
         EngineHost.Run(1f);
+        Assert.Equal(0, GM.saved);
+        FlyTo(60, 4, () => GM.saved == 1);
         Assert.Equal(1, GM.saved);
-        LandAt(zone.transform.position);
+        Assert.True(ropes.All(r => r.isEmpty));
+        SetDownAt(60);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
@@ -189,53 +225,48 @@ public class ModeTests : MissionTest
         NoExceptions();
     }
 
-    static EnemyConvoyManager CloseAirSupport(out TargetOjectContainer buildings, out SafeZone zone)
+    static EnemyConvoyManager CloseAirSupport(Vector3 convoyAt, Vector3 buildingsAt, out TargetOjectContainer buildings, out SafeZone zone, float activatorAt = float.NaN)
     {
         EnemyConvoyManager convoy = null;
         TargetOjectContainer b = null;
         SafeZone z = null;
-        TakeOff(27, () =>
+        TakeOffArmed(27, () =>
         {
-            b = Scenes.Buildings(new Vector3(-60, 0.5f, 0), 2);
-            convoy = Scenes.EnemyConvoy(new Vector3(40, 0.5f, 0), 2);
-            Scenes.Activator(new Vector3(100, 0, 0), convoy.gameObject);
-            z = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            b = Scenes.Buildings(buildingsAt, 2);
+            convoy = Scenes.EnemyConvoy(convoyAt, 2);
+            if (!float.IsNaN(activatorAt)) Scenes.Activator(new Vector3(activatorAt, 0, 0), convoy.gameObject);
+            z = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
             Object.FindObjectOfType<GameManager>().enemiConvoys = new ConvoyManager[] { convoy };
         });
         buildings = b;
         zone = z;
         Assert.Equal(Mission.eMissionMode.CloseAirSupport, GM.mission.Mode);
-        Assert.False(convoy.gameObject.activeSelf);
         return convoy;
     }
 
     [Fact]
     public void CloseAirSupportIsWonWhenTheConvoyWokenOnTheWayIsDestroyed()
     {
-        var convoy = CloseAirSupport(out var buildings, out var zone);
-        Heli.transform.position = new Vector3(100, 5, 0);
-        EngineHost.Step();
+        var convoy = CloseAirSupport(new Vector3(60, 0.5f, 0), new Vector3(-60, 0.5f, 0), out var buildings, out var zone, 30f);
+        Assert.False(convoy.gameObject.activeSelf);
+        FlyTo(30, 8);
         Assert.True(convoy.gameObject.activeSelf);
-        foreach (var m in convoy.members) m.GetComponent<EnemyController>().AddDamage(-1000);
-        EngineHost.Run(0.3f);
+        FlyTo(45, 8, () => !convoy.IsAlive());
         Assert.False(convoy.IsAlive());
-        LandAt(zone.transform.position, 1.5f);
+        FlyTo(-20, 8);
+        SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
 
     [Fact]
-    public void CloseAirSupportFailsWhenTheBuildingsAreDestroyed()
+    public void CloseAirSupportFailsWhenTheConvoyShootsTheBuildingsDown()
     {
-        CloseAirSupport(out var buildings, out _);
+        // The convoy drives to the buildings, far from the helicopter, and opens fire on them.
+        CloseAirSupport(new Vector3(-30, 0.5f, 0), new Vector3(-75, 0.5f, 0), out var buildings, out _);
         Assert.Equal(200f, buildings.GetFullHealth());
-        var parts = buildings.GetComponentsInChildren<TargetObject>();
-        parts[0].AddHealth(-150f);
-        EngineHost.Step();
-        Assert.Equal(100f, buildings.GetHealth());
-        Assert.Equal(GameManager.eState.inprogress, GM.State);
-        parts[1].AddHealth(-100f);
-        EngineHost.Step();
+        for (int i = 0; i < 60 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        Assert.Equal(0f, buildings.GetHealth());
         Assert.Equal(GameManager.eState.failed, GM.State);
         Assert.Equal(GameManager.eDeathType.FriendlyBuildingsDestroyed, GM.deathType);
         NoExceptions();
@@ -246,10 +277,10 @@ public class ModeTests : MissionTest
     {
         EnemyConvoyManager supply = null;
         SafeZone zone = null;
-        TakeOff(29, () =>
+        TakeOffArmed(29, () =>
         {
             supply = Scenes.EnemyConvoy(new Vector3(60, 0.5f, 0), 2);
-            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            zone = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
             Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { supply };
         });
         Assert.Equal(Mission.eMissionMode.AttackSupply, GM.mission.Mode);
@@ -258,12 +289,51 @@ public class ModeTests : MissionTest
         Assert.Contains(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_WantedEnemy), supply.members);
         Assert.Null(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
 
-        supply.members[0].GetComponent<EnemyController>().AddDamage(-1000);
-        EngineHost.Step();
-        Assert.Equal(1, GM.destroyed);
-        supply.members[1].GetComponent<EnemyController>().AddDamage(-1000);
-        EngineHost.Run(0.3f);
-        LandAt(zone.transform.position, 1.5f);
+        FlyTo(25, 8, () => !supply.IsAlive(), 40f);
+        Assert.Equal(2, GM.destroyed);
+        FlyTo(-20, 8);
+        SetDownAt(-20);
+        Assert.Equal(GameManager.eState.success, GM.State);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AttackSupplyFailsWhenTheSupplyConvoyDrivesAway()
+    {
+        EnemyConvoyManager supply = null;
+        TakeOff(29, () =>
+        {
+            supply = Scenes.EnemyConvoy(new Vector3(60, 0.5f, 0), 2);
+            supply.stopInOrder = false;
+            Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { supply };
+        });
+        for (int i = 0; i < 40 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        Assert.Equal(GameManager.eState.failed, GM.State);
+        Assert.Equal(GameManager.eDeathType.convoyleft, GM.deathType);
+        Assert.True(supply.members[0].transform.position.x < 45f);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void EscortIsWonWhenTheConvoyReachesTheEndOfItsRoute()
+    {
+        ConvoyManager convoy = null;
+        SafeZone zone = null;
+        TakeOff(28, () =>
+        {
+            convoy = Scenes.Convoy(new Vector3(60, 0.5f, 0), "Player");
+            Scenes.Jeep(new Vector3(120, 0.5f, 0));
+            zone = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
+            Object.FindObjectOfType<GameManager>().targetConvoys = new[] { convoy };
+        });
+        Assert.Equal(Mission.eMissionMode.Escort, GM.mission.Mode);
+        Assert.Equal(1, GM.saved);
+        for (int i = 0; i < 40 && !GM.missionComplete; i++) EngineHost.Run(1f);
+        Assert.True(GM.missionComplete);
+        Assert.True(convoy.members[0].transform.position.x < 25f);
+
+        FlyTo(-20, 8);
+        SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
@@ -316,21 +386,20 @@ public class ModeTests : MissionTest
             gm.cargos = new System.Collections.Generic.List<GameObject> { cargo.gameObject };
             gm.cargoStartPoint = Scenes.Child(new GameObject("start"), "point").transform;
             gm.cargoStartPoint.position = new Vector3(20, 0.5f, 0);
-            zone = Scenes.Zone(new Vector3(-30, 0.5f, 0), "BaseZone");
+            zone = Scenes.Zone(new Vector3(-20, 0.5f, 0), "BaseZone");
         });
         Assert.Equal(Mission.eMissionMode.Build, GM.mission.Mode);
         Assert.True(site.gameObject.activeSelf);
         Assert.True(Mathf.Abs(cargo.transform.position.x - 20f) < 1f);
 
-        var hook = Heli.cargoCollector;
-        cargo.transform.position = hook.transform.position;
-        EngineHost.Run(0.2f);
-        Assert.True(hook.IsTaken());
-        cargo.GetComponent<Rigidbody>().isKinematic = true;
-        cargo.transform.position = site.transform.position;
-        EngineHost.Run(0.5f);
+        FlyTo(20, 8);
+        SetDownAt(20);
+        Assert.True(Heli.cargoCollector.IsTaken());
+        FlyTo(60, 8);
+        SetDownAt(60);
         Assert.Empty(GM.cargos);
-        LandAt(zone.transform.position, 1.5f);
+        FlyTo(-20, 8);
+        SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);
         NoExceptions();
     }
@@ -341,8 +410,9 @@ public class ModeTests : MissionTest
         JeepConvoy enemy = null, ours = null;
         TakeOff(7, () =>
         {
-            enemy = Scenes.ConvoyJeep(new Vector3(60, 0.5f, 0), "Convoy");
-            ours = Scenes.ConvoyJeep(new Vector3(70, 0.5f, 0), "Player");
+            var jeeps = Scenes.Convoy(new Vector3(60, 0.5f, 0), "Convoy", "Player").GetComponentsInChildren<JeepConvoy>();
+            enemy = jeeps[0];
+            ours = jeeps[1];
         });
         EngineHost.Step();
         Assert.Same(enemy.gameObject, GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
@@ -352,6 +422,22 @@ public class ModeTests : MissionTest
         EngineHost.Run(0.2f);
         Assert.True(enemy.IsKilled());
         Assert.Null(GM.radar.GetFirstGameObjectByRelation(eRelation.eR_Enemy));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void DogTagIsPickedUpByFlyingThroughIt()
+    {
+        TakeOff(2, () =>
+        {
+            var place = new GameObject("dogtagPlace");
+            place.transform.position = new Vector3(15, 4, 0);
+            Object.FindObjectOfType<GameManager>().dogtagPlaces = new System.Collections.Generic.List<Transform> { place.transform };
+        });
+        var tag = Find<Dogtag>();
+        Assert.NotNull(tag);
+        FlyTo(15, 4, () => !tag);
+        Assert.True(!tag);
         NoExceptions();
     }
 }

@@ -70,16 +70,17 @@ public class StoreTests : MissionTest
     {
         Load(0);
         EngineHost.Step();
-        GameSettings.IAPItems.Add(new IAPItem { id = PluginManager.IAP_Ids[eIAP.CoinPack1], eid = eIAP.CoinPack1, ammount = 5000 });
         CGame.popupLayer.ShowShopPopupGUI();
         var shop = Find<ShopPopupGUI>();
         int coins = User.coins;
+        int pack = GameSettings.GetIAPItem(eIAP.CoinPack1).ammount;
+        Assert.True(pack > 0);
         GooglePlayBilling.Billing.ApproveNextPurchase();
         shop.OnBuy((int)eIAP.CoinPack1);
         Assert.Equal(coins, User.coins);
         EngineHost.Run(0.2f);
-        Assert.Equal(coins + 5000, User.coins);
-        Assert.Contains((coins + 5000).ToString(), PlayerPrefs.GetString("saveData"));
+        Assert.Equal(coins + pack, User.coins);
+        Assert.Contains((coins + pack).ToString(), PlayerPrefs.GetString("saveData"));
         Assert.Null(CGame.popupLayer.dialogGUI);
         Assert.NotNull(Find<InfoPopupGUI>());
         NoExceptions();

@@ -18,6 +18,8 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> delayedDestroy = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly List<Action> later = new List<Action>();
+        // The components the engine's own passes visit (physics and rendering), in the order they came.
+        static readonly List<Component> physical = new List<Component>();
         static int pendingScene = -1, counter;
         internal static int prefabScope;
         internal static bool building;
@@ -30,12 +32,15 @@ namespace UnityEngine
         /// <summary>Every line the game logged.</summary>
         public static readonly List<string> Log = new List<string>();
         public static bool Echo = true;
+        /// <summary>The project's layer names (project data the host sets; Unity's own layers are given).</summary>
+        public static readonly string[] LayerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI",
+            "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
         /// <summary>Empties the scene and every engine setting, as a fresh start of the player.</summary>
         public static void Reset()
         {
             foreach (var go in objects.ToArray()) if (!go.isDestroyed && go.transform.parent == null) DestroyNow(go);
-            objects.Clear(); live.Clear(); later.Clear(); pendingStart.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
+            objects.Clear(); physical.Clear(); live.Clear(); later.Clear(); pendingStart.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
             Exceptions.Clear(); Log.Clear(); pendingScene = -1; activeScene = 0;
             Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reload();
             Application.Reset(); Screen.Reset(); QualitySettings.Reset(); SystemInfo.Reset();
@@ -98,6 +103,7 @@ namespace UnityEngine
             RunCoroutines(1);
             Broadcast("LateUpdate");
             RunCoroutines(2);
+            Render();
             FlushDestroys();
             Input.EndFrame();
             if (pendingScene >= 0) LoadScene(pendingScene);
@@ -113,11 +119,36 @@ namespace UnityEngine
         public static void SendApplicationFocus(bool focus) => BroadcastAll("OnApplicationFocus", focus);
         public static void Quit() { BroadcastAll("OnApplicationQuit", null); PlayerPrefs.Save(); }
 
+        // Nothing is drawn: the frame's rendering only tells each renderer whether the main camera
+        // sees it, with OnBecameVisible and OnBecameInvisible when that changes.
+        static void Render()
+        {
+            var camera = Camera.main;
+            foreach (var r in Active<Renderer>())
+            {
+                bool seen = camera != null && r.enabled && camera.Sees(r.transform.position);
+                if (seen == r.isVisible || r.isDestroyed) continue;
+                r.isVisible = seen;
+                SendToObject(r.gameObject, seen ? "OnBecameVisible" : "OnBecameInvisible", null);
+            }
+        }
+
         // ---- registry ----
         internal static void Register(GameObject go)
         {
             go.order = counter++;
             if (!go.isPrefab) objects.Add(go);
+        }
+        internal static void Track(Component c)
+        {
+            if (c is Collider || c is Rigidbody || c is Joint || c is Renderer) physical.Add(c);
+        }
+        /// <summary>The tracked components of a kind on active objects of the scene.</summary>
+        internal static List<T> Active<T>() where T : Component
+        {
+            var list = new List<T>();
+            foreach (var c in physical) if (c is T t && !c.isDestroyed && c.owner.activeInHierarchy) list.Add(t);
+            return list;
         }
         internal static IEnumerable<GameObject> SceneObjects()
         {
@@ -260,6 +291,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             foreach (var o in batch) if (!o.isDestroyed) DestroyNow(o);
             objects.RemoveAll(o => o.isDestroyed);
+            physical.RemoveAll(c => c.isDestroyed);
         }
         internal static void DestroyNow(Object o)
         {

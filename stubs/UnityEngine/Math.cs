@@ -216,7 +216,8 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
+        /// <summary>As in Unity: the transform of the collider's Rigidbody, where there is one.</summary>
+        public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
     }
 
     public struct LayerMask
@@ -224,8 +225,7 @@ namespace UnityEngine
         public int value { get; set; }
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "DynamicEnemy", "Enemy", "Ground" };
-        public static int NameToLayer(string name) => Array.IndexOf(names, name);
+        public static int NameToLayer(string name) => string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(EngineHost.LayerNames, name);
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;

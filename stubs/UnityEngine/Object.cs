@@ -60,7 +60,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type == typeof(GameObject)) { list.Add(go); continue; }
                 foreach (var c in go.components)
-                    if (!c.isDestroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
+                    if (!c.isDestroyed && type.IsInstanceOfType(c)) list.Add(c);
             }
             return list.ToArray();
         }
@@ -91,6 +91,7 @@ namespace UnityEngine
         internal void Attach(Component c)
         {
             c.owner = this;
+            EngineHost.Track(c);
             if (c is Transform t)
             {
                 if (transformComponent != null)
@@ -116,10 +117,11 @@ namespace UnityEngine
         {
             get
             {
-                if (!InScene) return false;
-                for (var t = transformComponent; t != null; t = t.parentTransform)
+                if (isDestroyed) return false;
+                var t = transformComponent;
+                for (; t.parentTransform != null; t = t.parentTransform)
                     if (!t.owner.activeSelfFlag) return false;
-                return true;
+                return t.owner.activeSelfFlag && !t.owner.isPrefab;
             }
         }
         internal bool InScene => !isDestroyed && !transform.root.gameObject.isPrefab;

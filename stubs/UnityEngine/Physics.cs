@@ -1,6 +1,8 @@
 // Stand-in for Unity's physics, plainly: Rigidbody integrates force, torque, gravity and drag on each
-// fixed step; colliders have world bounds (axis-aligned boxes); overlapping bounds send trigger and
-// collision messages; Raycast and OverlapSphere test those bounds.
+// fixed step; a jointed body follows the body it is connected to; colliders have world bounds
+// (axis-aligned boxes); overlapping bounds of layers that collide send trigger and collision
+// messages, and a body resting on a static collider stops and feels friction; Raycast and
+// OverlapSphere test those bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,7 +92,44 @@ namespace UnityEngine
         }
     }
 
-    public class Joint : Component { public Rigidbody connectedBody { get; set; } }
+    /// <summary>
+    /// A joint links its own body to connectedBody as they stand at the first step after the link:
+    /// a FixedJoint keeps its offset and turn, a CharacterJoint keeps within its distance (a rope),
+    /// so the body hangs below.
+    /// </summary>
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+        internal Rigidbody linkedTo;
+        internal Vector3 anchor;
+        internal Quaternion turn;
+        internal float length;
+
+        internal void Follow(Rigidbody body)
+        {
+            Transform to = connectedBody.transform;
+            if (!ReferenceEquals(linkedTo, connectedBody))
+            {
+                linkedTo = connectedBody;
+                anchor = to.InverseTransformPoint(body.position);
+                turn = Quaternion.Inverse(to.rotation) * body.transform.rotation;
+                length = Vector3.Distance(body.position, to.position);
+            }
+            if (this is FixedJoint)
+            {
+                body.position = to.TransformPoint(anchor);
+                body.transform.rotation = to.rotation * turn;
+                body.velocity = connectedBody.velocity;
+                return;
+            }
+            Vector3 d = body.position - to.position;
+            if (d.magnitude <= length) return;
+            Vector3 n = d.normalized;
+            body.position = to.position + n * length;
+            float away = Vector3.Dot(body.velocity - connectedBody.velocity, n);
+            if (away > 0) body.velocity -= n * away;
+        }
+    }
     public sealed class FixedJoint : Joint { }
     public sealed class CharacterJoint : Joint { }
 
@@ -137,38 +176,61 @@ namespace UnityEngine
         internal override Vector3 LocalCenter => center;
     }
 
+    /// <summary>The object hit is the one that holds the collider's Rigidbody, where there is one.</summary>
     public class Collision
     {
         internal Collision(Collider other) { collider = other; }
         public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
+        public GameObject gameObject => (collider.attachedRigidbody ?? (Component)collider).gameObject;
+        public Transform transform => gameObject.transform;
     }
 
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+        // The project's layer collision settings; the host sets them, as project data.
+        static readonly bool[,] ignored = new bool[32, 32];
 
-        static List<Collider> Colliders() =>
-            EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>())
-                .Where(c => !c.isDestroyed && c.enabled).ToList();
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) =>
+            ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
+
+        // The colliders in play, gathered again at each physics step and each frame; a query checks
+        // that the ones it uses are still on.
+        static List<Collider> live;
+        static int liveFrame = -1, liveStep = -1, step;
+        static List<Collider> Colliders()
+        {
+            if (live == null || liveFrame != Time.frameCount || liveStep != step)
+            {
+                live = EngineHost.Active<Collider>().Where(c => c.enabled).ToList();
+                liveFrame = Time.frameCount;
+                liveStep = step;
+            }
+            return live;
+        }
+        static bool On(Collider c) => !c.isDestroyed && c.enabled && c.gameObject.activeInHierarchy;
 
         internal static void Simulate(float dt)
         {
-            foreach (var go in EngineHost.SceneObjects().ToList())
-                if (go.activeInHierarchy) foreach (var rb in go.components.OfType<Rigidbody>().ToList()) if (!rb.isDestroyed) rb.Integrate(dt);
+            foreach (var rb in EngineHost.Active<Rigidbody>()) if (!rb.isDestroyed) rb.Integrate(dt);
+            var followed = new HashSet<Joint>();
+            foreach (var j in EngineHost.Active<Joint>()) FollowJoints(j.gameObject, followed);
 
+            step++;
             var cols = Colliders();
+            var bodies = cols.Select(c => c.attachedRigidbody).ToArray();
+            var bounds = cols.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider a = cols[i], b = cols[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[i], rb = bodies[j];
                     if (ra == null && rb == null) continue;
                     if (ra != null && ReferenceEquals(ra, rb)) continue;
-                    if (!a.bounds.Intersects(b.bounds)) continue;
+                    if (ignored[a.gameObject.layer, b.gameObject.layer]) continue;
+                    if (!bounds[i].Intersects(bounds[j])) continue;
                     now.Add((a, b));
                 }
             foreach (var p in now)
@@ -189,8 +251,20 @@ namespace UnityEngine
             contacts = now;
         }
 
-        // A moving body that overlaps a static collider is pushed out along the shallowest axis and
-        // stops moving into it, so bodies rest on the ground.
+        // A body's joints follow their connected body after that body's own joints have.
+        static void FollowJoints(GameObject go, HashSet<Joint> followed)
+        {
+            var body = go.GetComponent<Rigidbody>();
+            foreach (var j in go.components.OfType<Joint>().ToList())
+            {
+                if (j.isDestroyed || !followed.Add(j) || !j.connectedBody || body == null || body.isKinematic) continue;
+                FollowJoints(j.connectedBody.gameObject, followed);
+                j.Follow(body);
+            }
+        }
+
+        // A moving body that overlaps a static collider is pushed out along the shallowest axis,
+        // stops moving into it and loses sliding speed to friction, so bodies rest on the ground.
         static void Resolve(Collider a, Collider b)
         {
             Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
@@ -208,7 +282,25 @@ namespace UnityEngine
             var push = Vector3.zero; push[axis] = best * sign;
             ra.transform.position += push;
             var v = ra.velocity;
-            if (v[axis] * sign < 0) { v[axis] = 0; ra.velocity = v; }
+            if (v[axis] * sign < 0) v[axis] = 0;
+            var slide = v; slide[axis] = 0;
+            float brake = Friction(a.material, b.material) * gravity.magnitude * Time.fixedDeltaTime;
+            ra.velocity = v - (slide.magnitude <= brake ? slide : slide.normalized * brake);
+        }
+
+        // Unity's combine rule: the mode of higher priority wins (Average < Minimum < Multiply < Maximum).
+        static float Friction(PhysicMaterial a, PhysicMaterial b)
+        {
+            int Rank(PhysicMaterialCombine c) => c == PhysicMaterialCombine.Average ? 0 : c == PhysicMaterialCombine.Minimum ? 1 : c == PhysicMaterialCombine.Multiply ? 2 : 3;
+            var mode = Rank(a.frictionCombine) >= Rank(b.frictionCombine) ? a.frictionCombine : b.frictionCombine;
+            float x = a.dynamicFriction, y = b.dynamicFriction;
+            switch (mode)
+            {
+                case PhysicMaterialCombine.Minimum: return Math.Min(x, y);
+                case PhysicMaterialCombine.Multiply: return x * y;
+                case PhysicMaterialCombine.Maximum: return Math.Max(x, y);
+                default: return (x + y) / 2;
+            }
         }
 
         static void Send((Collider a, Collider b) p, string msg)
@@ -238,7 +330,7 @@ namespace UnityEngine
             float best = float.MaxValue;
             foreach (var c in Colliders())
             {
-                if (c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0 || !On(c)) continue;
                 if (Slab(ray, c.bounds, out float d) && d <= maxDistance && d < best)
                 {
                     best = d;
@@ -265,6 +357,7 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius) =>
             Colliders().Where(c =>
             {
+                if (!On(c)) return false;
                 var b = c.bounds;
                 Vector3 q = Vector3.Max(b.min, Vector3.Min(position, b.max));
                 return (q - position).sqrMagnitude <= radius * radius;

@@ -57,6 +57,7 @@ namespace UnityEngine
     {
         Material mat;
         public bool enabled { get; set; } = true;
+        public bool isVisible { get; internal set; }
         public Material material { get => mat ?? (mat = new Material(Shader.Find("Standard"))); set => mat = value; }
     }
     public sealed class MeshRenderer : Renderer { }
@@ -71,6 +72,15 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        // A point is in view when it lies in the camera's frustum, with a unit's margin for its size.
+        internal bool Sees(Vector3 point)
+        {
+            Vector3 p = Quaternion.Inverse(transform.rotation) * (point - transform.position);
+            if (p.z < nearClipPlane || p.z > farClipPlane) return false;
+            float half = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z + 1f;
+            return Mathf.Abs(p.y) <= half && Mathf.Abs(p.x) <= half * Screen.width / Screen.height;
+        }
         public static Camera main =>
             EngineHost.SceneObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
                 .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
