@@ -21,7 +21,7 @@ public static class Scenes
     }
 
     // ---- project settings: the layers the code names and which of them meet ----
-    public const int PlayerLayer = 8, GroundLayer = 9, DynamicEnemyLayer = 10, EnemyLayer = 11,
+    const int PlayerLayer = 8, GroundLayer = 9, DynamicEnemyLayer = 10, EnemyLayer = 11,
         ProjectileLayer = 12, EnemyProjectileLayer = 13, SensorLayer = 14;
 
     static void Layers()
@@ -121,7 +121,7 @@ public static class Scenes
             return new IAPItem
             {
                 id = product.Value, eid = product.Key,
-                ammount = name.StartsWith("CoinPack") ? new[] { 1000, 3000, 7000, 20000 }[name[8] - '1'] : 0,
+                ammount = name.StartsWith("CoinPack") ? new[] { 1000, 3000, 7000, 20000 }[int.Parse(name.Substring(8)) - 1] : 0,
                 fuel = name.EndsWith("Fuel"), hind = name.StartsWith("Hind"), checkpoint = name == "Checkpoint" || name == "HindFullCPFuel"
             };
         });

@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering, animation and effect types. Nothing is drawn: each keeps the values
-// the game sets, so the game's own code runs.
+// the game sets, so the game's own code runs; a renderer only learns whether the main camera sees it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
