@@ -44,7 +44,7 @@ namespace UnityEngine
             Exceptions.Clear(); Log.Clear(); pendingScene = -1; activeScene = 0;
             Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reload();
             Application.Reset(); Screen.Reset(); QualitySettings.Reset(); SystemInfo.Reset();
-            Physics.gravity = new Vector3(0, -9.81f, 0); Random.InitState(1);
+            Physics.Reset(); Random.InitState(1);
         }
 
         /// <summary>Creates a prefab asset: a detached object that runs only as an Instantiate clone.</summary>

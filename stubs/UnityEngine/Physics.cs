@@ -210,6 +210,7 @@ namespace UnityEngine
             return live;
         }
         static bool On(Collider c) => !c.isDestroyed && c.enabled && c.gameObject.activeInHierarchy;
+        internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); live = null; contacts.Clear(); }
 
         internal static void Simulate(float dt)
         {
