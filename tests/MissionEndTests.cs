@@ -63,8 +63,12 @@ public class MissionEndTests : MissionTest
     [Fact]
     public void FailedMissionShowsTheCauseAndRestartsTheScene()
     {
-        FlySoldierMission();
-        Crash();
+        // Unarmed, in reach of an enemy jeep's gun: it shoots the helicopter down.
+        TakeOff(2, () => { Scenes.Soldier(new Vector3(20, 0.9f, 0)); Scenes.Jeep(new Vector3(12, 0.5f, 0)); });
+        for (int i = 0; i < 30 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        Assert.Equal(GameManager.eState.failed, GM.State);
+        Assert.Equal(GameManager.eDeathType.shotDown, GM.deathType);
+        EngineHost.Run(1.5f);
         var failed = CGame.popupLayer.missionFailedGUI;
         Assert.True(failed != null && failed.gameObject.activeInHierarchy);
         Assert.False(failed.btn_checkpoint.gameObject.activeSelf);
