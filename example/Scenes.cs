@@ -54,9 +54,15 @@ public static class Scenes
         camera.AddComponent<Camera>();
         camera.AddComponent<PostEffect>();
 
+        var settings = new GameObject("GameSettings").AddComponent<GameSettings>();
+        // The settings' inspector data: each weapon's ammunition and the shop's catalogue.
+        foreach (var weapon in settings.Table<WeaponInfo>("weapons"))
+            weapon.Ammo = weapon.Type == WeaponInfo.eType.Rocket || weapon.Type == WeaponInfo.eType.TOW ? 12 : 100;
+        settings.Table<IAPItem>("iapItems").AddRange(Catalogue());
+
         var storage = new GameObject("Storage").AddComponent<Storage>();
         storage.p_helicopters = Enum.GetValues(typeof(HelicopterInfo.eType)).Cast<HelicopterInfo.eType>()
-            .Where(t => t != HelicopterInfo.eType.None).Select(HelicopterPrefab).ToList();
+            .Where(t => t != HelicopterInfo.eType.None).Select(t => HelicopterPrefab(t, settings)).ToList();
         storage.p_weapons = Enum.GetValues(typeof(WeaponInfo.eType)).Cast<WeaponInfo.eType>().Select(WeaponPrefab).ToList();
         storage.p_enemy_soldier = EngineHost.Prefab("Vietcong", typeof(Rigidbody), typeof(Animation)).AddComponent<Vietcong>();
         storage.p_enemy_soldier.animRun = new[] { new AnimationClip { name = "run" } };
@@ -64,11 +70,6 @@ public static class Scenes
 
         storage.p_dogtag.gameObject.AddComponent<SphereCollider>().isTrigger = true;
 
-        var settings = new GameObject("GameSettings").AddComponent<GameSettings>();
-        // The settings' inspector data: each weapon's ammunition and the shop's catalogue.
-        foreach (var weapon in settings.Table<WeaponInfo>("weapons"))
-            weapon.Ammo = weapon.Type == WeaponInfo.eType.Rocket || weapon.Type == WeaponInfo.eType.TOW ? 12 : 100;
-        settings.Table<IAPItem>("iapItems").AddRange(Catalogue());
         new GameObject("SoundManager").AddComponent<SoundManager>();
         var localization = new GameObject("Localization").AddComponent<Localization>();
         localization.languages = Enum.GetValues(typeof(Language.eLanguage)).Cast<Language.eLanguage>()
@@ -81,7 +82,7 @@ public static class Scenes
 
         var game = new GameObject("CGame").AddComponent<CGame>();
         game.p_PopupLayer = PopupLayerPrefab();
-        game.p_MenuLayer = MenuLayerPrefab();
+        game.p_MenuLayer = MenuLayerPrefab(settings);
         game.p_timeManager = EngineHost.Prefab("TimeManager", typeof(TimeManager)).GetComponent<TimeManager>();
         game.materialQueue = new Material[0];
         game.p_Tutorial = null;
@@ -333,12 +334,7 @@ public static class Scenes
             part.transform.localPosition = new Vector3(3 * i, 1, 0);
             part.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
             part.AddComponent<TargetObject>();
-            var near = Child(part, "near");
-            near.AddComponent<SphereCollider>().isTrigger = true;
-            near.GetComponent<SphereCollider>().radius = 15f;
-            var trigger = near.AddComponent<AwakeTrigger>();
-            trigger.awakeType = AwakeTrigger.tType.Enemies;
-            trigger.awakeObject = part;
+            AwakeSphere(part, "near", AwakeTrigger.tType.Enemies, 15f);
         }
         return c;
     }
@@ -378,7 +374,7 @@ public static class Scenes
     }
 
     // ---- prefabs ----
-    static Helicopter HelicopterPrefab(HelicopterInfo.eType type)
+    static Helicopter HelicopterPrefab(HelicopterInfo.eType type, GameSettings settings)
     {
         var go = EngineHost.Prefab(type.ToString(), typeof(Rigidbody));
         go.tag = "Player";
@@ -399,7 +395,7 @@ public static class Scenes
         heli.maxHealth = 100f;
         heli.MainWeaponPositions = new[] { Vector3.forward };
         // The hold has the helicopter's seats.
-        int seats = new GameSettings().Table<HelicopterInfo>("helicopters").First(i => i.Type == type).Slots;
+        int seats = settings.Table<HelicopterInfo>("helicopters").First(i => i.Type == type).Slots;
         heli.soldierCollector = CollectorPrefab("soldierCollector", seats).GetComponent<SoldierCollector>();
         heli.soldierCollector.transform.SetParent(go.transform, false);
         heli.soldierCollector.gameObject.layer = SensorLayer;
@@ -408,23 +404,27 @@ public static class Scenes
         // deeper than the body, so that zones don't take them for the helicopter.
         heli.awakeTriggers = new List<AwakeTrigger>
         {
-            AwakeTriggerPrefab(go, AwakeTrigger.tType.Soldiers, 8f),
-            AwakeTriggerPrefab(go, AwakeTrigger.tType.Enemies, 20f),
+            AwakeSphere(go, "awakeTriggers/Soldiers", AwakeTrigger.tType.Soldiers, 8f),
+            AwakeSphere(go, "awakeTriggers/Enemies", AwakeTrigger.tType.Enemies, 20f),
         };
+        foreach (var trigger in heli.awakeTriggers)
+        {
+            trigger.gameObject.layer = SensorLayer;
+            trigger.keepDistance = 10f;
+        }
         return heli;
     }
 
-    static AwakeTrigger AwakeTriggerPrefab(GameObject heli, AwakeTrigger.tType type, float radius)
+    // A trigger sphere at a child of the object that wakes what comes into it for that object.
+    static AwakeTrigger AwakeSphere(GameObject owner, string path, AwakeTrigger.tType type, float radius)
     {
-        var go = Child(heli, "awakeTriggers/" + type);
-        go.layer = SensorLayer;
+        var go = Child(owner, path);
         var sphere = go.AddComponent<SphereCollider>();
         sphere.isTrigger = true;
         sphere.radius = radius;
         var trigger = go.AddComponent<AwakeTrigger>();
         trigger.awakeType = type;
-        trigger.awakeObject = heli;
-        trigger.keepDistance = 10f;
+        trigger.awakeObject = owner;
         return trigger;
     }
 
@@ -529,7 +529,7 @@ public static class Scenes
         return layer;
     }
 
-    static MenuLayer MenuLayerPrefab()
+    static MenuLayer MenuLayerPrefab(GameSettings settings)
     {
         var layer = EngineHost.Prefab("MenuLayer").AddComponent<MenuLayer>();
         layer.StartGameGUI = null;
@@ -538,7 +538,7 @@ public static class Scenes
         var start = layer.p_StartGameGUI;
         Nest(start.EarlyBuyLabel, "EarlyBuy");
         Nest(start.TimeLabel, "TimePanel");
-        foreach (var info in new GameSettings().Table<WeaponInfo>("weapons"))
+        foreach (var info in settings.Table<WeaponInfo>("weapons"))
         {
             var card = Child(start.WeaponPickerHolder.gameObject, "card_" + info.Type).AddComponent<WeaponCard>();
             card.Type = info.Type;

@@ -70,6 +70,12 @@ public abstract class GameTest : IDisposable
         return map;
     }
 
+    /// <summary>Runs whole seconds of frames until the condition holds or the seconds are up.</summary>
+    protected static void RunUntil(Func<bool> done, int seconds)
+    {
+        for (int i = 0; i < seconds && !done(); i++) EngineHost.Run(1f);
+    }
+
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     protected static void NoExceptions()

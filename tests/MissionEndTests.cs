@@ -65,7 +65,7 @@ public class MissionEndTests : MissionTest
     {
         // Unarmed, in reach of an enemy jeep's gun: it shoots the helicopter down.
         TakeOff(2, () => { Scenes.Soldier(new Vector3(20, 0.9f, 0)); Scenes.Jeep(new Vector3(12, 0.5f, 0)); });
-        for (int i = 0; i < 30 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        RunUntil(() => GM.State != GameManager.eState.inprogress, 30);
         Assert.Equal(GameManager.eState.failed, GM.State);
         Assert.Equal(GameManager.eDeathType.shotDown, GM.deathType);
         EngineHost.Run(1.5f);

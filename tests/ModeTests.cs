@@ -265,7 +265,7 @@ public class ModeTests : MissionTest
         // The convoy drives to the buildings, far from the helicopter, and opens fire on them.
         CloseAirSupport(new Vector3(-30, 0.5f, 0), new Vector3(-75, 0.5f, 0), out var buildings, out _);
         Assert.Equal(200f, buildings.GetFullHealth());
-        for (int i = 0; i < 60 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        RunUntil(() => GM.State != GameManager.eState.inprogress, 60);
         Assert.Equal(0f, buildings.GetHealth());
         Assert.Equal(GameManager.eState.failed, GM.State);
         Assert.Equal(GameManager.eDeathType.FriendlyBuildingsDestroyed, GM.deathType);
@@ -307,7 +307,7 @@ public class ModeTests : MissionTest
             supply.stopInOrder = false;
             Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { supply };
         });
-        for (int i = 0; i < 40 && GM.State == GameManager.eState.inprogress; i++) EngineHost.Run(1f);
+        RunUntil(() => GM.State != GameManager.eState.inprogress, 40);
         Assert.Equal(GameManager.eState.failed, GM.State);
         Assert.Equal(GameManager.eDeathType.convoyleft, GM.deathType);
         Assert.True(supply.members[0].transform.position.x < 45f);
@@ -328,7 +328,7 @@ public class ModeTests : MissionTest
         });
         Assert.Equal(Mission.eMissionMode.Escort, GM.mission.Mode);
         Assert.Equal(1, GM.saved);
-        for (int i = 0; i < 40 && !GM.missionComplete; i++) EngineHost.Run(1f);
+        RunUntil(() => GM.missionComplete, 40);
         Assert.True(GM.missionComplete);
         Assert.True(convoy.members[0].transform.position.x < 25f);
 

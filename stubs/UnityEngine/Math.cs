@@ -217,7 +217,7 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         /// <summary>As in Unity: the transform of the collider's Rigidbody, where there is one.</summary>
-        public Transform transform => collider == null ? null : collider.attachedRigidbody != null ? collider.attachedRigidbody.transform : collider.transform;
+        public Transform transform => collider == null ? null : collider.hitObject.transform;
     }
 
     public struct LayerMask

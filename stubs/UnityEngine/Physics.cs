@@ -141,6 +141,8 @@ namespace UnityEngine
         PhysicMaterial mat;
         public PhysicMaterial material { get => mat ?? (mat = new PhysicMaterial()); set => mat = value; }
         internal Rigidbody attachedRigidbody => owner.GetComponentInParent<Rigidbody>();
+        // The object a hit on this collider reports: the one holding its Rigidbody, where there is one.
+        internal GameObject hitObject => (attachedRigidbody ?? (Component)this).gameObject;
         internal abstract Vector3 LocalSize { get; }
         internal virtual Vector3 LocalCenter => Vector3.zero;
         public Bounds bounds
@@ -181,7 +183,7 @@ namespace UnityEngine
     {
         internal Collision(Collider other) { collider = other; }
         public Collider collider { get; }
-        public GameObject gameObject => (collider.attachedRigidbody ?? (Component)collider).gameObject;
+        public GameObject gameObject => collider.hitObject;
         public Transform transform => gameObject.transform;
     }
 
@@ -214,7 +216,7 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            foreach (var rb in EngineHost.Active<Rigidbody>()) if (!rb.isDestroyed) rb.Integrate(dt);
+            foreach (var rb in EngineHost.Active<Rigidbody>()) rb.Integrate(dt);
             var followed = new HashSet<Joint>();
             foreach (var j in EngineHost.Active<Joint>()) FollowJoints(j.gameObject, followed);
 
