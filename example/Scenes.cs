@@ -246,6 +246,10 @@ public static class Scenes
             jeep.alive = Child(go, "alive");
             jeep.destroyed = Child(go, "destroyed");
             jeep.destroyed.SetActive(false);
+            // An escorted vehicle draws enemy fire as a defended building part does; the sphere is a
+            // body of its own, so the waypoints and rounds it takes in don't reach the vehicle.
+            if (tags[i] == "Player")
+                AwakeSphere(go, "near", AwakeTrigger.tType.Enemies, 15f).gameObject.AddComponent<Rigidbody>().isKinematic = true;
         }
         var manager = route.AddComponent<ConvoyManager>();
         typeof(ConvoyManager).GetField("newConvoy", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, vehicles);

@@ -115,6 +115,7 @@ public class MissionEndTests : MissionTest
         Assert.Equal(GameManager.eState.inprogress, GM.State);
         Assert.Equal(1, GM.continues);
         Assert.True(Mathf.Abs(Heli.transform.position.x - checkpoint.transform.position.x) < 3f);
+        Assert.True(Mathf.Abs(Heli.transform.position.y - GM.checkPoint.y) < 1f);
         NoExceptions();
     }
 }

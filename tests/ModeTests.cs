@@ -341,21 +341,19 @@ public class ModeTests : MissionTest
     [Fact]
     public void EscortFailsWhenTheEscortedConvoyIsLost()
     {
-        EnemyConvoyManager escorted = null;
+        ConvoyManager escorted = null;
         TakeOff(28, () =>
         {
-            escorted = Scenes.EnemyConvoy(new Vector3(60, 0.5f, 0), 1);
-            escorted.members[0].tag = "Player";
-            Scenes.Jeep(new Vector3(80, 0.5f, 0));
-            Object.FindObjectOfType<GameManager>().targetConvoys = new ConvoyManager[] { escorted };
+            escorted = Scenes.Convoy(new Vector3(100, 0.5f, 0), "Player", "Player");
+            Scenes.Jeep(new Vector3(85, 0.5f, 0));
+            Scenes.Jeep(new Vector3(75, 0.5f, 0));
+            Object.FindObjectOfType<GameManager>().targetConvoys = new[] { escorted };
         });
         Assert.Equal(Mission.eMissionMode.Escort, GM.mission.Mode);
-        Assert.Equal(1, GM.saved);
-        EngineHost.Step();
-
-        escorted.members[0].GetComponent<EnemyController>().AddDamage(-1000);
-        EngineHost.Run(0.3f);
-        Assert.Equal(GameManager.eState.failed, GM.State);
+        Assert.Equal(2, GM.saved);
+        // The enemy jeeps on the route shoot the vehicles up one by one.
+        RunUntil(() => GM.State == GameManager.eState.failed, 60);
+        Assert.Equal(0, GM.saved);
         Assert.Equal(GameManager.eDeathType.FriendlyConvoyDestroyed, GM.deathType);
         NoExceptions();
     }

@@ -44,8 +44,10 @@ namespace UnityEngine
         internal bool sleeping;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
+        // As in Unity, a body whose object is inactive takes no force or torque.
         public void AddForce(Vector3 f, ForceMode mode)
         {
+            if (!gameObject.activeInHierarchy) return;
             sleeping = false;
             switch (mode)
             {
@@ -59,12 +61,14 @@ namespace UnityEngine
         public void AddRelativeForce(Vector3 f) => AddRelativeForce(f, ForceMode.Force);
         public void AddForceAtPosition(Vector3 f, Vector3 at)
         {
+            if (!gameObject.activeInHierarchy) return;
             AddForce(f);
             torque += Vector3.Cross(at - transform.position, f);
         }
         public void AddTorque(Vector3 t) => AddTorque(t, ForceMode.Force);
         public void AddTorque(Vector3 t, ForceMode mode)
         {
+            if (!gameObject.activeInHierarchy) return;
             sleeping = false;
             if (mode == ForceMode.Impulse || mode == ForceMode.VelocityChange) angularVelocity += t; else torque += t;
         }
