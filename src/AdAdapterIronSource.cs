@@ -419,6 +419,33 @@ public class AdAdapterIronSource : IADAdapter {
 	//Your activity will now regain its focus.
 	void RewardedVideoAdClosedEvent() {
 
+		// A video closed or skipped before its reward restores the audio ShowVideoAd muted.
+		if(musicchanged )
+		{
+			//visszacsuk
+			User.IsMusicEnabled = !User.IsMusicEnabled;
+			if(CGame.gameManager!=null)
+			{
+				CGame.gameManager.RefreshMusic();
+			}
+			musicchanged=false;
+		}
+
+		if(menumusicchanged)
+		{
+			CGame.Instance.InitMenuMusic();
+			menumusicchanged=false;
+		}
+
+		if(audiochanged)
+		{
+			User.IsSoundEnabled = !User.IsSoundEnabled;
+			if(CGame.gameManager!=null)
+			{
+				CGame.gameManager.RefreshMusic();
+			}
+			audiochanged=false;
+		}
 	}
 	
 	//Invoked when there is a change in the ad availability status.

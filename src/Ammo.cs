@@ -28,6 +28,7 @@ public class Ammo : MonoBehaviour
 
     //Sound
     private FMOD.Studio.EventInstance audio_rocket_sound;
+    private Coroutine rotateRoutine;
 
     Vector3 defaultScale;
 
@@ -85,6 +86,10 @@ public class Ammo : MonoBehaviour
         }
         r.enabled = true;
 
+        if (audio_rocket_sound == null && type == WeaponInfo.eType.Enemy_Rocket)
+        {
+            audio_rocket_sound = SoundManager.Instance.GetEvent(SoundManager.eSoundType.Enemy_Rocket);
+        }
         if (audio_rocket_sound != null && User.IsSoundEnabled)
         {
             audio_rocket_sound.start();
@@ -92,7 +97,7 @@ public class Ammo : MonoBehaviour
 
         if (type == WeaponInfo.eType.GrenadeLauncherNose)
         {
-            StartCoroutine(this.RotateObject(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles + Vector3.right * 90), 4f));
+            rotateRoutine = StartCoroutine(this.RotateObject(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles + Vector3.right * 90), 4f));
         }
     }
 
@@ -150,8 +155,7 @@ public class Ammo : MonoBehaviour
     }
 
     /// <summary>
-    /// The FMOD instance is released and nulled on disable, so on later enables audio_rocket_sound
-    /// is null and the start call in OnEnable is skipped.
+    /// The FMOD instance is released and nulled on disable; OnEnable fetches a new one.
     /// </summary>
     void OnDisable()
     {
@@ -228,15 +232,15 @@ public class Ammo : MonoBehaviour
                 }
             }
             StartCoroutine(Deactivate());
-            StopCoroutine(this.RotateObject(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles + Vector3.forward * 90), 0.25f));
+            if (rotateRoutine != null) StopCoroutine(rotateRoutine);
         }
     }
 
     void OnTriggerEnter(Collider other)
     {
-        // Trigger events can arrive on the same physics step after a deactivation, so the check is
-        // on activeSelf rather than on isActive.
-        if (gameObject.activeSelf)
+        // Trigger events can arrive on the same physics step after a deactivation, or while a
+        // trail fades, so both activeSelf and isActive are checked.
+        if (gameObject.activeSelf && isActive)
         {
             if (other.CompareTag("Ground") || other.CompareTag("Player") || other.CompareTag("Tank") || other.CompareTag("Jeep"))
             {
@@ -248,7 +252,7 @@ public class Ammo : MonoBehaviour
                         SoundManager.Instance.PlayExplosion(other.transform, 45);
                 }
                 StartCoroutine(Deactivate());
-                StopCoroutine(this.RotateObject(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles + Vector3.forward * 90), 0.25f));
+                if (rotateRoutine != null) StopCoroutine(rotateRoutine);
 
                 if (areaDamageRadius > 0)
                 {

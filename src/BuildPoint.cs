@@ -78,7 +78,7 @@ public class BuildPoint : SafeZone
     
     
 
-    void OnDisabled()
+    void OnDisable()
     {
         CGame.gameManager.radar.Remove(transform);
     }

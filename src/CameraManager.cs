@@ -231,7 +231,7 @@ public class CameraManager : MonoBehaviour {
 
 
 		float x_factor = Mathf.Min(d/15.0f,1);
-		float y_factor = Mathf.Min(hV.y/15.0f,1);
+		float y_factor = Mathf.Clamp(hV.y/15.0f,-1,1);
 		elevation_factor = Mathf.Min(cur_elevation/20.0f,1);
 
 

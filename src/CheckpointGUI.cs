@@ -513,18 +513,17 @@ public class CheckpointGUI : GUIPopup
 	}
 
 	/// <summary>
-	/// Marks the player busy and subscribes to the purchase results. Every result handler
-	/// unsubscribes again, so each attempt attaches exactly once.
+	/// With the store available, marks the player busy and subscribes to the purchase results.
+	/// Every result handler unsubscribes again, so each attempt attaches exactly once.
 	/// </summary>
 	void BuyAnyway(eIAP item)
 	{
-		User.watchingvideo = true;
-		PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-		PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
-
 		if (PluginManager.iap.IsAvailable())
 		{
+			User.watchingvideo = true;
+			PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+			PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+			PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
 			PluginManager.iap.PurchaseProduct(item);
 		}
 		else

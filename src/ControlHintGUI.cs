@@ -20,8 +20,10 @@ public class ControlHintGUI : GUIPopup
 		List<Button> buttons = new List<Button>();
 		buttons.Add(btn_ok);
 		buttons.Add(btn_control_difficulty);
-		// Both buttons are handed to the shared OK-button setup together with OnOk.
+		// Both buttons are handed to the shared OK-button setup with OnOk as the back action; the
+		// difficulty button steps the control difficulty.
 		InitOkButtons(buttons, OnOk);
+		btn_control_difficulty.onClick.AddListener(OnControlDifficulty);
 	}
 
 	void RefreshControlDifficultyButtons()

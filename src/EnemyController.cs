@@ -484,9 +484,10 @@ public class EnemyController : SaveableObject
         last_wp_index = saved_last_wp_index;
         waypointidx = saved_waypointidx;
 
-        // Alive and active enemies go back on the radar as plain enemies; others are removed.
+        // Alive and active enemies go back on the radar as at start, marked when they must be
+        // destroyed; others are removed.
         if (!isKilled && saved_active)
-            CGame.gameManager.radar.Add(gameObject, eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
         else
             CGame.gameManager.radar.Remove(gameObject.transform);
 

@@ -106,7 +106,7 @@ public class EnemyConvoyManager : ConvoyManager
     public override bool IsAlive()
     {
         for (int i = 0; i < enemies.Length; i++)
-            if (enemies[i].IsKilled() == false) return true;
+            if (enemies[i] != null && enemies[i].IsKilled() == false) return true;
 
         return false;
     }
@@ -118,7 +118,8 @@ public class EnemyConvoyManager : ConvoyManager
 
         // Old members are detached before their slots are overwritten, so they stay in the scene.
         for (int i = 0; i < members.Length; i++)
-            members[i].transform.parent = null;
+            if (members[i] != null)
+                members[i].transform.parent = null;
 
         if (members.Length != memberPrefabs.Length)
             enemies = new EnemyController[memberPrefabs.Length];
@@ -142,7 +143,7 @@ public class EnemyConvoyManager : ConvoyManager
         int cnt = 0;
 
         for (int i = 0; i < enemies.Length; i++)
-            if (enemies[i].IsKilled() == false) cnt++;
+            if (enemies[i] != null && enemies[i].IsKilled() == false) cnt++;
 
         return cnt;
     }
@@ -152,7 +153,7 @@ public class EnemyConvoyManager : ConvoyManager
         int cnt = 0;
 
         for (int i = 0; i < enemies.Length; i++)
-            if (enemies[i].IsKilled() == true) cnt++;
+            if (enemies[i] != null && enemies[i].IsKilled() == true) cnt++;
 
         return cnt;
     }

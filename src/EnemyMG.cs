@@ -116,8 +116,8 @@ public class EnemyMG : MonoBehaviour
 			}
             else if (!User.IsSoundEnabled && audio_shot != null)
                 audio_shot.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-            // Runs even when no sound event could be loaded.
-            audio_shot.setVolume(1.0f);
+            if (audio_shot != null)
+                audio_shot.setVolume(1.0f);
         }
         else
         {

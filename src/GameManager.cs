@@ -420,7 +420,7 @@ public class GameManager : SaveableObject
                 break;
             case Mission.eMissionMode.PrecisionStrike:
                 int count = 0;
-                for (int i = 0; i < enemies.Length; i++)
+                for (int i = 0; enemies != null && i < enemies.Length; i++)
                 {
                     if (enemies[i].mustBeDestroyed)
                     {

@@ -58,7 +58,8 @@ public class GooglePlayCloudSave : CloudSave
 
 	void OnSaveSnapshotSucceeded()
 	{
-		// The event carries no snapshot id, so every stored save callback gets the same outcome.
+		// The event carries no snapshot id, so every stored save callback gets the same outcome,
+		// once.
 		foreach (var saveResult in saveResults.Values)
 		{
 			if (saveResult != null)
@@ -66,6 +67,7 @@ public class GooglePlayCloudSave : CloudSave
 				saveResult(new SaveResult(true, string.Empty));
 			}
 		}
+		saveResults.Clear();
 	}
 
 	void OnSaveSnapshotFailed(string error)
@@ -77,6 +79,7 @@ public class GooglePlayCloudSave : CloudSave
 				saveResult(new SaveResult(false, error));
 			}
 		}
+		saveResults.Clear();
 	}
 
 
@@ -118,6 +121,7 @@ public class GooglePlayCloudSave : CloudSave
 			cloudSave.data					= snapshot.snapshotData;
 			cloudSave.lastModifiedTimestamp	= snapshot.metadata.lastModifiedTimestamp;
 
+            loadResults.Remove(name);
             loadResult(new LoadResult(cloudSave, string.Empty));
 		}
 	}
@@ -132,6 +136,7 @@ public class GooglePlayCloudSave : CloudSave
 				loadResult(new LoadResult(null, error));
 			}
 		}
+		loadResults.Clear();
 	}
 
 

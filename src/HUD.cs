@@ -528,7 +528,7 @@ public class HUD : GUIMenu
                 pb_life.color = Color.Lerp(yellow, green, (value - 0.5f) * 2);
             }
             else if(value > 0.25f) {
-                pb_life.color = Color.Lerp(red, yellow, value * 2);
+                pb_life.color = Color.Lerp(red, yellow, (value - 0.25f) * 4);
             }
             else
             {

@@ -28,7 +28,7 @@ public class HeliRotator : MonoBehaviour
             if (pData != null && Mathf.Abs(pData.delta.x) >= 1)
             {
                 lerpTime = Mathf.Clamp01(lerpTime + Time.deltaTime);
-                tr.rotation = Quaternion.Euler(Vector3.Lerp(tr.rotation.eulerAngles, targetRot, lerpTime));
+                tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.Euler(targetRot), lerpTime);
             }
         }
         Input.multiTouchEnabled = false;

@@ -485,7 +485,7 @@ public class HeliWeapon : MonoBehaviour {
         float x = (targetPos - sourcePos).magnitude;
         float v2 = projectileSpeed * projectileSpeed,
             v4 = v2 * v2,
-            g = Physics.gravity.y;
+            g = -Physics.gravity.y;
         // A negative discriminant means the speed cannot carry the projectile that far or that
         // high.
         float underSqr = v4 -g * (g * (x * x) + 2 * y * v2);
@@ -494,10 +494,10 @@ public class HeliWeapon : MonoBehaviour {
             return 0;
         }
         float underSqrt = Mathf.Sqrt(underSqr);
-        // angle1 takes the + root; with negative g it is the lower of the two angles, whose
-        // tangent is (v² − √disc)/(|g|·x).
+        // g is the gravity's size; angle2 takes the − root, the lower of the two angles, whose
+        // tangent is (v² − √disc)/(g·x).
         float angle1 = Mathf.Atan((v2 + underSqrt) / (g * x)),
             angle2 = Mathf.Atan((v2 - underSqrt) / (g * x));
-        return angle1 * Mathf.Rad2Deg;
+        return angle2 * Mathf.Rad2Deg;
     }
 }

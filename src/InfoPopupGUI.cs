@@ -17,6 +17,7 @@ public class InfoPopupGUI : GUIPopup
 	public void Init(string text)
 	{	
 		_text = text;
+		lbl_text.text = _text;
 		
 		InitButtons();
 	

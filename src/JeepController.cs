@@ -256,6 +256,7 @@ public class JeepController : EnemyController
             audio_movement.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             audio_movement.release();
             audio_movement = null;
+            audio_movement_distance = null;
         }
     }
 

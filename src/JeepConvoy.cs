@@ -384,6 +384,7 @@ public class JeepConvoy : SaveableObject
             audio_movement.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             audio_movement.release();
             audio_movement = null;
+            audio_movement_distance = null;
         }
     }
 
@@ -466,9 +467,10 @@ public class JeepConvoy : SaveableObject
         life = savedLife;
         wpIdx = saved_wpIdx;
 
-        // When restored, the radar shows a player-tagged convoy as neutral, even in Escort mode.
+        // When restored, the radar shows a player-tagged convoy as at Start: a friend in Escort
+        // mode, neutral otherwise.
         if (!isKilled && saved_active)            
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Neutral : eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? (CGame.gameManager.mission.Mode == Mission.eMissionMode.Escort ? eRelation.eR_Friendly : eRelation.eR_Neutral) : eRelation.eR_Enemy);
         else
             CGame.gameManager.radar.Remove(gameObject.transform);
 

@@ -78,9 +78,10 @@ public class Language{
 				if(w.isPic)
 				{
 					Texture2D t = (Texture2D)Resources.Load(language.ToString()+"/"+w.val, typeof(Texture2D));
-					// A duplicate picture key throws here, unlike the lookup table above. Textures
-					// exist only when PreloadTextures is set.
-					textures.Add(w.key,t);
+					// As in the lookup table above, the first picture for a key wins, so a second
+					// Init keeps the textures. Textures exist only when PreloadTextures is set.
+					if(!textures.ContainsKey(w.key))
+						textures.Add(w.key,t);
 				}
 			}
 		}

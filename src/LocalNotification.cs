@@ -135,6 +135,7 @@ public class LocalNotification : MonoBehaviour
         if (positiveButton == Localization.Localize("YES"))
         {
             wantNotification = true;
+            userwantsnotif = true;
         }
         DisableEtc();
     }

@@ -40,68 +40,68 @@ public class Localization : MonoBehaviour
 
         if (automaticLanguageId == -1)
         {
-            // Device languages map to numeric ids that are cast to Language.eLanguage. Both
-            // Chinese variants share 8, and any unlisted language gets 0.
+            // Device languages map to their Language.eLanguage ids. Both Chinese variants share
+            // SimplifiedChinese; Hungarian, which has no entry, and any unlisted language get 0.
             switch (Application.systemLanguage)
             {
                 case SystemLanguage.English:
                     {
-                        automaticLanguageId = 0;
+                        automaticLanguageId = (int)Language.eLanguage.English;
                         break;
                     }
                 case SystemLanguage.Spanish:
                     {
-                        automaticLanguageId = 1;
+                        automaticLanguageId = (int)Language.eLanguage.Spanish;
                         break;
                     }
                 case SystemLanguage.Portuguese:
                     {
-                        automaticLanguageId = 2;
+                        automaticLanguageId = (int)Language.eLanguage.Portugal;
                         break;
                     }
                 case SystemLanguage.French:
                     {
-                        automaticLanguageId = 3;
+                        automaticLanguageId = (int)Language.eLanguage.French;
                         break;
                     }
                 case SystemLanguage.Russian:
                     {
-                        automaticLanguageId = 4;
+                        automaticLanguageId = (int)Language.eLanguage.Russian;
                         break;
                     }
                 case SystemLanguage.Italian:
                     {
-                        automaticLanguageId = 5;
+                        automaticLanguageId = (int)Language.eLanguage.Italian;
                         break;
                     }
                 case SystemLanguage.German:
                     {
-                        automaticLanguageId = 6;
+                        automaticLanguageId = (int)Language.eLanguage.German;
                         break;
                     }
                 case SystemLanguage.Japanese:
                     {
-                        automaticLanguageId = 7;
+                        automaticLanguageId = (int)Language.eLanguage.Japanese;
                         break;
                     }
                 case SystemLanguage.ChineseSimplified:
                     {
-                        automaticLanguageId = 8;
+                        automaticLanguageId = (int)Language.eLanguage.SimplifiedChinese;
                         break;
                     }
                 case SystemLanguage.Chinese:
                     {
-                        automaticLanguageId = 8;
+                        automaticLanguageId = (int)Language.eLanguage.SimplifiedChinese;
                         break;
                     }
                 case SystemLanguage.Korean:
                     {
-                        automaticLanguageId = 9;
+                        automaticLanguageId = (int)Language.eLanguage.Korean;
                         break;
                     }
                 case SystemLanguage.Hungarian:
                     {
-                        automaticLanguageId = 10;
+                        automaticLanguageId = (int)Language.eLanguage.English;
                         break;
                     }
                 default:

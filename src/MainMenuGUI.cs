@@ -59,6 +59,7 @@ public class MainMenuGUI : GUIMenu
 	{
 		currentLifes = User.Lifes;
 		Lifes.text = currentLifes.ToString() + "/" + 10;
+		Lifes.color = currentLifes == 0? Color.red:currentLifes <= 3 ? Color.yellow:Color.white;
 		// The integer Random.Range excludes its upper bound, so the keys run from SLOGAN_1 to
 		// SLOGAN_15.
 		int slogan = UnityEngine.Random.Range(1, 16);
@@ -129,6 +130,7 @@ public class MainMenuGUI : GUIMenu
 		base.OnDestroy();
 
 		EtceteraAndroidManager.alertButtonClickedEvent -= ExitGame;
+		EtceteraAndroidManager.alertCancelledEvent -= CancelExit;
 	}
 
 	private void ExitGame(string s)

@@ -153,11 +153,10 @@ public class MissionCompletedGUI : GUIPopup
 		SaveableObject.Init();
 		CGame.popupLayer.CloseMissionFailedGUI();
 		User.Save(true);
-		// The reload casts the scene build index to eApplicationLevel, so build indices must match
-		// the enum values.
-		CGame.Instance.ChangeApplicationLevel((CGame.eApplicationLevel)SceneManager.GetActiveScene().buildIndex);
 		SaveableObject.Init();
 
+		// The reload casts the scene build index to eApplicationLevel, so build indices must match
+		// the enum values.
 		OpenCompletedGUI(()=>{
 			
 		CGame.Instance.ChangeApplicationLevel((CGame.eApplicationLevel)SceneManager.GetActiveScene().buildIndex);

@@ -84,9 +84,8 @@ public class OptionsGUI : GUIPopup
         // The label reads "gpgs" on Android and "gamecenter" on every other platform, including
         // the editor.
         lbl_gameServices.text = Localization.Localize(Application.platform == RuntimePlatform.Android ? "gpgs" : "gamecenter");
-        // PluginManager.social is used without a null check here, while OnLogInOut checks it, so
-        // Init needs the social plugin to exist.
-        if (PluginManager.social.IsLoggedIn())
+        // Without a social plugin the button shows signed out, as OnLogInOut leaves it.
+        if (PluginManager.social != null && PluginManager.social.IsLoggedIn())
             gameServices.sprite = gameservices_on;
         else
             gameServices.sprite = gameservices_off;
@@ -403,10 +402,10 @@ public class OptionsGUI : GUIPopup
         if (loadResult.Success)
             {
 
-                // An empty or null payload is stored as the literal string "nodata" instead of an
-                // empty string.
-                string lSaveData = (loadResult.data.data != null && loadResult.data.data.Length > 0) ? System.Text.Encoding.UTF8.GetString(loadResult.data.data) : "nodata";
-                PlayerPrefs.SetString("saveData", lSaveData); 
+                // An empty or null payload reads as "nodata" and leaves the local save as it is.
+                string lSaveData = (loadResult.data != null && loadResult.data.data != null && loadResult.data.data.Length > 0) ? System.Text.Encoding.UTF8.GetString(loadResult.data.data) : "nodata";
+                if (lSaveData != "nodata")
+                    PlayerPrefs.SetString("saveData", lSaveData); 
                 // The downloaded string replaces the local save before User.Load reads it.
                 User.Load(false);
             }

@@ -68,6 +68,14 @@ public class OutOfFuelGUI : GUIPopup
         CGame.popupLayer.CloseOutOfFuelGUI();
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        // A video still unfinished when the popup goes grants nothing later.
+        if (PluginManager.ads != null)
+            PluginManager.ads.OnVideoFinished -= videofinished;
+    }
+
     public void OnShop()
     {
         SoundManager.Instance.PlayGUIBack();
@@ -128,14 +136,15 @@ public class OutOfFuelGUI : GUIPopup
     {
         SoundManager.Instance.PlayGUITap();
 
-        // The handlers are removed in each of the three result callbacks, so every tap adds a new
-        // set of handlers until one result arrives.
-        PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
-        PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
-        PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
-
-        if(PluginManager.iap.IsAvailable())
+        // The handlers are added only when the store can answer, and removed in each of the three
+        // result callbacks, so every tap adds a new set of handlers until one result arrives.
+        if(PluginManager.iap != null && PluginManager.iap.IsAvailable())
+        {
+            PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
+            PluginManager.iap.OnPurchaseFailed += OnPurchaseFailed;
+            PluginManager.iap.OnPurchaseCancelled += OnPurchaseCancelled;
             PluginManager.iap.PurchaseProduct(eIAP.Fuel);
+        }
         else
             CGame.popupLayer.ShowStoreNotAvaliablePopup();
     }

@@ -92,6 +92,7 @@ public class PluginManager : MonoBehaviour
         lastReachability = Application.internetReachability;
 
         OnConnection();
+        StartCoroutine(CheckConnection());
 
         if (cloudSave != null)
             cloudSave.Initialize();

@@ -43,6 +43,7 @@ public class PopupLayer : MonoBehaviour {
 	OptionsGUI optionsGUI;
 	CreditsGUI creditsGUI;
 	WaitGUI waitGUI;
+	Coroutine closeWaitRoutine;
 	LoadingGUI loadingGUI;
 	public CongratPopupGUI congratPopupGUI;
 	PurchaseLoadingGUI purchaseLoadingGUI;
@@ -378,12 +379,15 @@ public class PopupLayer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Each call creates a new wait popup and overwrites the reference, so only the latest one is
-	/// destroyed later.
+	/// Each call creates a new wait popup in place of the one open, and cancels a pending close.
 	/// </summary>
 	public void ShowWaitGUI(string type)
 	{
 		CloseCreditsGUI() ;
+		if (closeWaitRoutine != null)
+			StopCoroutine(closeWaitRoutine);
+		if (waitGUI != null)
+			Destroy(waitGUI.gameObject);
 		waitGUI = Instantiate(p_WaitGUI) as WaitGUI;
 		waitGUI.transform.SetParent(transform);
 		waitGUI.Init(type);
@@ -400,8 +404,9 @@ public class PopupLayer : MonoBehaviour {
 	/// </summary>
 	public void CloseWaitGUI()
 	{
-		StopCoroutine(closewait());
-		StartCoroutine(closewait());
+		if (closeWaitRoutine != null)
+			StopCoroutine(closeWaitRoutine);
+		closeWaitRoutine = StartCoroutine(closewait());
 	}
 
 	//btw in NOT scaled time to show loading GUI smoothly transitioned to next level

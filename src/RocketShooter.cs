@@ -53,7 +53,7 @@ public class RocketShooter : MonoBehaviour
 
     private void Update()
     {       
-        if (isActive && CGame.gameManager.isHeliAlive && target)
+        if (isActive && CGame.gameManager != null && CGame.gameManager.isHeliAlive && target)
         {
             // The fire check runs every frame; the isShooting flag inside Shoot keeps more than
             // one shot from running at once.
@@ -76,7 +76,7 @@ public class RocketShooter : MonoBehaviour
             rocketHolder.localEulerAngles = new Vector3(ClampAngle(rocketHolder.localEulerAngles.x, 300f, 360f), 0f, 0f);            
         }
 
-        if (!CGame.gameManager.isHeliAlive && rHLine != null && rHLine.enabled)
+        if (CGame.gameManager != null && !CGame.gameManager.isHeliAlive && rHLine != null && rHLine.enabled)
             rHLine.enabled = false;
 
         if (audio_shot != null)

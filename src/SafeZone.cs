@@ -31,9 +31,8 @@ public class SafeZone : MonoBehaviour
 		if (isCheckpoint)
 			CGame.gameManager.radar.Add(gameObject, eRelation.eR_Neutral);
 
-        // A plain safe zone that starts within 15 units of the helicopter on x never offers the
-        // checkpoint popup until the player has left it once, since OnTriggerExit resets
-        // allowCheckpoint.
+        // Only a checkpoint zone offers the checkpoint popup; OnTriggerExit resets allowCheckpoint
+        // to isCheckpoint as well.
         allowCheckpoint = isCheckpoint;
         if (!isCheckpoint && Mathf.Abs(CGame.gameManager.helicopter.transform.position.x - transform.position.x) <= 15f)
             allowCheckpoint = false;

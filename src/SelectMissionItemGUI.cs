@@ -44,7 +44,7 @@ public class SelectMissionItemGUI : MonoBehaviour {
 
 	void Update()
 	{
-		if(User.ActLevel!=mission.Level)return;
+		if(mission == null || User.ActLevel!=mission.Level)return;
 		t+=Time.unscaledDeltaTime;
 		// Toggles the marker colour every half real second.
 		if(t>=0.5f)

@@ -123,12 +123,12 @@ public class Soldier : SaveableObject
 	void Update()
     {
         // Fast physics drops the soldier onto layer 9 along a 10-unit ray from one unit above. A
-        // miss gives a zero hit point.
+        // miss leaves the soldier where it is.
         if (useFastPhys && !takePlace)
         {
             RaycastHit h;
-            Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out h, 10f, 1 << 9);
-            transform.position = h.point;
+            if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out h, 10f, 1 << 9))
+                transform.position = h.point;
         }
 
         // Waving and walking to the zone keep going after the mission ends, so an unload can
@@ -412,8 +412,8 @@ public class Soldier : SaveableObject
             GetComponent<Collider>().enabled = true;
             transform.position = drop_position + new Vector3(UnityEngine.Random.Range(-3,3), 5, UnityEngine.Random.Range(-3,3));
             RaycastHit h;
-            Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out h, 10f, (1 << 9) );
-            transform.position = h.point;
+            if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out h, 10f, (1 << 9) ))
+                transform.position = h.point;
         }
 	}
 }

@@ -59,11 +59,11 @@ public class SoldierRandomizer : MonoBehaviour
         int randomArm;
         if (!isNaked)
         {
-            // Torso and arm index 0 is reserved for naked soldiers, so clothed torsos start at 1.
-            // A race with only one torso material makes Range(1, 1) return 1, which is out of
-            // range.
+            // Torso and arm index 0 is reserved for naked soldiers, so clothed torsos and arms
+            // start at 1. A race with only one such material makes Range(1, 1) return 1, which is
+            // out of range.
             randomTorso = UnityEngine.Random.Range(1, race[randomRace].torsoMaterials.Length);
-            randomArm = UnityEngine.Random.Range(0, race[randomRace].armMaterials.Length);
+            randomArm = UnityEngine.Random.Range(1, race[randomRace].armMaterials.Length);
         }
         else
         {

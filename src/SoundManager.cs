@@ -498,8 +498,8 @@ public class SoundManager : MonoBehaviour
 
 	public void PlayHPLow()
 	{
-		// The handle is released and then cleared straight after start, so IsPlayingHPLow is false
-		// right away and StopHPLow cannot stop this sound.
+		// The handle is released straight after start and kept, so IsPlayingHPLow and StopHPLow
+		// reach this sound until it has stopped.
 		audio_hp_low = Instance.GetEvent(eSoundType.HUD_low_health);
 		if (audio_hp_low != null)
 		{
@@ -507,7 +507,6 @@ public class SoundManager : MonoBehaviour
 			audio_hp_low.set3DAttributes(attributes);
 			audio_hp_low.start();
 			audio_hp_low.release();
-			audio_hp_low = null;
 		}
 	}
 
@@ -523,7 +522,8 @@ public class SoundManager : MonoBehaviour
 
 	public bool IsPlayingHPLow()
 	{
-		return audio_hp_low != null;
+		FMOD.Studio.PLAYBACK_STATE pbState;
+		return audio_hp_low != null && audio_hp_low.getPlaybackState(out pbState) == 0 && pbState != FMOD.Studio.PLAYBACK_STATE.STOPPED;
 	}
 
 	public void PlayOutOfAmmo()
@@ -606,7 +606,7 @@ public class SoundManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (IsPlayingOutOfAmmo())
+		if (audio_no_ammo != null)
 		{
 			audio_no_ammo.stop(STOP_MODE.ALLOWFADEOUT);
 			audio_no_ammo.release();

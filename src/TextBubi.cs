@@ -111,7 +111,7 @@ public class TextBubi : MonoBehaviour {
 		
 		Description_rt.anchorMin = halfAnchor;
 		Description_rt.anchorMax = halfAnchor;
-		Description_rt.anchoredPosition = linked_object_rt.anchoredPosition+edge;
+		Description_rt.anchoredPosition = edge;
 		
 		Description.alignment = _align;
 

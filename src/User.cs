@@ -539,6 +539,7 @@ public class User
 		MissionTimes.Clear();
 		Missionrewards.Clear();
 		allcheckpoints.Clear();
+		dogtagData.Clear();
 		playerprefsvalues.Clear();
 		for (int i = 0; i < 12; i++)
 		{

@@ -117,6 +117,7 @@ public class UserAnalytics : MonoBehaviour {
         SessionStarted = FindValue(4);
         SessionsOneDay = Convert.ToInt32(FindValue(6));
         TotalSessionNumber = Convert.ToInt32(FindValue(7));
+        MissionPlayTime = FindValue(8);
         TotalMissionsPlayed = Convert.ToInt32(FindValue(9));
         FinishedGame = Convert.ToInt32(FindValue(10));
         TimesDustoff1Pressed = Convert.ToInt32(FindValue(11));
@@ -243,8 +244,8 @@ public class UserAnalytics : MonoBehaviour {
             SessionsOneDay += 1;
         }
         
-        //Next day, we send the previous day's values and reset them
-        else if (DateTime.Today.Equals(new DateTime(SessionStarted).Date.AddDays(1)))
+        //A later day, we send the previous day's values and reset them
+        else if (SessionStarted > 0 && DateTime.Today > new DateTime(SessionStarted).Date)
         {
 
 

@@ -196,7 +196,7 @@ public class WeaponCard : MonoBehaviour
         }
         else
         {
-            FreeEquipButton.SetActive(ownItem);
+            FreeEquipButton.SetActive(ownItem && !Equipped.activeSelf);
             EquipButton.SetActive(false);
             FreeUnlockButton.SetActive(false);
             FreeEquipVideoButton.SetActive(false);
@@ -343,12 +343,12 @@ public class WeaponCard : MonoBehaviour
     }
 
     /// <summary>
-    /// The coins are spent before ownership is checked. The dialog shown on any failure is the
+    /// The coins are spent only after ownership is checked. The dialog shown on any failure is the
     /// insufficient-funds one.
     /// </summary>
     public void OnInstantUnlock()
     {
-        if (User.SpendCoins(info.UnlockPrice) && User.IsWeaponUnlocked(Type) && !User.isWeaponOwned(Type))
+        if (User.IsWeaponUnlocked(Type) && !User.isWeaponOwned(Type) && User.SpendCoins(info.UnlockPrice))
         {
             User.BuyWeapon(Type);
             User.Save(true);

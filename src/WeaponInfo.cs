@@ -47,8 +47,8 @@ public class WeaponInfo {
         Type = type;
         _name = name;
         GUI_Damage = damage;
-        // GUI_FireRate is filled from accuracy, while firerate and aoe are not stored.
-        GUI_FireRate = accuracy;
+        // accuracy and aoe are not stored.
+        GUI_FireRate = firerate;
         UnlockLevel = unlocklevel;
         Price = price;
     }
