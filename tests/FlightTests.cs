@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -57,11 +58,30 @@ public class FlightTests : MissionTest
         User.BuyWeapon(WeaponInfo.eType.M60DoorMounted);
         var card = System.Array.Find(start.GetComponentsInChildren<WeaponCard>(true), c => c.Type == WeaponInfo.eType.M60DoorMounted);
         User.coins = 1000;
+        // The weapon is owned already: its instant unlock takes none of the coins it would cost.
+        GameSettings.GetWeaponInfo(WeaponInfo.eType.M60DoorMounted).UnlockPrice = 300;
+        card.OnInstantUnlock();
+        Assert.Equal(1000, User.coins);
+        CGame.popupLayer.CloseDialogGUI();
+        Assert.Equal(1f / 15f, card.FireRate.fillAmount, 3);
         card.OnEquip();
         EngineHost.Step();
         Assert.Equal(WeaponInfo.eType.M60DoorMounted, User.ActDoorWeaponType);
         // A transport helicopter carries its main gun in the door slot.
         Assert.Contains(CGame.gameManager.mainWeapons, w => w.Type == WeaponInfo.eType.M60DoorMounted && w.slot == WeaponCard.eWeaponSlot.Door);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void LowHealthAlarmSoundsOnceWhileItPlays()
+    {
+        TakeOff(2, () => Scenes.Soldier(new Vector3(20, 0.9f, 0)));
+        int before = FMODUnity.RuntimeManager.Created.Count;
+        Heli.AddHealth(-0.8f * Heli.maxHealth, GameManager.eDeathType.shotDown);
+        EngineHost.Run(0.2f);
+        Heli.AddHealth(-0.1f * Heli.maxHealth, GameManager.eDeathType.shotDown);
+        EngineHost.Run(0.2f);
+        Assert.Single(FMODUnity.RuntimeManager.Created.Skip(before), e => e.Path.Contains("Low_HP"));
         NoExceptions();
     }
 

@@ -78,6 +78,10 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+    /// <summary>The store's own state: whether billing is supported on this device.</summary>
+    protected static void StoreSupported(bool on) =>
+        typeof(GooglePlayBilling.Billing).GetField("supported", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, on);
+
     protected static void NoExceptions()
     {
         if (EngineHost.Exceptions.Count > 0) Assert.Fail(EngineHost.Exceptions.Count + " exceptions, first: " + EngineHost.Exceptions[0]);

@@ -38,6 +38,10 @@ public class LivesTests : GameTest
         Restart();
         User.ActLevel = 2;
         User.IsMusicEnabled = true;
+        // The save also holds two dogtags found in mission 3.
+        var saved = (System.Collections.Hashtable)MiniJSON_Old.JsonDecode(PlayerPrefs.GetString("saveData"));
+        saved["DTD"] = new System.Collections.ArrayList { "3,1,2" };
+        PlayerPrefs.SetString("saveData", MiniJSON_Old.JsonEncode(saved));
 
         Load(0);
         Assert.Equal(6, User.ActLevel);
@@ -45,6 +49,10 @@ public class LivesTests : GameTest
         Assert.True(User.isWeaponOwned(WeaponInfo.eType.Rocket));
         Assert.Equal(95.5f, User.GetMissionTime(3), 2);
         Assert.False(User.IsMusicEnabled);
+        Assert.Equal(2, User.GetAllFoundDogtags());
+        // Loading the save again (as a cloud load does) keeps the same dogtags.
+        User.Load();
+        Assert.Equal(2, User.GetAllFoundDogtags());
         NoExceptions();
     }
 }

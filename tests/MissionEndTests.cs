@@ -63,7 +63,9 @@ public class MissionEndTests : MissionTest
     [Fact]
     public void FailedMissionShowsTheCauseAndRestartsTheScene()
     {
-        // Unarmed, in reach of an enemy jeep's gun: it shoots the helicopter down.
+        // Unarmed, in reach of an enemy jeep's gun: it shoots the helicopter down, with the sound off.
+        User.IsSoundEnabled = false;
+        User.Save();
         TakeOff(2, () => { Scenes.Soldier(new Vector3(20, 0.9f, 0)); Scenes.Jeep(new Vector3(12, 0.5f, 0)); });
         RunUntil(() => GM.State != GameManager.eState.inprogress, 30);
         Assert.Equal(GameManager.eState.failed, GM.State);
@@ -94,6 +96,12 @@ public class MissionEndTests : MissionTest
 
         cp.OnCheckpointButton();
         Assert.Equal(0f, Time.timeScale);
+        // With no store the free-save purchase says so and leaves the player free to watch videos.
+        StoreSupported(false);
+        cp.OnBuyFreeSave();
+        CGame.popupLayer.dialogGUI.OnYes();
+        Assert.False(User.watchingvideo);
+        CGame.popupLayer.CloseDialogGUI();
         User.coins = 500;
         cp.OnGetAmmo();
         Assert.Equal(gun.MaxAmmo, gun.CurrentAmmo);

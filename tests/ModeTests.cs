@@ -396,6 +396,7 @@ public class ModeTests : MissionTest
         FlyTo(60, 8);
         SetDownAt(60);
         Assert.Empty(GM.cargos);
+        Assert.Null(GM.radar.GetRadarObject(site.transform));
         FlyTo(-20, 8);
         SetDownAt(-20);
         Assert.Equal(GameManager.eState.success, GM.State);

@@ -43,6 +43,28 @@ public class OptionsTests : GameTest
     }
 
     [Fact]
+    public void ControlHintDifficultyButtonStepsTheDifficultyAndSaves()
+    {
+        Load(0);
+        CGame.popupLayer.ShowControlHintGUI();
+        EngineHost.Step();
+        var control = User.ControlDifficulty;
+        Find<ControlHintGUI>().btn_control_difficulty.OnPointerClick(null);
+        Assert.NotEqual(control, User.ControlDifficulty);
+        Assert.Equal(((int)User.ControlDifficulty).ToString(), SavedKey("CDY"));
+        NoExceptions();
+    }
+
+    [Fact]
+    public void DeviceLanguageIsTakenWhenNoneIsSaved()
+    {
+        Application.systemLanguage = SystemLanguage.Spanish;
+        Load(0);
+        Assert.Equal(Language.eLanguage.Spanish, Localization.Instance.CurrentLanguageId);
+        NoExceptions();
+    }
+
+    [Fact]
     public void LanguageSwitchGoesToTheNextLanguageAndIsKept()
     {
         var options = Open();
@@ -83,6 +105,14 @@ public class OptionsTests : GameTest
         CGame.popupLayer.CloseDialogGUI();
 
         options.OnLogInOut();
+        // An empty cloud slot leaves the local save as it is.
+        Prime31.PlayGameServices.saveSnapshot("Dustoff2SaveFile", true, new byte[0], "", Prime31.GPGSnapshotConflictPolicy.LAST_KNOWN_GOOD);
+        User.coins = 5;
+        User.Save(false);
+        options.OnLoadFromCloud();
+        EngineHost.Run(0.2f);
+        Assert.Equal("5", SavedKey("MON"));
+
         User.coins = 777;
         options.OnSaveToCloud();
         EngineHost.Run(0.2f);
@@ -93,6 +123,31 @@ public class OptionsTests : GameTest
         options.OnLoadFromCloud();
         EngineHost.Run(0.2f);
         Assert.Equal(777, User.coins);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void WaitPopupClosesASecondAfterTheLastCloseAndOnlyItself()
+    {
+        Open();
+        var popups = CGame.popupLayer;
+        popups.ShowWaitGUI("cloudsave");
+        popups.CloseWaitGUI();
+        EngineHost.Run(0.5f);
+        popups.CloseWaitGUI();
+        EngineHost.Run(0.7f);
+        Assert.True(popups.IsWaitGUIOpen());
+        EngineHost.Run(0.5f);
+        Assert.False(popups.IsWaitGUIOpen());
+
+        // A new wait popup opened while an earlier one waits to close stays up.
+        popups.ShowWaitGUI("cloudsave");
+        popups.CloseWaitGUI();
+        EngineHost.Run(0.5f);
+        popups.ShowWaitGUI("cloudload");
+        EngineHost.Run(0.7f);
+        Assert.True(popups.IsWaitGUIOpen());
+        Assert.Single(Object.FindObjectsOfType<WaitGUI>());
         NoExceptions();
     }
 }

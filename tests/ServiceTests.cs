@@ -17,6 +17,42 @@ public class ServiceTests : MissionTest
     }
 
     [Fact]
+    public void AnalyticsStartedOfflineBeginsWhenTheConnectionComesBack()
+    {
+        Application.internetReachability = NetworkReachability.NotReachable;
+        Load(0);
+        Assert.False(Prime31.FacebookAndroid.Initialized);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        // The menu runs at a tenth of real time, and the connection is checked every 1.5 s of game
+        // time.
+        EngineHost.Run(16f, 0.1f);
+        Assert.True(Prime31.FacebookAndroid.Initialized);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void AnalyticsTotalsOutliveARestartAndAnEarlierDayIsReported()
+    {
+        TakeOff(2, () => Scenes.Soldier(new Vector3(20, 0.9f, 0)));
+        Heli.AddHealth(-10000f, GameManager.eDeathType.crash);
+        EngineHost.Run(1.5f);
+        long played = UserAnalytics.MissionPlayTime;
+        Assert.True(played > 0);
+
+        // The next start is three days after the last session began.
+        Restart();
+        var saved = (System.Collections.Hashtable)MiniJSON_Old.JsonDecode(PlayerPrefs.GetString("AnalyticsData"));
+        ((System.Collections.ArrayList)saved["UAS"])[4] = System.DateTime.Now.AddDays(-3).Ticks.ToString();
+        PlayerPrefs.SetString("AnalyticsData", MiniJSON_Old.JsonEncode(saved));
+        typeof(UserAnalytics).GetField("initiated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        UserAnalytics.MissionPlayTime = 0;
+        Load(0);
+        Assert.Equal(played, UserAnalytics.MissionPlayTime);
+        Assert.Contains(Prime31.FacebookAndroid.Logged, e => e.Key == eEvent.SessionOnOneDay.ToString());
+        NoExceptions();
+    }
+
+    [Fact]
     public void AchievementsAndLeaderboardsShowOnlyWhenSignedIn()
     {
         var map = OpenMap();

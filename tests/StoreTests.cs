@@ -31,6 +31,42 @@ public class StoreTests : MissionTest
     }
 
     [Fact]
+    public void OutOfFuelVideoClosedEarlyGivesNothingRestoresTheMusicAndLeavesNoReward()
+    {
+        var oof = OutOfFuel();
+        Assert.True(User.IsMusicEnabled);
+        Supersonic.Agent.SkipNextVideo();
+        oof.OnBuyFuelVideo();
+        EngineHost.Run(0.2f);
+        Assert.Equal(0, User.Lifes);
+        Assert.True(User.IsMusicEnabled);
+        oof.OnClose();
+        EngineHost.Step();
+
+        // A video watched to its end later gives one life, not one more for the closed popup.
+        CGame.menuLayer.StartGameGUI.OnPlay();
+        EngineHost.Step();
+        CGame.popupLayer.outOfFuelGUI.OnBuyFuelVideo();
+        EngineHost.Run(0.2f);
+        Assert.Equal(1, User.Lifes);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void OutOfFuelBuyWithTheStoreUnavailableSaysSoAndWaitsForNoAnswer()
+    {
+        var oof = OutOfFuel();
+        var success = typeof(IAPManager).GetField("OnPurchaseSuccess", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var handlers = success.GetValue(PluginManager.iap);
+        StoreSupported(false);
+        oof.OnBuy();
+        oof.OnBuy();
+        Assert.NotNull(CGame.popupLayer.dialogGUI);
+        Assert.Equal(handlers, success.GetValue(PluginManager.iap));
+        NoExceptions();
+    }
+
+    [Fact]
     public void OutOfFuelBuysThreeLivesWithCoinsOnlyWhenTheyAreThere()
     {
         var oof = OutOfFuel();
@@ -82,7 +118,7 @@ public class StoreTests : MissionTest
         Assert.Equal(coins + pack, User.coins);
         Assert.Contains((coins + pack).ToString(), PlayerPrefs.GetString("saveData"));
         Assert.Null(CGame.popupLayer.dialogGUI);
-        Assert.NotNull(Find<InfoPopupGUI>());
+        Assert.Equal(Localization.Localize("GENERAL_purchase_success"), Find<InfoPopupGUI>().lbl_text.text);
         NoExceptions();
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Supersonic (IronSource) ad network SDK: no ads are shown. Init makes a rewarded video
-// available; a shown video or interstitial plays through at once, and every answer arrives on a later
-// frame through SupersonicEvents, never inside the call that asked for it.
+// available; a shown video or interstitial plays through at once (only a test's SkipNextVideo closes a
+// video unrewarded), and every answer arrives on a later frame through SupersonicEvents, never inside
+// the call that asked for it.
 using System;
 using UnityEngine;
 
@@ -8,7 +9,7 @@ namespace Supersonic
 {
     public static class Agent
     {
-        static bool interstitialReady, videoAvailable;
+        static bool interstitialReady, videoAvailable, skipNext;
         public static int VideosShown { get; private set; }
         public static int InterstitialsShown { get; private set; }
         public static bool Paused { get; private set; }
@@ -38,10 +39,14 @@ namespace Supersonic
         {
             if (!videoAvailable) return;
             VideosShown++;
-            EngineHost.Later(SupersonicEvents.VideoPlayed);
+            bool rewarded = !skipNext;
+            skipNext = false;
+            EngineHost.Later(() => SupersonicEvents.VideoPlayed(rewarded));
         }
+        /// <summary>Test side only: the player closes the next video before its reward.</summary>
+        public static void SkipNextVideo() => skipNext = true;
         /// <summary>Host or test side: a fresh SDK.</summary>
-        public static void Reset() { interstitialReady = videoAvailable = false; VideosShown = InterstitialsShown = 0; Paused = false; SupersonicEvents.Clear(); }
+        public static void Reset() { interstitialReady = videoAvailable = skipNext = false; VideosShown = InterstitialsShown = 0; Paused = false; SupersonicEvents.Clear(); }
     }
 }
 
@@ -96,12 +101,12 @@ public static class SupersonicEvents
     }
     internal static void VideoInit() => onRewardedVideoInitSuccessEvent?.Invoke();
     internal static void VideoAvailable(bool available) => onVideoAvailabilityChangedEvent?.Invoke(available);
-    internal static void VideoPlayed()
+    internal static void VideoPlayed(bool rewarded)
     {
         onRewardedVideoAdOpenedEvent?.Invoke();
         onVideoStartEvent?.Invoke();
         onVideoEndEvent?.Invoke();
-        onRewardedVideoAdRewardedEvent?.Invoke(new SupersonicPlacement());
+        if (rewarded) onRewardedVideoAdRewardedEvent?.Invoke(new SupersonicPlacement());
         onRewardedVideoAdClosedEvent?.Invoke();
     }
 }
