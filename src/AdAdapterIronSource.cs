@@ -194,6 +194,39 @@ public class AdAdapterIronSource : IADAdapter {
 	public override void CacheVideoAd() {
 		//supersonic cannot cache a rewarded video
 	}
+	
+	/// <summary>
+	/// Undoes the muting done in ShowVideoAd or InterstitialAdOpenedEvent: what was switched off
+	/// there is switched back on, once.
+	/// </summary>
+	void RestoreAudio() {
+		if(musicchanged )
+		{
+			//visszacsuk
+			User.IsMusicEnabled = !User.IsMusicEnabled;
+			if(CGame.gameManager!=null)
+			{
+				CGame.gameManager.RefreshMusic();
+			}
+			musicchanged=false;
+		}
+
+		if(menumusicchanged)
+		{
+			CGame.Instance.InitMenuMusic();
+			menumusicchanged=false;
+		}
+
+		if(audiochanged)
+		{
+			User.IsSoundEnabled = !User.IsSoundEnabled;
+			if(CGame.gameManager!=null)
+			{
+				CGame.gameManager.RefreshMusic();
+			}
+			audiochanged=false;
+		}
+	}
 	#endregion
 
 
@@ -248,32 +281,7 @@ public class AdAdapterIronSource : IADAdapter {
 
 		// Undoes any muting done in InterstitialAdOpenedEvent or ShowVideoAd, the same way the
 		// close handler does.
-		if(musicchanged )
-		{
-			//visszacsuk
-			User.IsMusicEnabled = !User.IsMusicEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			musicchanged=false;
-		}
-
-		if(menumusicchanged)
-		{
-			CGame.Instance.InitMenuMusic();
-			menumusicchanged=false;
-		}
-
-		if(audiochanged)
-		{
-			User.IsSoundEnabled = !User.IsSoundEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			audiochanged=false;
-		}
+		RestoreAudio();
 
 
 
@@ -323,32 +331,7 @@ public class AdAdapterIronSource : IADAdapter {
 		// Requests the next interstitial first, then restores audio.
 		RequestInterstitial ();
 
-		if(musicchanged )
-		{
-			//visszacsuk
-			User.IsMusicEnabled = !User.IsMusicEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			musicchanged=false;
-		}
-		
-		if(menumusicchanged)
-		{
-			CGame.Instance.InitMenuMusic();
-			menumusicchanged=false;
-		}
-		
-		if(audiochanged)
-		{
-			User.IsSoundEnabled = !User.IsSoundEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			audiochanged=false;
-		}
+		RestoreAudio();
 	}
 
 	void ISAvailability (bool available)
@@ -374,32 +357,7 @@ public class AdAdapterIronSource : IADAdapter {
 
 
 		// A failed init restores any audio that ShowVideoAd muted.
-		if(musicchanged )
-		{
-			//visszacsuk
-			User.IsMusicEnabled = !User.IsMusicEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			musicchanged=false;
-		}
-		
-		if(menumusicchanged)
-		{
-			CGame.Instance.InitMenuMusic();
-			menumusicchanged=false;
-		}
-		
-		if(audiochanged)
-		{
-			User.IsSoundEnabled = !User.IsSoundEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			audiochanged=false;
-		}
+		RestoreAudio();
 	}
 	
 	//Invoked when the RewardedVideo ad view has opened.
@@ -420,32 +378,7 @@ public class AdAdapterIronSource : IADAdapter {
 	void RewardedVideoAdClosedEvent() {
 
 		// A video closed or skipped before its reward restores the audio ShowVideoAd muted.
-		if(musicchanged )
-		{
-			//visszacsuk
-			User.IsMusicEnabled = !User.IsMusicEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			musicchanged=false;
-		}
-
-		if(menumusicchanged)
-		{
-			CGame.Instance.InitMenuMusic();
-			menumusicchanged=false;
-		}
-
-		if(audiochanged)
-		{
-			User.IsSoundEnabled = !User.IsSoundEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			audiochanged=false;
-		}
+		RestoreAudio();
 	}
 	
 	//Invoked when there is a change in the ad availability status.
@@ -476,32 +409,7 @@ public class AdAdapterIronSource : IADAdapter {
 		
 		// Audio is restored before OnVideoAdFinished, so reward handling runs with normal sound
 		// settings.
-		if(musicchanged )
-		{
-			//visszacsuk
-			User.IsMusicEnabled = !User.IsMusicEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			musicchanged=false;
-		}
-		
-		if(menumusicchanged)
-		{
-			CGame.Instance.InitMenuMusic();
-			menumusicchanged=false;
-		}
-		
-		if(audiochanged)
-		{
-			User.IsSoundEnabled = !User.IsSoundEnabled;
-			if(CGame.gameManager!=null)
-			{
-				CGame.gameManager.RefreshMusic();
-			}
-			audiochanged=false;
-		}
+		RestoreAudio();
 
 		OnVideoAdFinished ();
 
