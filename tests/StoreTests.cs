@@ -16,6 +16,14 @@ public class StoreTests : MissionTest
         return oof;
     }
 
+    static ShopPopupGUI OpenShop()
+    {
+        Load(0);
+        EngineHost.Step();
+        CGame.popupLayer.ShowShopPopupGUI();
+        return Find<ShopPopupGUI>();
+    }
+
     [Fact]
     public void OutOfFuelRewardedVideoGivesALife()
     {
@@ -83,10 +91,7 @@ public class StoreTests : MissionTest
     [Fact]
     public void ShopPurchaseRefusedByTheStoreGrantsNothing()
     {
-        Load(0);
-        EngineHost.Step();
-        CGame.popupLayer.ShowShopPopupGUI();
-        var shop = Find<ShopPopupGUI>();
+        var shop = OpenShop();
         shop.OnBuy((int)eIAP.Fuel);
         EngineHost.Run(0.2f);
         Assert.False(User.HasIAP_fuel);
@@ -104,10 +109,7 @@ public class StoreTests : MissionTest
     [Fact]
     public void ShopPurchaseApprovedByTheStoreGrantsItsItemAndSaves()
     {
-        Load(0);
-        EngineHost.Step();
-        CGame.popupLayer.ShowShopPopupGUI();
-        var shop = Find<ShopPopupGUI>();
+        var shop = OpenShop();
         int coins = User.coins;
         int pack = GameSettings.GetIAPItem(eIAP.CoinPack1).ammount;
         Assert.True(pack > 0);
