@@ -178,8 +178,7 @@ public class CheckpointGUI : GUIPopup
             buyAllCheckpointSavePrice.text = Localization.Localize("error");
         }
         currentLifes = User.Lifes;
-        // Lives are shown out of a fixed maximum of 10.
-        Lifes.text = currentLifes + "/" + 10;
+        Lifes.text = currentLifes + "/" + User.MaxLifes;
 
         // 0 lives shows red, 1 to 3 yellow, and more than 3 white.
         Lifes.color = currentLifes == 0 ? Color.red : currentLifes <= 3 ? Color.yellow : Color.white;
@@ -585,11 +584,11 @@ public class CheckpointGUI : GUIPopup
                 coins.text = currentCoins.ToString();
             }
             // The counter is in seconds, e.g. 125 shows "02:05". The timer is hidden when lives
-            // are at 10.
+            // are full.
             var sec = (int)TimeManager.Instance.Counter % 60;
             var min = (int)TimeManager.Instance.Counter / 60;
             LifesTimer.text = String.Format("{0:00}:{1:00}",min, sec);
-            LifesTimer.transform.parent.gameObject.SetActive(!(currentLifes == 10));
+            LifesTimer.transform.parent.gameObject.SetActive(!(currentLifes == User.MaxLifes));
 
             if (User.HasIAP_fuel)
             {
@@ -601,7 +600,7 @@ public class CheckpointGUI : GUIPopup
             else if(currentLifes != User.Lifes)
             {
                 currentLifes = User.Lifes;
-                Lifes.text = currentLifes + "/" + 10;
+                Lifes.text = currentLifes + "/" + User.MaxLifes;
                 Lifes.color = currentLifes == 0 ? Color.red : currentLifes <= 3 ? Color.yellow : Color.white;
             }
         }

@@ -58,7 +58,7 @@ public class MainMenuGUI : GUIMenu
 	public void Init()
 	{
 		currentLifes = User.Lifes;
-		Lifes.text = currentLifes.ToString() + "/" + 10;
+		Lifes.text = currentLifes.ToString() + "/" + User.MaxLifes;
 		Lifes.color = currentLifes == 0? Color.red:currentLifes <= 3 ? Color.yellow:Color.white;
 		// The integer Random.Range excludes its upper bound, so the keys run from SLOGAN_1 to
 		// SLOGAN_15.
@@ -239,7 +239,7 @@ public class MainMenuGUI : GUIMenu
 			Timeleft.text = string.Format("{0:00}:{1:00}", min,sec);
 			// The refill timer is hidden while lives are at the cap of 10, the same cap shown in
 			// the label.
-			Timeleft.transform.parent.gameObject.SetActive(!(currentLifes == 10));
+			Timeleft.transform.parent.gameObject.SetActive(!(currentLifes == User.MaxLifes));
 		}else if(Timeleft.transform.parent.gameObject.activeInHierarchy)
 		{
 			Timeleft.transform.parent.gameObject.SetActive(false);
@@ -254,7 +254,7 @@ public class MainMenuGUI : GUIMenu
 		}else if(currentLifes != User.Lifes)
 		{
 			currentLifes = User.Lifes;
-			Lifes.text = currentLifes.ToString() + "/" + 10;
+			Lifes.text = currentLifes.ToString() + "/" + User.MaxLifes;
 			// The colour is red at 0 lives, yellow at 1 to 3 and white from 4 up.
 			Lifes.color = currentLifes == 0? Color.red:currentLifes <= 3 ? Color.yellow:Color.white;
 		}

@@ -137,7 +137,7 @@ public class MissionCompletedGUI : GUIPopup
 	{
 		// Finishing level 31 with all missions done shows the congratulations popup instead of
 		// running the action. The flag is set first, so this happens once.
-		if(User.IsAllMissionCompleted() && _result.mission.Level == 31 && !User.GetCongratPopup)
+		if(User.IsAllMissionCompleted() && _result.mission.Level == CGame.LEVELCOUNT && !User.GetCongratPopup)
 		{
 			User.GetCongratPopup = true;
 			CGame.popupLayer.CloseMissionCompletedGUI();

@@ -174,7 +174,7 @@ public class OutOfFuelGUI : GUIPopup
     {
         // Lifes is clamped between its current value and 10, e.g. 9 + 3 gives 10, so the count
         // never goes down.
-        User.Lifes = Mathf.Clamp(User.Lifes + ammount, User.Lifes, 10);
+        User.Lifes = Mathf.Clamp(User.Lifes + ammount, User.Lifes, User.MaxLifes);
         User.Save(true);
     }
 
@@ -184,7 +184,7 @@ public class OutOfFuelGUI : GUIPopup
     {
         base.Update();
         // The video button works only while Lifes is below 10.
-        LifeBuy1.interactable = PluginManager.ads != null && User.rewardvideoavailable && User.Lifes < 10;
+        LifeBuy1.interactable = PluginManager.ads != null && User.rewardvideoavailable && User.Lifes < User.MaxLifes;
         // Coin buying is allowed only at 7 lives or fewer, so adding 3 cannot go over 10.
         if (User.Lifes <= 7)
         {

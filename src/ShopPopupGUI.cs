@@ -43,7 +43,7 @@ public class ShopPopupGUI : GUIPopup
 
         currentLifes = User.Lifes;
 
-        actLifes.text = currentLifes + "/" + 10;
+        actLifes.text = currentLifes + "/" + User.MaxLifes;
         currentCoins = User.coins;
         Money.text = currentCoins.ToString();
         restoreFeature.SetActive(Application.platform != RuntimePlatform.Android);
@@ -272,7 +272,7 @@ public class ShopPopupGUI : GUIPopup
 
     void IncreaseLifes(int ammount = 1)
     {
-        User.Lifes = Mathf.Clamp(User.Lifes + ammount, User.Lifes, 10);
+        User.Lifes = Mathf.Clamp(User.Lifes + ammount, User.Lifes, User.MaxLifes);
         User.Save(true);
     }
 
@@ -281,7 +281,7 @@ public class ShopPopupGUI : GUIPopup
         base.Update();
 
         // VIDEO AD
-        LifeBuy1.interactable = (!User.HasIAP_fuel && !User.hasIAP_HindCPFuel) && PluginManager.ads != null && User.rewardvideoavailable && User.Lifes < 10;
+        LifeBuy1.interactable = (!User.HasIAP_fuel && !User.hasIAP_HindCPFuel) && PluginManager.ads != null && User.rewardvideoavailable && User.Lifes < User.MaxLifes;
         // PRICE
         if (!User.HasIAP_fuel && !User.hasIAP_HindCPFuel && User.Lifes <= 7)
         {
@@ -307,7 +307,7 @@ public class ShopPopupGUI : GUIPopup
             int sec = (int)(TimeManager.Instance.Counter % 60);
             Timeleft.text = string.Format("{0:00}:{1:00}", min, sec);
             
-            Timeleft.transform.parent.gameObject.SetActive(currentLifes != 10);
+            Timeleft.transform.parent.gameObject.SetActive(currentLifes != User.MaxLifes);
         }
         else
         {
@@ -323,7 +323,7 @@ public class ShopPopupGUI : GUIPopup
         if (currentLifes != User.Lifes)
         {
             currentLifes = User.Lifes;
-            actLifes.text = currentLifes + "/" + 10;
+            actLifes.text = currentLifes + "/" + User.MaxLifes;
             actLifes.color = currentLifes == 0 ? Color.red : currentLifes <= 3 ? Color.yellow : Color.white;
         }
     }    

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 
 public class StartGameGUI : GUIMenu
 {
-    const int maxLifes = 10;
-    
     [Space(4.0f)]
     public Text lbl_title              = null;
     public Text lbl_description        = null;
@@ -411,7 +409,7 @@ public class StartGameGUI : GUIMenu
 
     /// <summary>
     /// Starts the mission: costs one fuel life unless premium fuel is owned, which refills lives to
-    /// maxLifes instead.
+    /// User.MaxLifes instead.
     /// </summary>
     private void Play()
     {
@@ -423,7 +421,7 @@ public class StartGameGUI : GUIMenu
         }
         else
         {
-            User.Lifes = maxLifes;
+            User.Lifes = User.MaxLifes;
         }
         
         // Saved before the game starts so the spent life persists even if the mission is quit.
@@ -1090,7 +1088,7 @@ public class StartGameGUI : GUIMenu
 
             TimeLabel.text = string.Format( "{0:00}:{1:00}", m, s );
             // The refill timer is hidden when lives are full.
-            TimeLabel.transform.parent.gameObject.SetActive( currentLifes != maxLifes );
+            TimeLabel.transform.parent.gameObject.SetActive( currentLifes != User.MaxLifes );
         }
         else if ( TimeLabel.transform.parent.gameObject.activeInHierarchy )
         {
@@ -1105,7 +1103,7 @@ public class StartGameGUI : GUIMenu
         else if( currentLifes != User.Lifes )
         {
             currentLifes = User.Lifes;
-            LifesLabel.text = currentLifes + "/" + maxLifes;
+            LifesLabel.text = currentLifes + "/" + User.MaxLifes;
             // Lives are shown red at zero, yellow at 1 to 3, white above.
             LifesLabel.color = currentLifes == 0 ? Color.red : ( currentLifes <= 3 ? Color.yellow : Color.white );
         }
