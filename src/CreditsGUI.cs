@@ -132,9 +132,9 @@ public class CreditsGUI : GUIPopup
 					}
 					else
 					{
-						foreach (string name2 in item.names)
+						foreach (string name in item.names)
 						{
-							text += name2;
+							text += name;
 							text += Environment.NewLine;
 						}
 					}
@@ -145,9 +145,9 @@ public class CreditsGUI : GUIPopup
 					// its names, and followed by a blank line to separate sections.
 					text = text + "<color=#FFDF2EFF>"+Localization.Localize(item.title)+"</color>";
 					text += Environment.NewLine;
-					foreach (string name3 in item.names)
+					foreach (string name in item.names)
 					{
-						text += name3;
+						text += name;
 						text += Environment.NewLine;
 					}
 					text += Environment.NewLine;
@@ -169,81 +169,19 @@ public class CreditsGUI : GUIPopup
 	private void InitList()
 	{
 		owncredits = new List<OwnGameCredits>();
-		List <OwnGameCredits> list = owncredits;
-		string empty = string.Empty;
-		List<string> list2 = new List<string>();
-		list2.Add("Dustoff II");
-		list.Add(new OwnGameCredits(empty, list2));
-		List <OwnGameCredits> list3 = owncredits;
-		string empty2 = string.Empty;
-		list2 = new List<string>();
-		list2.Add(string.Empty);
-		list3.Add(new OwnGameCredits(empty2, list2));
-		List <OwnGameCredits> list4 = owncredits;
-		string text = "CREDITS_Designed_developed_and_published_by";
-		list2 = new List<string>();
-		list2.Add("Zalderex");
-		list4.Add(new OwnGameCredits(text, list2));
-		List <OwnGameCredits> list5 = owncredits;
-		string text2 = "CREDITS_Producer";
-		list2 = new List<string>();
-		list2.Add("Alex Morgan");
-		list5.Add(new OwnGameCredits(text2, list2));
-		List <OwnGameCredits> list6 = owncredits;
-		string text3 = "CREDITS_Project_manager";
-		list2 = new List<string>();
-		list2.Add("Ben Carter");
-		list6.Add(new OwnGameCredits(text3, list2));
-		List <OwnGameCredits> list7 = owncredits;
-		string text4 = "CREDITS_Designer";
-		list2 = new List<string>();
-		list2.Add("Chris Dalton");
-		list7.Add(new OwnGameCredits(text4, list2));
-		List <OwnGameCredits> list8 = owncredits;
-		string text5 = "CREDITS_Programmers";
-		list2 = new List<string>();
-		list2.Add("Ben Carter");
-		list2.Add("Dan Ellis");
-		list2.Add("Evan Foster");
-		list2.Add("Frank Green");
-		list2.Add("Greg Hall");
-		list8.Add(new OwnGameCredits(text5, list2));
-		List <OwnGameCredits> list9 = owncredits;
-		string text6 = "CREDITS_Artists";
-		list2 = new List<string>();
-		list2.Add("Henry Irwin");
-		list2.Add("Ian James");
-		list2.Add("Jack Keller");
-		list2.Add("Kyle Lewis");
-		list9.Add(new OwnGameCredits(text6, list2));
-		List <OwnGameCredits> list10 = owncredits;
-		string text7 = "CREDITS_Sounds";
-		list2 = new List<string>();
-		list2.Add("Liam Moore");
-		list10.Add(new OwnGameCredits(text7, list2));
-		List <OwnGameCredits> list11 = owncredits;
-		string text8 = "CREDITS_QA";
-		list2 = new List<string>();
-		list2.Add("Mark Nolan");
-		list2.Add("Nick Owens");
-		list2.Add("Oscar Price");
-		list11.Add(new OwnGameCredits(text8, list2));
-		List <OwnGameCredits> list12 = owncredits;
-		string text9 = "CREDITS_Special_thanks";
-		list2 = new List<string>();
-		list2.Add("Paula Quinn");
-		list12.Add(new OwnGameCredits(text9, list2));
-		List <OwnGameCredits> list13 = owncredits;
-		string empty3 = string.Empty;
-		list2 = new List<string>();
-		list2.Add(string.Empty);
-		list13.Add(new OwnGameCredits(empty3, list2));
-		List <OwnGameCredits> list14 = owncredits;
-		string text10 = "END";
-		list2 = new List<string>();
-		list2.Add("Zalderex Games Ltd.");
-		list2.Add("All rights reserved. (c) 2016.");
-		list14.Add(new OwnGameCredits(text10, list2));
+		owncredits.Add(new OwnGameCredits(string.Empty, new List<string> { "Dustoff II" }));
+		owncredits.Add(new OwnGameCredits(string.Empty, new List<string> { string.Empty }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Designed_developed_and_published_by", new List<string> { "Zalderex" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Producer", new List<string> { "Alex Morgan" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Project_manager", new List<string> { "Ben Carter" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Designer", new List<string> { "Chris Dalton" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Programmers", new List<string> { "Ben Carter", "Dan Ellis", "Evan Foster", "Frank Green", "Greg Hall" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Artists", new List<string> { "Henry Irwin", "Ian James", "Jack Keller", "Kyle Lewis" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Sounds", new List<string> { "Liam Moore" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_QA", new List<string> { "Mark Nolan", "Nick Owens", "Oscar Price" }));
+		owncredits.Add(new OwnGameCredits("CREDITS_Special_thanks", new List<string> { "Paula Quinn" }));
+		owncredits.Add(new OwnGameCredits(string.Empty, new List<string> { string.Empty }));
+		owncredits.Add(new OwnGameCredits("END", new List<string> { "Zalderex Games Ltd.", "All rights reserved. (c) 2016." }));
 	}
 
 	/// <summary>
