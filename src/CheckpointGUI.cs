@@ -150,12 +150,12 @@ public class CheckpointGUI : GUIPopup
 
         if (PluginManager.iap != null)
         {
-            var checpoints = PluginManager.iap.GetIAPProduct(eIAP.Checkpoint);
-            if (checpoints != null)
+            var checkpoints = PluginManager.iap.GetIAPProduct(eIAP.Checkpoint);
+            if (checkpoints != null)
             {
                 // A currency string longer than one character gets a space, e.g. "USD 0.99", while
                 // a single symbol gives "$0.99".
-                buyAllCheckpointsPrice.text = checpoints.currency + (checpoints.currency.Length > 1 ? " " : String.Empty) + checpoints.price;
+                buyAllCheckpointsPrice.text = checkpoints.currency + (checkpoints.currency.Length > 1 ? " " : String.Empty) + checkpoints.price;
             }
             else
             {
@@ -203,7 +203,7 @@ public class CheckpointGUI : GUIPopup
 		// The label turns red when both pools together cannot cover the price. It stays black when
 		// checkpoints are unlocked.
 		lbl_cp_coin.color = User.coins + CGame.gameManager.CollectedCoins >= checkpointPrice  || User.HasIAP_UnlockCheckpoints ? Color.black : Color.red;
-		lbl_cp_coin.text = User.HasIAP_UnlockCheckpoints ? Localization.Localize("free") : ((int)checkpointPrice).ToString();
+		lbl_cp_coin.text = User.HasIAP_UnlockCheckpoints ? Localization.Localize("free") : checkpointPrice.ToString();
 
         btn_cp_video.gameObject.SetActive(!savedOnThisCheckpoint && !User.HasIAP_UnlockCheckpoints && !User.HasIAP_FreeSave);
 		btn_cp_free.gameObject.SetActive(!savedOnThisCheckpoint && (User.HasIAP_UnlockCheckpoints || User.HasIAP_FreeSave));
@@ -627,7 +627,7 @@ public class CheckpointGUI : GUIPopup
         {
             // Unlike the ammo and health purchases, this step moves all remaining collected coins
             // into User.coins. E.g. 150 collected and a price of 100 adds 50 to User.coins.
-            CGame.gameManager.CollectedCoins -= (int)checkpointPrice;
+            CGame.gameManager.CollectedCoins -= checkpointPrice;
             User.coins += CGame.gameManager.CollectedCoins;
             CGame.gameManager.CollectedCoins = 0;
             savedOnThisCheckpoint = true;

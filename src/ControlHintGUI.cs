@@ -47,7 +47,7 @@ public class ControlHintGUI : GUIPopup
 	void OnControlDifficulty()
 	{
 		SoundManager.Instance.PlayGUITap();
-		User.ControlDifficulty = (eControl)((int)(User.ControlDifficulty + 1));
+		User.ControlDifficulty = User.ControlDifficulty + 1;
 		if (User.ControlDifficulty == eControl.max)
 			User.ControlDifficulty = eControl.amateur;
 		User.Save(true);

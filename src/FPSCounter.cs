@@ -26,9 +26,9 @@ public class FPSCounter : MonoBehaviour
     {
         this.frames++;
         this.time += Time.deltaTime;
-        if ((double)this.time > (double)this.interval)
+        if (this.time > this.interval)
         {
-            this.fps = (float)this.frames / this.time;
+            this.fps = this.frames / this.time;
             this.time = 0f;
             this.frames = 0;
         }
@@ -36,6 +36,6 @@ public class FPSCounter : MonoBehaviour
 
     private void OnGUI()
     {
-        GUILayout.Label("FPS: " + this.fps, new GUILayoutOption[0]);
+        GUILayout.Label("FPS: " + this.fps);
     }
 }

@@ -82,23 +82,19 @@ public class GUILayer : MonoBehaviour {
 	}
 
 	protected Button GetNextUpButton(){
-		Button result = null;
-		return result;
+		return null;
 	}
 
 	protected Button GetNextDownButton(){
-		Button result = null;
-		return result;
+		return null;
 	}
 
 	protected Button GetNextLeftButton(){
-		Button result = null;
-		return result;
+		return null;
 	}
 
 	protected Button GetNextRightButton(){
-		Button result = null;
-		return result;
+		return null;
 	}
 
 	/// <summary>

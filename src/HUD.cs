@@ -443,8 +443,8 @@ public class HUD : GUIMenu
         lbl_carrying.SetAllDirty();
 
 
-        cargoEmpty.SetActive(heli_act == heli_max ? false : true);
-        cargoFull.SetActive(heli_act == heli_max ? true : false);
+        cargoEmpty.SetActive(heli_act != heli_max);
+        cargoFull.SetActive(heli_act == heli_max);
     }
 
     public void SetHeliMax(int value)

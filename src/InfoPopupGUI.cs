@@ -4,15 +4,12 @@ using System.Collections.Generic;
 
 public class InfoPopupGUI : GUIPopup
 {
-	public UnityEngine.UI.Button btn_ok;
+	public Button btn_ok;
 	
-	public UnityEngine.UI.Text lbl_text	;
-	public UnityEngine.UI.Text lbl_title;
+	public Text lbl_text	;
+	public Text lbl_title;
 	
 	private string _text;
-	
-	public InfoPopupGUI()
-	{}
 	
 	public void Init(string text)
 	{	

@@ -108,7 +108,7 @@ public class MissionCompletedGUI : GUIPopup
 			UnlockName.text = UnLockedText[index];
 		}
 
-		User.IsJustLevelUp = ( helicopterInfo != null || weaponInfo != null ) ? true : false;
+		User.IsJustLevelUp = helicopterInfo != null || weaponInfo != null;
 		
 		reward.text = "0";
 		targetCoins = _result.coins;
@@ -254,7 +254,7 @@ public class MissionCompletedGUI : GUIPopup
 		// One extra reward is registered here, and the count-up target becomes twice the reward to
 		// show the total.
 		targetCoins = _result.coins*2;
-		User.RegisterCoin( (int)_result.coins);
+		User.RegisterCoin(_result.coins);
 		User.watchingvideo = false;
 		User.Save(true);
 		btn_double.gameObject.SetActive(false);

@@ -164,7 +164,7 @@ public class PauseGUI : GUIPopup
         {
             // FindObjectsOfTypeAll also returns inactive objects and assets, so tuts[0] may not be
             // the one that is running.
-            Tutorial[] tuts = Resources.FindObjectsOfTypeAll<Tutorial>() as Tutorial[];
+            Tutorial[] tuts = Resources.FindObjectsOfTypeAll<Tutorial>();
             if(tuts.Length > 0)
             {
                 switch(tuts[0].currentState)

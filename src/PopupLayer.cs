@@ -32,7 +32,7 @@ public class PopupLayer : MonoBehaviour {
 	public DialogGUI dialogGUI;
 	public OutOfFuelGUI outOfFuelGUI;
 	ShopPopupGUI shopPopupGUI;
-	MissionDetailsGUI mssionDetailsGUI;
+	MissionDetailsGUI missionDetailsGUI;
 	public CheckpointGUI checkpointGUI;
 	CheckpointGUI checkpointGUIInstance;
 	MissionCompletedGUI missionCompletedGUIInstance;
@@ -232,23 +232,23 @@ public class PopupLayer : MonoBehaviour {
 		{
 			return;
 		}
-		if(mssionDetailsGUI)
+		if(missionDetailsGUI)
 		{
 			return;
 		}
 		CloseMissionDetailsGUI();
 		HideMenuGUIs();
-		mssionDetailsGUI = Instantiate(p_MissionDetailsGUI) as MissionDetailsGUI;
-		mssionDetailsGUI.transform.SetParent(transform);
-		mssionDetailsGUI.Init(level);
+		missionDetailsGUI = Instantiate(p_MissionDetailsGUI) as MissionDetailsGUI;
+		missionDetailsGUI.transform.SetParent(transform);
+		missionDetailsGUI.Init(level);
 	}
 
 	public void CloseMissionDetailsGUI()
 	{
-		if (mssionDetailsGUI!=null) {
-			Destroy(mssionDetailsGUI.gameObject);
+		if (missionDetailsGUI!=null) {
+			Destroy(missionDetailsGUI.gameObject);
 		}
-		mssionDetailsGUI=null;
+		missionDetailsGUI=null;
 		// Until the tutorial flag is 1 the main menu is shown again as well, since it may not be
 		// up yet.
 		if(PlayerPrefs.GetInt("TUTORIAL_PLAYED", 0) == 1){

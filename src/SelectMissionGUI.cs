@@ -56,7 +56,7 @@ public class SelectMissionGUI : GUIMenu {
 	
 	void InitMissions() {
 		selectMissionItemGUIs.Clear();
-		selectMissionItemGUIs.AddRange((SelectMissionItemGUI[])gameObject.GetComponentsInChildren<SelectMissionItemGUI>());
+		selectMissionItemGUIs.AddRange(gameObject.GetComponentsInChildren<SelectMissionItemGUI>());
 		for( int i=0; i<selectMissionItemGUIs.Count; i++) {
 			Mission m = GameSettings.GetMission(i+1);
 			// Items without a mission are logged and left uninitialised.

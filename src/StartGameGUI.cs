@@ -559,7 +559,7 @@ public class StartGameGUI : GUIMenu
         Vector2 size = WeaponPickerHolder.sizeDelta;
         // Card heights are summed so the scroll content fits the visible cards exactly; e.g. 4
         // valid cards give a content height of 408.
-        size.y = (float)validEntries * 102f;	// 102 == unscaled cell size
+        size.y = validEntries * 102f;	// 102 == unscaled cell size
         WeaponPickerHolder.sizeDelta = size;
         
         WeaponPicker.SetActive( true );
@@ -1181,7 +1181,7 @@ public class StartGameGUI : GUIMenu
     /// Builds a mission type string on a new line, adding an extra type for some fixed displayed
     /// mission numbers.
     /// </summary>
-    private string MissionTYpe()
+    private string MissionType()
     {
         int rest = CGame.gameManager.mission.Level - 1;
         

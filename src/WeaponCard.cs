@@ -205,9 +205,9 @@ public class WeaponCard : MonoBehaviour
         // Bars are scaled against fixed maximums of 200 ammo, 15 fire rate and 150 damage. For
         // example, 100 ammo fills half the bar; values above the maximum do not fill it any
         // further.
-        Ammo.fillAmount = (float)info.Ammo / 200.0f;
-        FireRate.fillAmount = (float)info.GUI_FireRate / 15.0f;
-        Damage.fillAmount = (float)info.GUI_Damage / 150.0f;
+        Ammo.fillAmount = info.Ammo / 200.0f;
+        FireRate.fillAmount = info.GUI_FireRate / 15.0f;
+        Damage.fillAmount = info.GUI_Damage / 150.0f;
 
 
     }
