@@ -52,7 +52,7 @@ public class UserAnalytics : MonoBehaviour {
 
     private static Dictionary<string, string> temp = new Dictionary<string, string>();
 
-    private static int initialnumberofmissions = 31;
+    private static int initialnumberofmissions = CGame.LEVELCOUNT;
     private static int numberofmissions = 32;
 
     //Mission Dependent Analytics
@@ -114,28 +114,28 @@ public class UserAnalytics : MonoBehaviour {
     {
         LoadAnalytics();
 
-        SessionStarted = FindValue(4);
-        SessionsOneDay = Convert.ToInt32(FindValue(6));
-        TotalSessionNumber = Convert.ToInt32(FindValue(7));
-        MissionPlayTime = FindValue(8);
-        TotalMissionsPlayed = Convert.ToInt32(FindValue(9));
-        FinishedGame = Convert.ToInt32(FindValue(10));
-        TimesDustoff1Pressed = Convert.ToInt32(FindValue(11));
-        AfterHowManySession = Convert.ToInt32(FindValue(12));
-        AfterHowManyMission = Convert.ToInt32(FindValue(13));
-        ShopVisitedTimes = Convert.ToInt32(FindValue(14));
-        SessionsSinceLastVisit = Convert.ToInt32(FindValue(15));
-        MissionsSinceLastVisit = Convert.ToInt32(FindValue(16));
-        TotalPurchase = Convert.ToInt32(FindValue(17));
-        BoughtCoinPack1 = Convert.ToInt32(FindValue(18));
-        BoughtCoinPack2 = Convert.ToInt32(FindValue(19));
-        BoughtCoinPack3 = Convert.ToInt32(FindValue(20));
-        BoughtCoinPack4 = Convert.ToInt32(FindValue(21));
-        SessionsSinceLastPurchase = Convert.ToInt32(FindValue(22));
-        MissionsSinceLastPurchase = Convert.ToInt32(FindValue(23));
-        TotalFuelPurchase = Convert.ToInt32(FindValue(24));
-        SessionsSinceFuelBought = Convert.ToInt32(FindValue(25));
-        MissionsSinceFuelBought = Convert.ToInt32(FindValue(26));
+        SessionStarted = FindValue((int)UserAnalyticsNames.SessionStarted);
+        SessionsOneDay = Convert.ToInt32(FindValue((int)UserAnalyticsNames.SessionsOneDay));
+        TotalSessionNumber = Convert.ToInt32(FindValue((int)UserAnalyticsNames.TotalSessionNumber));
+        MissionPlayTime = FindValue((int)UserAnalyticsNames.MissionPlayTime);
+        TotalMissionsPlayed = Convert.ToInt32(FindValue((int)UserAnalyticsNames.TotalMissionsPlayed));
+        FinishedGame = Convert.ToInt32(FindValue((int)UserAnalyticsNames.FinishedGame));
+        TimesDustoff1Pressed = Convert.ToInt32(FindValue((int)UserAnalyticsNames.TimesDustoff1Pressed));
+        AfterHowManySession = Convert.ToInt32(FindValue((int)UserAnalyticsNames.AfterHowManySession));
+        AfterHowManyMission = Convert.ToInt32(FindValue((int)UserAnalyticsNames.AfterHowManyMission));
+        ShopVisitedTimes = Convert.ToInt32(FindValue((int)UserAnalyticsNames.ShopVisitedTimes));
+        SessionsSinceLastVisit = Convert.ToInt32(FindValue((int)UserAnalyticsNames.SessionsSinceLastVisit));
+        MissionsSinceLastVisit = Convert.ToInt32(FindValue((int)UserAnalyticsNames.MissionsSinceLastVisit));
+        TotalPurchase = Convert.ToInt32(FindValue((int)UserAnalyticsNames.TotalPurchase));
+        BoughtCoinPack1 = Convert.ToInt32(FindValue((int)UserAnalyticsNames.BoughtCoinPack1));
+        BoughtCoinPack2 = Convert.ToInt32(FindValue((int)UserAnalyticsNames.BoughtCoinPack2));
+        BoughtCoinPack3 = Convert.ToInt32(FindValue((int)UserAnalyticsNames.BoughtCoinPack3));
+        BoughtCoinPack4 = Convert.ToInt32(FindValue((int)UserAnalyticsNames.BoughtCoinPack4));
+        SessionsSinceLastPurchase = Convert.ToInt32(FindValue((int)UserAnalyticsNames.SessionsSinceLastPurchase));
+        MissionsSinceLastPurchase = Convert.ToInt32(FindValue((int)UserAnalyticsNames.MissionsSinceLastPurchase));
+        TotalFuelPurchase = Convert.ToInt32(FindValue((int)UserAnalyticsNames.TotalFuelPurchase));
+        SessionsSinceFuelBought = Convert.ToInt32(FindValue((int)UserAnalyticsNames.SessionsSinceFuelBought));
+        MissionsSinceFuelBought = Convert.ToInt32(FindValue((int)UserAnalyticsNames.MissionsSinceFuelBought));
 
 
 
@@ -172,10 +172,10 @@ public class UserAnalytics : MonoBehaviour {
         operatingSystem = SystemInfo.operatingSystem;
         systemLanguage = Application.systemLanguage.ToString();
 
-        userAnalytics[0] = UserAnalytics.firststartedDate.ToString();
-        userAnalytics[1] = deviceModel.ToString();
-        userAnalytics[2] = operatingSystem.ToString();
-        userAnalytics[3] = systemLanguage.ToString();
+        userAnalytics[(int)UserAnalyticsNames.firststartedDate] = UserAnalytics.firststartedDate.ToString();
+        userAnalytics[(int)UserAnalyticsNames.deviceModel] = deviceModel;
+        userAnalytics[(int)UserAnalyticsNames.operatingSystem] = operatingSystem;
+        userAnalytics[(int)UserAnalyticsNames.systemLanguage] = systemLanguage;
 
         temp.Clear();
         temp.Add("FirstStartedDate", firststartedDate.ToString());
@@ -711,29 +711,29 @@ public class UserAnalytics : MonoBehaviour {
     //This will be the analytics workhorse
     private static void RefreshUserAnalytics()
     {
-        userAnalytics[4] = SessionStarted.ToString();
-        userAnalytics[5] = InActiveTime.ToString();
-        userAnalytics[6] = SessionsOneDay.ToString();
-        userAnalytics[7] = TotalSessionNumber.ToString();
-        userAnalytics[8] = MissionPlayTime.ToString();
-        userAnalytics[9] = TotalMissionsPlayed.ToString();
-        userAnalytics[10] = FinishedGame.ToString();
-        userAnalytics[11] = TimesDustoff1Pressed.ToString();
-        userAnalytics[12] = AfterHowManySession.ToString();
-        userAnalytics[13] = AfterHowManyMission.ToString();
-        userAnalytics[14] = ShopVisitedTimes.ToString();
-        userAnalytics[15] = SessionsSinceLastVisit.ToString();
-        userAnalytics[16] = MissionsSinceLastVisit.ToString();
-        userAnalytics[17] = TotalPurchase.ToString();
-        userAnalytics[18] = BoughtCoinPack1.ToString();
-        userAnalytics[19] = BoughtCoinPack2.ToString();
-        userAnalytics[20] = BoughtCoinPack3.ToString();
-        userAnalytics[21] = BoughtCoinPack4.ToString();
-        userAnalytics[22] = SessionsSinceLastPurchase.ToString();
-        userAnalytics[23] = MissionsSinceLastPurchase.ToString();
-        userAnalytics[24] = TotalFuelPurchase.ToString();
-        userAnalytics[25] = SessionsSinceFuelBought.ToString();
-        userAnalytics[26] = MissionsSinceFuelBought.ToString();
+        userAnalytics[(int)UserAnalyticsNames.SessionStarted] = SessionStarted.ToString();
+        userAnalytics[(int)UserAnalyticsNames.InActiveTime] = InActiveTime.ToString();
+        userAnalytics[(int)UserAnalyticsNames.SessionsOneDay] = SessionsOneDay.ToString();
+        userAnalytics[(int)UserAnalyticsNames.TotalSessionNumber] = TotalSessionNumber.ToString();
+        userAnalytics[(int)UserAnalyticsNames.MissionPlayTime] = MissionPlayTime.ToString();
+        userAnalytics[(int)UserAnalyticsNames.TotalMissionsPlayed] = TotalMissionsPlayed.ToString();
+        userAnalytics[(int)UserAnalyticsNames.FinishedGame] = FinishedGame.ToString();
+        userAnalytics[(int)UserAnalyticsNames.TimesDustoff1Pressed] = TimesDustoff1Pressed.ToString();
+        userAnalytics[(int)UserAnalyticsNames.AfterHowManySession] = AfterHowManySession.ToString();
+        userAnalytics[(int)UserAnalyticsNames.AfterHowManyMission] = AfterHowManyMission.ToString();
+        userAnalytics[(int)UserAnalyticsNames.ShopVisitedTimes] = ShopVisitedTimes.ToString();
+        userAnalytics[(int)UserAnalyticsNames.SessionsSinceLastVisit] = SessionsSinceLastVisit.ToString();
+        userAnalytics[(int)UserAnalyticsNames.MissionsSinceLastVisit] = MissionsSinceLastVisit.ToString();
+        userAnalytics[(int)UserAnalyticsNames.TotalPurchase] = TotalPurchase.ToString();
+        userAnalytics[(int)UserAnalyticsNames.BoughtCoinPack1] = BoughtCoinPack1.ToString();
+        userAnalytics[(int)UserAnalyticsNames.BoughtCoinPack2] = BoughtCoinPack2.ToString();
+        userAnalytics[(int)UserAnalyticsNames.BoughtCoinPack3] = BoughtCoinPack3.ToString();
+        userAnalytics[(int)UserAnalyticsNames.BoughtCoinPack4] = BoughtCoinPack4.ToString();
+        userAnalytics[(int)UserAnalyticsNames.SessionsSinceLastPurchase] = SessionsSinceLastPurchase.ToString();
+        userAnalytics[(int)UserAnalyticsNames.MissionsSinceLastPurchase] = MissionsSinceLastPurchase.ToString();
+        userAnalytics[(int)UserAnalyticsNames.TotalFuelPurchase] = TotalFuelPurchase.ToString();
+        userAnalytics[(int)UserAnalyticsNames.SessionsSinceFuelBought] = SessionsSinceFuelBought.ToString();
+        userAnalytics[(int)UserAnalyticsNames.MissionsSinceFuelBought] = MissionsSinceFuelBought.ToString();
 
         
 
@@ -750,7 +750,7 @@ public class UserAnalytics : MonoBehaviour {
     private static void ResetAnalytics()
     {
         userAnalytics.Clear();
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < (int)UserAnalyticsNames.MAX; i++)
         {
             userAnalytics.Add("0");
         }
@@ -817,7 +817,7 @@ public class UserAnalytics : MonoBehaviour {
     {
 
         userAnalytics.Clear();
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < (int)UserAnalyticsNames.MAX; i++)
         {
             userAnalytics.Add(string.Empty);
         }
@@ -833,7 +833,7 @@ public class UserAnalytics : MonoBehaviour {
 
                 foreach (object o in ul)
                 {
-                    if (i < 31)
+                    if (i < (int)UserAnalyticsNames.MAX)
                     {
                         userAnalytics[i] = o.ToString();
                         
