@@ -90,7 +90,7 @@ public class LocalNotification : MonoBehaviour
     long GetNotificationTime()
     {
         long sec = 0;
-        int undone = 10 - User.Lifes;
+        int undone = User.MaxLifes - User.Lifes;
         if (undone > 0)
         {
             undone--;

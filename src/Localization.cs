@@ -106,7 +106,7 @@ public class Localization : MonoBehaviour
                     }
                 default:
                     {
-                        automaticLanguageId = 0;
+                        automaticLanguageId = (int)Language.eLanguage.English;
                         break;
                     }
             }
@@ -117,7 +117,7 @@ public class Localization : MonoBehaviour
         Language candidateLanguage = GetLanguage((Language.eLanguage)automaticLanguageId);
         if (candidateLanguage == null || !candidateLanguage.Enabled)
         {
-            automaticLanguageId = 0;
+            automaticLanguageId = (int)Language.eLanguage.English;
         }
         
         PlayerPrefs.SetInt("Lang", automaticLanguageId);
@@ -171,8 +171,8 @@ public class Localization : MonoBehaviour
     {
         while (true)
         {
-            currentLanguageId = (Language.eLanguage)((int)currentLanguageId + 1);
-            if ((int)currentLanguageId >= 11)
+            currentLanguageId = currentLanguageId + 1;
+            if (currentLanguageId >= Language.eLanguage.MAX)
             {
                 currentLanguageId = Language.eLanguage.English;
             }

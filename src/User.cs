@@ -435,7 +435,7 @@ public class User
 	public static bool IsAllMissionCompleted()
 	{
 		// Finishing is judged by ActLevel alone: reaching 31 counts as all missions done.
-		return ActLevel >= 31;
+		return ActLevel >= CGame.LEVELCOUNT;
 	}
 
   public static List<DogtagData> dogtagData = new List<DogtagData>() ;
@@ -495,7 +495,7 @@ public class User
 			allcheckpoints.Add(false);
 		}
 		playerprefsvalues.Clear();
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < (int)ePlayerPrefsValueNames.max; i++)
 		{
 			playerprefsvalues.Add(0);
 		}
@@ -541,7 +541,7 @@ public class User
 		allcheckpoints.Clear();
 		dogtagData.Clear();
 		playerprefsvalues.Clear();
-		for (int i = 0; i < 12; i++)
+		for (int i = 0; i < (int)ePlayerPrefsValueNames.max; i++)
 		{
 			playerprefsvalues.Add(0);
 		}
@@ -560,7 +560,7 @@ public class User
 		{
 			LastLevelPlayed = 2;
 		}
-		if ((int)ActHelicopterType == 0)
+		if (ActHelicopterType == HelicopterInfo.eType.None)
 		{
 			ActHelicopterType = HelicopterInfo.eType.Sokol;
 		}
@@ -846,11 +846,11 @@ public class User
   private static void LoadPlayerPrefs()
   {
     playerprefsvalues.Clear();
-    for (int i = 0; i < 12; i++)
+    for (int i = 0; i < (int)ePlayerPrefsValueNames.max; i++)
     {
       playerprefsvalues.Add(0);
     }
-    for (int i = 0; i < 12; i++)
+    for (int i = 0; i < (int)ePlayerPrefsValueNames.max; i++)
     {
       Logger.Log("loading " + Enum.GetName(typeof(ePlayerPrefsValueNames), (ePlayerPrefsValueNames)i) + " " + playerprefsvalues[i]);
       playerprefsvalues[i] = (PlayerPrefs.GetInt(Enum.GetName(typeof(ePlayerPrefsValueNames), (ePlayerPrefsValueNames)i), 0));
@@ -985,7 +985,7 @@ public class User
 
   private static void SavePlayerPrefs()
   {
-    for (int i = 0; i < 12; i++)
+    for (int i = 0; i < (int)ePlayerPrefsValueNames.max; i++)
     {
       Logger.Log("saving " + Enum.GetName(typeof(ePlayerPrefsValueNames), (ePlayerPrefsValueNames)i) + " " + playerprefsvalues[i]);
       PlayerPrefs.SetInt(Enum.GetName(typeof(ePlayerPrefsValueNames), (ePlayerPrefsValueNames)i), playerprefsvalues[i]);
