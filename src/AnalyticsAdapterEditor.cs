@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 public class AnalyticsAdapterEditor : IAnalyticsAdapter {
-	private bool initied;
+	private bool initialized;
 
 	public AnalyticsAdapterEditor() {}
 
@@ -18,8 +18,7 @@ public class AnalyticsAdapterEditor : IAnalyticsAdapter {
 		// Unsubscribing once online keeps later connection events from re-running Init.
 		PluginManager.OnConnectionOpened -= Init;
 
-		initied = true;
-		return;
+		initialized = true;
 	}
 	
 	public override void PageView(ePageView p) {

@@ -3,7 +3,7 @@ using Prime31;
 
 public class AnalyticsAdapterFacebook : IAnalyticsAdapter {
 
-	private bool initied;
+	private bool initialized;
 
 	public AnalyticsAdapterFacebook() {}
 
@@ -26,7 +26,7 @@ public class AnalyticsAdapterFacebook : IAnalyticsAdapter {
 		FacebookAndroid.init(true);
 		// Login behavior is set after init and limited to SSO_Only.
 		FacebookAndroid.setSessionLoginBehavior(FacebookSessionLoginBehavior.SSO_Only);
-		initied = true;
+		initialized = true;
 	}
 	
 	/// <summary>
@@ -45,7 +45,7 @@ public class AnalyticsAdapterFacebook : IAnalyticsAdapter {
 	
 		if(par != null) {
 			foreach(KeyValuePair<string, string> kvp in par) {
-				Logger.Log("Figyelni: trackevent " + kvp.Key.ToString() + " " + kvp.Value.ToString());
+				Logger.Log("Figyelni: trackevent " + kvp.Key + " " + kvp.Value);
 				d.Add(kvp.Key, kvp.Value);
 			}
 		}

@@ -2479,7 +2479,7 @@ public class GameManager : SaveableObject
     {
         hud.SetHeliAct(onHeli);
         CGame.cameraManager.ResetTarget();
-        SoundManager.Instance.PlayGUISoilderPickUp();
+        SoundManager.Instance.PlayGUISoldierPickUp();
         // The first soldier or cargo on board moves the music to the combat value. Unloading the
         // last one in SoldierSaved or CargoSaved brings it back to 1.
         if (onHeli == 1 && audio_music_param != null)

@@ -97,11 +97,9 @@ public class Language{
 				return Localization.Instance.defaultLanguage.GetWord( key );
 			}
 			else {
-				string localizationWord = "";
 				// Turns the literal sequence backslash-n into a real newline, and removes the
 				// space after an inverted exclamation mark.
-				localizationWord = localizationWord + "" + dict_fast[ key ].val.Replace( "\\n","\n" ).Replace( "¡ ","¡" );
-				return localizationWord;
+				return dict_fast[ key ].val.Replace( "\\n","\n" ).Replace( "¡ ","¡" );
 			}
 		}
 		else

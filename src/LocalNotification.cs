@@ -9,7 +9,7 @@ public class LocalNotification : MonoBehaviour
     {
         get
         {
-            return PlayerPrefs.GetInt("UserWantsNotif", 0) == 1 ? true : false;
+            return PlayerPrefs.GetInt("UserWantsNotif", 0) == 1;
         }
         set
         {

@@ -210,10 +210,7 @@ public class Localization : MonoBehaviour
 
         if (Localization.Instance.currentLanguage.GetWord(key) != string.Empty)
         {
-            string result = string.Empty;
-            result += string.Empty + Localization.Instance.currentLanguage.GetWord(key);
-
-            return result;
+            return Localization.Instance.currentLanguage.GetWord(key);
         }
         else
         {

@@ -286,18 +286,18 @@ public class SoundManager : MonoBehaviour
 		{
 			ATTRIBUTES_3D attributes = RuntimeUtils.To3DAttributes(parent.position);
 			@event.set3DAttributes(attributes);
-			ParameterInstance eventInstance = null;
-			ParameterInstance eventInstance2 = null;
-			ParameterInstance eventInstance3 = null;
-			@event.getParameter("Explosion", out eventInstance);
-			@event.getParameter("Distance", out eventInstance2);
-			@event.getParameter("Reverb", out eventInstance3);
-			eventInstance.setValue(pExplosion);
-			float a = Vector3.Distance(parent.position, CGame.mainCamera.transform.position);
-			eventInstance2.setValue(Mathf.Clamp(a, 0f, 20f));
-			if (eventInstance3 != null)
+			ParameterInstance explosionParam;
+			ParameterInstance distanceParam;
+			ParameterInstance reverbParam;
+			@event.getParameter("Explosion", out explosionParam);
+			@event.getParameter("Distance", out distanceParam);
+			@event.getParameter("Reverb", out reverbParam);
+			explosionParam.setValue(pExplosion);
+			float distance = Vector3.Distance(parent.position, CGame.mainCamera.transform.position);
+			distanceParam.setValue(Mathf.Clamp(distance, 0f, 20f));
+			if (reverbParam != null)
 			{
-				eventInstance3.setValue((CGame.gameManager != null && CGame.gameManager.isInCave) ? 1 : 0);
+				reverbParam.setValue((CGame.gameManager != null && CGame.gameManager.isInCave) ? 1 : 0);
 			}
 			@event.start();
 			// Release right after start lets FMOD free the instance once it finishes playing. The
@@ -311,9 +311,9 @@ public class SoundManager : MonoBehaviour
 		EventInstance @event = Instance.GetEvent(eSoundType.MilitaryRadio);
 		if (@event != null)
 		{
-			ParameterInstance eventInstance = null;
-			@event.getParameter("RadioEvent", out eventInstance);
-			eventInstance.setValue(pParam);
+			ParameterInstance radioParam;
+			@event.getParameter("RadioEvent", out radioParam);
+			radioParam.setValue(pParam);
 			@event.start();
 			@event.release();
 		}
@@ -349,7 +349,7 @@ public class SoundManager : MonoBehaviour
 		PlayGUISound(11f);
 	}
 
-	public void PlayGUISoilderPickUp()
+	public void PlayGUISoldierPickUp()
 	{
 		PlayGUISound(17f);
 	}
@@ -363,9 +363,9 @@ public class SoundManager : MonoBehaviour
 		EventInstance @event = Instance.GetEvent(eSoundType.GUI);
 		if (@event != null)
 		{
-			ParameterInstance eventInstance = null;
-			@event.getParameter("GUI_Event", out eventInstance);
-			eventInstance.setValue(pParam);
+			ParameterInstance guiParam;
+			@event.getParameter("GUI_Event", out guiParam);
+			guiParam.setValue(pParam);
 			@event.set3DAttributes(RuntimeUtils.To3DAttributes(CGame.mainCamera.transform.position));
 			@event.start();
 			@event.release();
@@ -380,7 +380,7 @@ public class SoundManager : MonoBehaviour
 		{
 			return;
 		}
-		if (!(soldierTimeout <= 0f))
+		if (soldierTimeout > 0f)
 		{
 			return;
 		}
@@ -400,7 +400,7 @@ public class SoundManager : MonoBehaviour
 		{
 			return;
 		}
-		if (!(soldierTimeout <= 0f))
+		if (soldierTimeout > 0f)
 		{
 			return;
 		}
@@ -420,7 +420,7 @@ public class SoundManager : MonoBehaviour
 		{
 			return;
 		}
-		if (!(soldierTimeout <= 0f))
+		if (soldierTimeout > 0f)
 		{
 			return;
 		}
@@ -440,7 +440,7 @@ public class SoundManager : MonoBehaviour
 		{
 			return;
 		}
-		if (!(soldierTimeout <= 0f))
+		if (soldierTimeout > 0f)
 		{
 			return;
 		}
@@ -466,7 +466,7 @@ public class SoundManager : MonoBehaviour
 		{
 			return;
 		}
-		if (!(soldierTimeout <= 0f))
+		if (soldierTimeout > 0f)
 		{
 			return;
 		}
@@ -488,11 +488,11 @@ public class SoundManager : MonoBehaviour
 			@event.start();
 			@event.release();
 		}
-		EventInstance event2 = Instance.GetEvent(eSoundType.Incoming);
-		if (event2 != null)
+		EventInstance incoming = Instance.GetEvent(eSoundType.Incoming);
+		if (incoming != null)
 		{
-			event2.start();
-			event2.release();
+			incoming.start();
+			incoming.release();
 		}
 	}
 
@@ -523,14 +523,14 @@ public class SoundManager : MonoBehaviour
 	public bool IsPlayingHPLow()
 	{
 		FMOD.Studio.PLAYBACK_STATE pbState;
-		return audio_hp_low != null && audio_hp_low.getPlaybackState(out pbState) == 0 && pbState != FMOD.Studio.PLAYBACK_STATE.STOPPED;
+		return audio_hp_low != null && audio_hp_low.getPlaybackState(out pbState) == RESULT.OK && pbState != FMOD.Studio.PLAYBACK_STATE.STOPPED;
 	}
 
 	public void PlayOutOfAmmo()
 	{
 		// The cue can restart only once the 3 second timeout has run out. The same instance is
 		// reused across plays and is never released here.
-		if (!(outofammotimeout > 0f))
+		if (outofammotimeout <= 0f)
 		{
 			outofammotimeout = 3f;
 			if (audio_no_ammo == null)
@@ -553,7 +553,7 @@ public class SoundManager : MonoBehaviour
 		if (audio_no_ammo != null)
 		{
 			RESULT playbackState = audio_no_ammo.getPlaybackState(out pbState);
-			if (playbackState != 0)
+			if (playbackState != RESULT.OK)
 			{
 				return false;
 			}

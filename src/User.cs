@@ -311,7 +311,7 @@ public class User
 
 	public static bool UsesSocial
 	{
-		get { return (PlayerPrefs.GetInt("UsesSocial",0) == 0) ? false : true; }
+		get { return PlayerPrefs.GetInt("UsesSocial",0) != 0; }
 		set { PlayerPrefs.SetInt("UsesSocial",value ? 1 : 0); PlayerPrefs.Save(); }
 	}
 
@@ -811,7 +811,7 @@ public class User
 		ArrayList rewards = new ArrayList();
 		foreach (int reward in Missionrewards)
 		{
-			rewards.Add(((float)reward).ToString());
+			rewards.Add(reward.ToString());
 		}
 		data["MR"] = rewards;
 
@@ -866,34 +866,32 @@ public class User
   {
     int result = 0;
     int starresult = 0;
-    List<int> loadheli = new List<int>();
+    List<int> loadints = new List<int>();
     List<bool> loadcp = new List<bool>();
-    loadheli.Clear();
-		loadcp.Clear();
 
 		if (index == 1 || index == 2 || index == 4)
 		{
 			if (temp[name] != null)
 			{
-				ArrayList heliarray = temp[name] as ArrayList;
-				if (heliarray != null)
+				ArrayList intarray = temp[name] as ArrayList;
+				if (intarray != null)
 				{
-					foreach (object heli in heliarray)
+					foreach (object item in intarray)
 					{
-						loadheli.Add(Int32.Parse(heli.ToString()));
+						loadints.Add(Int32.Parse(item.ToString()));
 					}
 				}
 			}
-			result = loadheli.Count;
+			result = loadints.Count;
 		}
 		if (index == 4)
 		{
-			for (int i = 0; i < loadheli.Count; i++)
+			for (int i = 0; i < loadints.Count; i++)
 			{
 				int val = 0;
-				val += ((loadheli[i] & 0x01) == 0x01) ? 1 : 0;
-				val += ((loadheli[i] & 0x02) == 0x02) ? 1 : 0;
-				val += ((loadheli[i] & 0x04) == 0x04) ? 1 : 0;
+				val += ((loadints[i] & 0x01) == 0x01) ? 1 : 0;
+				val += ((loadints[i] & 0x02) == 0x02) ? 1 : 0;
+				val += ((loadints[i] & 0x04) == 0x04) ? 1 : 0;
 				starresult += val;
 			}
 			result = starresult;
@@ -912,7 +910,7 @@ public class User
 				}
 				foreach (bool cp in loadcp)
 				{
-					if (cp == true)
+					if (cp)
 					{
 						result++;
 					}
@@ -924,10 +922,10 @@ public class User
     {
       switch (index)
       {
-        case 1:  OwnedHelicopters.Clear(); OwnedHelicopters = loadheli; break;
-        case 2:  OwnedWeapons.Clear(); OwnedWeapons = loadheli; break;
+        case 1:  OwnedHelicopters.Clear(); OwnedHelicopters = loadints; break;
+        case 2:  OwnedWeapons.Clear(); OwnedWeapons = loadints; break;
         case 3:  allcheckpoints.Clear(); allcheckpoints = loadcp; break;
-        case 4:  Missionrewards.Clear(); Missionrewards = loadheli; break;
+        case 4:  Missionrewards.Clear(); Missionrewards = loadints; break;
         default: break;
       }
       return 0;

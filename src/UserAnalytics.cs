@@ -162,9 +162,7 @@ public class UserAnalytics : MonoBehaviour {
 
     private static void CheckFirstTimeRun()
     {
-        DateTime firststartedDate;
-        firststartedDate = new DateTime();
-        firststartedDate = DateTime.Now;
+        DateTime firststartedDate = DateTime.Now;
 
         UserAnalytics.firststartedDate = firststartedDate.Ticks;
 
@@ -473,23 +471,23 @@ public class UserAnalytics : MonoBehaviour {
             temp.Add("TotalMissionPlayTime", MissionPlayTime.ToString());
 
 
-            long vidoeadammo = 0;
-            long vidoeadhealth = 0;
-            long vidoeadheckpoint = 0;
+            long videoadammo = 0;
+            long videoadhealth = 0;
+            long videoadcheckpoint = 0;
 
             //Summing up all the videoads watched
             for (int i = 0; i < numberofmissions; i++)
             {
 
-                vidoeadammo += GetMissionVideoAds(i, 1);
-                vidoeadhealth += GetMissionVideoAds(i, 2);
-                vidoeadheckpoint += GetMissionVideoAds(i, 3);
-                vidoeadheckpoint += GetMissionVideoAds(i, 4);
+                videoadammo += GetMissionVideoAds(i, 1);
+                videoadhealth += GetMissionVideoAds(i, 2);
+                videoadcheckpoint += GetMissionVideoAds(i, 3);
+                videoadcheckpoint += GetMissionVideoAds(i, 4);
             }
 
-            temp.Add("VideoAdSeenAmmo", vidoeadammo.ToString());
-            temp.Add("VideoAdSeenHealth", vidoeadhealth.ToString());
-            temp.Add("VideoAdSeenCheckpoint", vidoeadheckpoint.ToString());
+            temp.Add("VideoAdSeenAmmo", videoadammo.ToString());
+            temp.Add("VideoAdSeenHealth", videoadhealth.ToString());
+            temp.Add("VideoAdSeenCheckpoint", videoadcheckpoint.ToString());
             temp.Add("Coin", User.coins.ToString());
 
             ReportEvent(eEvent.FinishedInitialGame, temp);
@@ -808,9 +806,6 @@ public class UserAnalytics : MonoBehaviour {
         LoadFromHashtable(jsonObject);
 
 
-        return;
-
-
     }
 
     private static void LoadFromHashtable(Hashtable ht)
@@ -996,7 +991,7 @@ public class UserAnalytics : MonoBehaviour {
 
         foreach (string s in userAnalytics)
         {
-            ul.Add(s.ToString());
+            ul.Add(s);
         }
 
         ht["UAS"] = ul;
