@@ -218,7 +218,7 @@ public class CGame : MonoBehaviour
 		Instance = this; 
 		IsMultiTouchEnabled = false;
 		// Build index 1 is the tutorial scene, matching eApplicationLevel.tutorial.
-		IsTutorial = SceneManager.GetActiveScene().buildIndex == 1;
+		IsTutorial = SceneManager.GetActiveScene().buildIndex == (int)eApplicationLevel.tutorial;
 
 		InitLayers();
 

@@ -160,7 +160,7 @@ public class PauseGUI : GUIPopup
 
         // Build index 1 is treated as the tutorial scene, and its time handling depends on the
         // tutorial state.
-        if(SceneManager.GetActiveScene().buildIndex == 1)
+        if(SceneManager.GetActiveScene().buildIndex == (int)CGame.eApplicationLevel.tutorial)
         {
             // FindObjectsOfTypeAll also returns inactive objects and assets, so tuts[0] may not be
             // the one that is running.
