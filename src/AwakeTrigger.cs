@@ -29,15 +29,15 @@ public class AwakeTrigger : MonoBehaviour
         {
             if (other.gameObject.tag == "Soldier")
             {
-                Soldier component = other.GetComponent<Soldier>();
+                Soldier soldier = other.GetComponent<Soldier>();
                 // A Soldier-tagged collider is assumed to carry Soldier; the call fails if the
                 // component is missing.
-                component.GoToHeli(true);
+                soldier.GoToHeli(true);
             }
             else if (other.gameObject.tag == "Flare")
             {
-                SoldierFlare component2 = other.GetComponent<SoldierFlare>();
-                component2.Shoot();
+                SoldierFlare flare = other.GetComponent<SoldierFlare>();
+                flare.Shoot();
             }
         }
     }
@@ -54,52 +54,52 @@ public class AwakeTrigger : MonoBehaviour
         }
         if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Tank")
         {
-            TankController component = other.GetComponent<TankController>();
-            if (component)
+            TankController tank = other.GetComponent<TankController>();
+            if (tank)
             {
-                float num = (component.transform.position - this.awakeObject.transform.position).magnitude;
+                float distance = (tank.transform.position - this.awakeObject.transform.position).magnitude;
                 // A tank on a waypoint route keeps its route and only shoots. Otherwise it chases
                 // when SetTarget accepts the new target.
-                if (!component.IsGoingWaypoint() && component.SetTarget(this.awakeObject, num, null))
+                if (!tank.IsGoingWaypoint() && tank.SetTarget(this.awakeObject, distance, null))
                 {
-                    component.SetShootTarget(this.awakeObject, num);
-                    StartCoroutine(component.AttackHeli(true));
+                    tank.SetShootTarget(this.awakeObject, distance);
+                    StartCoroutine(tank.AttackHeli(true));
                     // go is the distance past keepDistance, clamped to -1..1. For example, at
                     // distance 3 with keepDistance 5, go is -1 and the tank backs off.
-                    component.SetGo(Mathf.Clamp(num - this.keepDistance, -1f, 1f));
+                    tank.SetGo(Mathf.Clamp(distance - this.keepDistance, -1f, 1f));
                 }
-                else if (component.IsGoingWaypoint())
+                else if (tank.IsGoingWaypoint())
                 {
-                    component.SetShootTarget(this.awakeObject, num);
-                    StartCoroutine(component.AttackHeli(true));
+                    tank.SetShootTarget(this.awakeObject, distance);
+                    StartCoroutine(tank.AttackHeli(true));
                 }
             }
         }
         else if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Jeep")
         {
-            JeepController component2 = other.GetComponent<JeepController>();
-            if (component2)
+            JeepController jeep = other.GetComponent<JeepController>();
+            if (jeep)
             {
-                float num2 = (component2.transform.position - this.awakeObject.transform.position).magnitude;
-                if (!component2.IsGoingWaypoint() && component2.SetTarget(this.awakeObject, num2, null))
+                float distance = (jeep.transform.position - this.awakeObject.transform.position).magnitude;
+                if (!jeep.IsGoingWaypoint() && jeep.SetTarget(this.awakeObject, distance, null))
                 {
-                    component2.SetShootTarget(this.awakeObject, num2);
-                    StartCoroutine(component2.AttackHeli(true));
-                    component2.SetGo(Mathf.Clamp(num2 - this.keepDistance, -1f, 1f));
+                    jeep.SetShootTarget(this.awakeObject, distance);
+                    StartCoroutine(jeep.AttackHeli(true));
+                    jeep.SetGo(Mathf.Clamp(distance - this.keepDistance, -1f, 1f));
                 }
-                else if (component2.IsGoingWaypoint())
+                else if (jeep.IsGoingWaypoint())
                 {
-                    component2.SetShootTarget(this.awakeObject, num2);
-                    StartCoroutine(component2.AttackHeli(true));
+                    jeep.SetShootTarget(this.awakeObject, distance);
+                    StartCoroutine(jeep.AttackHeli(true));
                 }
             }
         }
         else if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Convoy")
         {
-            JeepConvoy component3 = other.GetComponent<JeepConvoy>();
-            if (component3)
+            JeepConvoy convoy = other.GetComponent<JeepConvoy>();
+            if (convoy)
             {
-                StartCoroutine(component3.AttackHeli(true));
+                StartCoroutine(convoy.AttackHeli(true));
             }
         }
     }
@@ -110,31 +110,31 @@ public class AwakeTrigger : MonoBehaviour
         {
             if (other.gameObject.tag == "Soldier")
             {
-                Soldier component = other.GetComponent<Soldier>();
-                component.GoToHeli(false);
+                Soldier soldier = other.GetComponent<Soldier>();
+                soldier.GoToHeli(false);
             }
         }
         else if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Tank")
         {
             // Unlike the Enter path, this does not check that the component exists.
-            TankController component2 = other.GetComponent<TankController>();
-            component2.SetShootTarget(null, float.MaxValue);
-            StartCoroutine(component2.AttackHeli(false));
-            component2.SetTarget(null, float.MaxValue, null);
+            TankController tank = other.GetComponent<TankController>();
+            tank.SetShootTarget(null, float.MaxValue);
+            StartCoroutine(tank.AttackHeli(false));
+            tank.SetTarget(null, float.MaxValue, null);
         }
         else if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Jeep")
         {
-            JeepController component3 = other.GetComponent<JeepController>();
-            component3.SetShootTarget(null, float.MaxValue);
-            StartCoroutine(component3.AttackHeli(false));
-            component3.SetTarget(null, float.MaxValue, null);
+            JeepController jeep = other.GetComponent<JeepController>();
+            jeep.SetShootTarget(null, float.MaxValue);
+            StartCoroutine(jeep.AttackHeli(false));
+            jeep.SetTarget(null, float.MaxValue, null);
         }
         else if (this.awakeType == AwakeTrigger.tType.Enemies && other.gameObject.tag == "Convoy")
         {
-            JeepConvoy component4 = other.GetComponent<JeepConvoy>();
-            if (component4)
+            JeepConvoy convoy = other.GetComponent<JeepConvoy>();
+            if (convoy)
             {
-                StartCoroutine(component4.AttackHeli(false));
+                StartCoroutine(convoy.AttackHeli(false));
             }
         }
         // Leaving a camera trigger always resets the camera target, for any collider that leaves.

@@ -97,10 +97,10 @@ public class CGame : MonoBehaviour
 
 	public static bool IsSlowDevice()
 	{
-		return CalculateQualityLevelAdroid() == eQuality.low;
+		return CalculateQualityLevelAndroid() == eQuality.low;
 	}
 
-	private static eQuality CalculateQualityLevelAdroid()
+	private static eQuality CalculateQualityLevelAndroid()
 	{
 		// Detection works on the lower-cased GPU name, so every substring test below is lower
 		// case.
@@ -167,7 +167,7 @@ public class CGame : MonoBehaviour
 	{
 		User.Quality = eQuality.high;
 
-        User.Quality = CalculateQualityLevelAdroid();
+        User.Quality = CalculateQualityLevelAndroid();
 	}
 
 	private void Awake()
@@ -279,12 +279,12 @@ public class CGame : MonoBehaviour
 
 	void ScreenSetter()
 	{
-		if(cock)
+		if(resolutionSet)
 		{
 			return;
 		}
 
-		cock = true;
+		resolutionSet = true;
 		if (UnityEngine.Screen.width > 1920)
         {
 			UnityEngine.Screen.SetResolution((int)(UnityEngine.Screen.width * 0.75f), (int)(UnityEngine.Screen.height * 0.75f), true);
@@ -531,7 +531,7 @@ public class CGame : MonoBehaviour
 
     public void CheckMissionsForGameCenter()
     {
-		float completitedMissions = 0f;
+		float completedGold = 0f;
         float completedSilver=0f;
 
         foreach(Mission mission in GameSettings.Missions)
@@ -540,7 +540,7 @@ public class CGame : MonoBehaviour
 			
 			if(medal == Mission.eMedal.Gold)
 			{
-				completitedMissions++;
+				completedGold++;
 			}
 
             if (medal == Mission.eMedal.Gold || medal == Mission.eMedal.Silver)
@@ -607,17 +607,12 @@ public class CGame : MonoBehaviour
 
 	private static bool debug_isMainMenuEnabled = true;
 
-	private static bool cock = false;
+	private static bool resolutionSet = false;
 
 	public void OnIAPPurchasedGeneral(eIAP iapId)
 	{
-		bool isKnown = true;
-
 		popupLayer.ClosePurchaseLoadingGUI();
-		if(isKnown)
-		{
-			popupLayer.ShowInfoPopupGUI(Localization.Localize("GENERAL_purchase_success"));
-		}
+		popupLayer.ShowInfoPopupGUI(Localization.Localize("GENERAL_purchase_success"));
 	}
 
 	public void OnPurchaseFailedGeneral(eIAP iapId, string message)

@@ -30,9 +30,9 @@ public class Cage : SaveableObject {
     {
         if(other.gameObject.tag == "Projectile")
         {
-            Ammo a = other.gameObject.GetComponent<Ammo>();
+            Ammo ammo = other.gameObject.GetComponent<Ammo>();
 
-			life -= a.damage;
+			life -= ammo.damage;
 			
 			if(life <= 0)
             {

@@ -20,7 +20,7 @@ public class CargoCollector : MonoBehaviour
 
     private bool taken;
 
-    private bool tC;
+    private bool ropeConnected;
 
     private Rigidbody rR;
 
@@ -39,7 +39,7 @@ public class CargoCollector : MonoBehaviour
     private float originalMass;
 
     private Cargo cargo;
-    private FixedJoint c;
+    private FixedJoint cargoJoint;
 
     private void Start()
     {
@@ -61,7 +61,7 @@ public class CargoCollector : MonoBehaviour
         this.rR = this.ropes[0].GetComponent<Rigidbody>();
         this.rJ = this.ropes[0].GetComponent<CharacterJoint>();
         this.taken = false;
-        this.tC = true;
+        this.ropeConnected = true;
         if (!this.heliJoint)
         {
             this.heliJoint = new GameObject("HeliJoint").transform;
@@ -95,23 +95,23 @@ public class CargoCollector : MonoBehaviour
         }
         if (this.taken)
         {
-            // tC records the last applied state, so the joint and kinematic changes happen only
-            // when taken flips, not every frame.
-            if (!this.tC)
+            // ropeConnected records the last applied state, so the joint and kinematic changes
+            // happen only when taken flips, not every frame.
+            if (!this.ropeConnected)
             {
                 this.rJ.connectedBody = this.htr.GetComponent<Rigidbody>();
                 this.rR.isKinematic = false;
-                this.tC = true;
+                this.ropeConnected = true;
             }
         }
         else
         {
-            if (this.tC)
+            if (this.ropeConnected)
             {
                 this.rJ.connectedBody = null;
                 this.rR.isKinematic = true;
                 this.rR.transform.rotation = Quaternion.identity;
-                this.tC = false;
+                this.ropeConnected = false;
             }
             // While empty, the rope top is pinned under the helicopter by hand, because the body
             // is kinematic.
@@ -139,8 +139,8 @@ public class CargoCollector : MonoBehaviour
             this.lR.SetVertexCount(this.ropes.Length + 2);
             this.hookModel.parent = other.transform;
             this.hookModel.position = this.ropes[this.ropes.Length - 1].position;
-            this.c = other.gameObject.AddComponent<FixedJoint>();
-            this.c.connectedBody = base.GetComponent<Rigidbody>();
+            this.cargoJoint = other.gameObject.AddComponent<FixedJoint>();
+            this.cargoJoint.connectedBody = base.GetComponent<Rigidbody>();
             this.cargo = other.gameObject.GetComponent<Cargo>();
             List<GameObject> list = this.cargo.safeZones;
             for (int i = 0; i < list.Count; i++)
@@ -164,12 +164,12 @@ public class CargoCollector : MonoBehaviour
         this.taken = false;
         this.hookModel.parent = this.ropes[this.ropes.Length - 1];
         this.hookModel.localPosition = Vector3.zero;
-        if (c)
+        if (cargoJoint)
         {
-            // c is a component on the cargo, so this unparents the cargo object.
-            c.transform.parent = null;
-            c.GetComponent<Rigidbody>().isKinematic = false;
-            c.GetComponent<Rigidbody>().detectCollisions = true;
+            // cargoJoint is a component on the cargo, so this unparents the cargo object.
+            cargoJoint.transform.parent = null;
+            cargoJoint.GetComponent<Rigidbody>().isKinematic = false;
+            cargoJoint.GetComponent<Rigidbody>().detectCollisions = true;
         }
         if (this.cargo)
         {
@@ -189,25 +189,25 @@ public class CargoCollector : MonoBehaviour
     {
         this.SetFree();
 
-        if (c)
+        if (cargoJoint)
         {
-            UnityEngine.Transform transform = (oTr != null ? oTr : c.transform);
-            if (transform != null)
+            Transform cargoTransform = (oTr != null ? oTr : cargoJoint.transform);
+            if (cargoTransform != null)
             {
 
-                Bounds b = transform.gameObject.GetComponent<Collider>().bounds;
-                transform.tag = "Cargo";
+                Bounds b = cargoTransform.gameObject.GetComponent<Collider>().bounds;
+                cargoTransform.tag = "Cargo";
 
-                if (c != null)
-                    c.connectedBody = null;
+                if (cargoJoint != null)
+                    cargoJoint.connectedBody = null;
 
-                transform.transform.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                cargoTransform.GetComponent<Rigidbody>().velocity = Vector3.zero;
 
-                Cargo c2 = transform.gameObject.GetComponent<Cargo>();
-                transform.transform.rotation = c2.startRot;
-                transform.transform.position = c2.startPos;
-                if (c != null)
-                    UnityEngine.Object.Destroy(c);
+                Cargo c2 = cargoTransform.gameObject.GetComponent<Cargo>();
+                cargoTransform.rotation = c2.startRot;
+                cargoTransform.position = c2.startPos;
+                if (cargoJoint != null)
+                    UnityEngine.Object.Destroy(cargoJoint);
             }
         }
     }

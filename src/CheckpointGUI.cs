@@ -708,7 +708,7 @@ public class CheckpointGUI : GUIPopup
 
 		if (CGame.Instance.p_Tutorial)
 		{
-			CGame.Instance.p_Tutorial.ChecckpointDone();
+			CGame.Instance.p_Tutorial.CheckpointDone();
 		}
 		CGame.gameManager.hud.coins = User.coins + CGame.gameManager.CollectedCoins;
 		CGame.gameManager.hud.UpdateCoins();

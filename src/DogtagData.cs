@@ -8,21 +8,21 @@ public struct DogtagData
     /// Format is the level, then each place, comma-separated, e.g. "3,1,2".
     /// </summary>
     public override string ToString() {
-        string thi = level.ToString();
+        string text = level.ToString();
 	foreach(int i in places) {
-		thi += "," + i.ToString();
+		text += "," + i.ToString();
 	}
-	return thi;
+	return text;
     }
 
     /// <summary>
     /// Appends to the existing places list without clearing it, and the list must be non-null.
     /// </summary>
     public void FromString(string s) {
-	string[] ss = s.Split(new char[] {','});
-	this.level = Int32.Parse(ss[0]);
-	for (int i = 1; i<ss.Length; ++i) {
-		this.places.Add(Int32.Parse(ss[i]));
+	string[] parts = s.Split(new char[] {','});
+	this.level = Int32.Parse(parts[0]);
+	for (int i = 1; i<parts.Length; ++i) {
+		this.places.Add(Int32.Parse(parts[i]));
 	}
     }
 }

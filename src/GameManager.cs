@@ -848,7 +848,7 @@ public class GameManager : SaveableObject
 
         // A swipe must travel one eighth of the screen width to count as a turn gesture. On a
         // 1024-pixel-wide screen that is 128 pixels.
-        float rect = Screen.width * 0.125f;
+        float swipeThreshold = Screen.width * 0.125f;
 
         if (!CGame.popupLayer.IsWaitGUIOpen() && State == eState.inprogress)
         {
@@ -858,15 +858,15 @@ public class GameManager : SaveableObject
                 {
                     float first = 0;
 
-                    float second2 = 0;
+                    float second = 0;
                     for (int i = 0; i < Input.touches.Length; i++)
                     {
                         // Each half of the screen keeps its own swipe origin, so a left-thumb
                         // swipe and a right-thumb swipe are measured independently.
-                        bool topart = Input.touches[i].position.x < Screen.width * 0.5f;
+                        bool leftHalf = Input.touches[i].position.x < Screen.width * 0.5f;
                         if (Input.touches[i].phase == TouchPhase.Began)
                         {
-                            if (topart)
+                            if (leftHalf)
                                 firstTouchLeft = Input.touches[i].position;
                             else
                                 firstTouchRight = Input.touches[i].position;
@@ -877,44 +877,41 @@ public class GameManager : SaveableObject
                         // the larger swipe wins below.
                         if (Mathf.Abs(Input.touches[i].deltaPosition.x) > Mathf.Abs(Input.touches[i].deltaPosition.y))
                         {
-                            float d = topart ? (Input.touches[i].position.x - firstTouchLeft.x) : (Input.touches[i].position.x - firstTouchRight.x);
+                            float d = leftHalf ? (Input.touches[i].position.x - firstTouchLeft.x) : (Input.touches[i].position.x - firstTouchRight.x);
                             // Once the threshold is reached, the origin moves to the current
                             // point, so a long drag can fire another turn after a further eighth
                             // of the screen.
-                            if (Mathf.Abs(d) >= rect)
+                            if (Mathf.Abs(d) >= swipeThreshold)
                             {
-                                if (topart)
+                                if (leftHalf)
                                     firstTouchLeft.x = Input.touches[i].position.x;
                                 else
                                     firstTouchRight.x = Input.touches[i].position.x;
                             }
-                            float s = d;
-
-                            if (Mathf.Abs(first) < Mathf.Abs(s))
+                            if (Mathf.Abs(first) < Mathf.Abs(d))
                             {
-                                first = s;
+                                first = d;
                             }
                         }
                         else
                         {
-                            float d = topart ? (Input.touches[i].position.y - firstTouchLeft.y) : (Input.touches[i].position.y - firstTouchRight.y);
-                            float s = d;
-                            if (Mathf.Abs(d) >= rect)
+                            float d = leftHalf ? (Input.touches[i].position.y - firstTouchLeft.y) : (Input.touches[i].position.y - firstTouchRight.y);
+                            if (Mathf.Abs(d) >= swipeThreshold)
                             {
-                                if (topart)
+                                if (leftHalf)
                                     firstTouchLeft.y = Input.touches[i].position.y;
                                 else
                                     firstTouchRight.y = Input.touches[i].position.y;
                             }
-                            if (Mathf.Abs(second2) < Mathf.Abs(s))
+                            if (Mathf.Abs(second) < Mathf.Abs(d))
                             {
-                                second2 = s;
+                                second = d;
                             }
                         }
                     }
-                    if (Mathf.Abs(first) > Mathf.Abs(second2))
+                    if (Mathf.Abs(first) > Mathf.Abs(second))
                     {
-                        if (first > rect)
+                        if (first > swipeThreshold)
                         {
                             goalX = 3;
                             // X is shifted by 4 (a full turn) so the turn takes the short way
@@ -928,7 +925,7 @@ public class GameManager : SaveableObject
                             // half, then damping brakes it, so the yaw eases into the goal.
                             turningHalf = Mathf.Abs(goalX - X) * 0.5f;
                         }
-                        if (first < -rect)
+                        if (first < -swipeThreshold)
                         {
                             goalX = 1;
                             if (X > 3)
@@ -942,7 +939,7 @@ public class GameManager : SaveableObject
                     {
                         // An upward swipe turns toward goal 0 (facing the camera away, at 180
                         // degrees). A downward swipe returns to the side view at goal 2.
-                        if (second2 > rect)
+                        if (second > swipeThreshold)
                         {
                             goalX = 0;
                             if (X > 2)
@@ -951,7 +948,7 @@ public class GameManager : SaveableObject
                             }
                             turningHalf = Mathf.Abs(goalX - X) * 0.5f;
                         }
-                        if (second2 < -rect)
+                        if (second < -swipeThreshold)
                         {
                             goalX = 2;
                             turningHalf = Mathf.Abs(goalX - X) * 0.5f;
@@ -1014,7 +1011,7 @@ public class GameManager : SaveableObject
     void AddForce() 
     {
         Vector3 F = hR.transform.up;
-        float rotZ = Util.AngleDiffFromZero(hT.localEulerAngles.z) * 1;
+        float rotZ = Util.AngleDiffFromZero(hT.localEulerAngles.z);
         // Tilt is normalised by maxRot and mapped onto a quarter turn, so tilting by maxRot or
         // more gives full forward thrust (sin 90° = 1). Tilting by half of maxRot gives about
         // 0.71.
@@ -2905,7 +2902,7 @@ public class GameManager : SaveableObject
                 else
                 {
                     result.coins = 0;
-                    User.RegisterCoin((int)(collectedCoins + 0));
+                    User.RegisterCoin(collectedCoins);
                 }
 
                 // Progress is saved before the best time is read back, so BestTime reflects this

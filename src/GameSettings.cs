@@ -190,18 +190,18 @@ public class GameSettings : MonoBehaviour
     /// </summary>
     public static Mission GetMission(int level)
     {
-        foreach (Mission level2 in _instance.missions)
+        foreach (Mission mission in _instance.missions)
         {
-            if (level2.Level == level)
+            if (mission.Level == level)
             {
-                return level2;
+                return mission;
             }
         }
-        foreach (Mission level3 in _instance.missions)
+        foreach (Mission mission in _instance.missions)
         {
-            if (level3.Mode == Mission.eMissionMode.Test)
+            if (mission.Mode == Mission.eMissionMode.Test)
             {
-                return level3;
+                return mission;
             }
         }
 
@@ -210,12 +210,12 @@ public class GameSettings : MonoBehaviour
     [System.ObsoleteAttribute("GetMissiont használd, thx, bai.")]
     public static Mission GetMissionByApplevel(int applevel)
     {
-        foreach (Mission level2 in _instance.missions)
+        foreach (Mission mission in _instance.missions)
         {
             // Compares the enum's underlying int value with applevel.
-            if ((int)level2.AppLevel == applevel)
+            if ((int)mission.AppLevel == applevel)
             {
-                return level2;
+                return mission;
             }
         }
 
@@ -230,11 +230,11 @@ public class GameSettings : MonoBehaviour
     /// </summary>
     public static WeaponInfo GetWeaponInfoByUnlockLevel(int level)
     {
-        foreach (WeaponInfo connection in _instance.weapons)
+        foreach (WeaponInfo weapon in _instance.weapons)
         {
-            if (connection.UnlockLevel == level)
+            if (weapon.UnlockLevel == level)
             {
-                return connection;
+                return weapon;
             }
         }
         return null;
@@ -243,11 +243,11 @@ public class GameSettings : MonoBehaviour
     ///<summary>Get the specified weapon info from the GameSettings.</summary>
     public static WeaponInfo GetWeaponInfo(WeaponInfo.eType type)
     {
-        foreach (WeaponInfo connection in _instance.weapons)
+        foreach (WeaponInfo weapon in _instance.weapons)
         {
-            if (connection.Type == type)
+            if (weapon.Type == type)
             {
-                return connection;
+                return weapon;
             }
         }
         return null;
@@ -279,20 +279,20 @@ public class GameSettings : MonoBehaviour
     /// <summary> debug helper </summary>
     public static void writeWeaponNames()
     {
-        foreach (WeaponInfo connection in _instance.weapons)
+        foreach (WeaponInfo weapon in _instance.weapons)
         {
-            Logger.Log(connection.Name);
+            Logger.Log(weapon.Name);
         }
     }
 
     public static HelicopterInfo GetHelicopterInfoByUnlockLevel(int level)
     {
         // Returns the first match, so later helicopters sharing the level are never returned.
-        foreach (HelicopterInfo connection in _instance.helicopters)
+        foreach (HelicopterInfo helicopter in _instance.helicopters)
         {
-            if (connection.UnlockLevel == level)
+            if (helicopter.UnlockLevel == level)
             {
-                return connection;
+                return helicopter;
             }
         }
         return null;
@@ -308,11 +308,11 @@ public class GameSettings : MonoBehaviour
             Logger.LogWarning("WHAT!");
         }
 
-        foreach (HelicopterInfo connection in _instance.helicopters)
+        foreach (HelicopterInfo helicopter in _instance.helicopters)
         {
-            if (connection.Type == type)
+            if (helicopter.Type == type)
             {
-                return connection;
+                return helicopter;
             }
         }
         // A type absent from the list yields null, and callers must handle it.

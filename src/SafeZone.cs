@@ -50,10 +50,10 @@ public class SafeZone : MonoBehaviour
 
 	void OnTriggerEnter( Collider other )
 	{
-		GameObject othe = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		if ( other.transform.parent )
-			othe = other.transform.parent.gameObject;
-		if ( othe.tag == "Player" )
+			otherObject = other.transform.parent.gameObject;
+		if ( otherObject.tag == "Player" )
 		{
         }
 	}
@@ -74,18 +74,18 @@ public class SafeZone : MonoBehaviour
 
 	void OnTriggerStay( Collider other )
 	{
-		GameObject othe = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		if ( other.transform.parent )
-			othe = other.transform.parent.gameObject;
-		if ( othe.tag == "Player" )
+			otherObject = other.transform.parent.gameObject;
+		if ( otherObject.tag == "Player" )
 		{
             if (hS == null)
             {
-                hS = othe.GetComponent<Helicopter>();
+                hS = otherObject.GetComponent<Helicopter>();
             }
             // Any object tagged Player counts, but only the active helicopter makes the zone valid
             // for saving and the popup.
-            bool valid = othe == CGame.gameManager.helicopter.gameObject ;
+            bool valid = otherObject == CGame.gameManager.helicopter.gameObject ;
 			if ( !calledSave )
 			{
 				if ( CGame.gameManager.mission.Mode == Mission.eMissionMode.Soldier || 
@@ -109,7 +109,7 @@ public class SafeZone : MonoBehaviour
                         }
                         // calledSave stays false for anything other than the active helicopter, so
                         // unloading is retried on every stay frame until it is.
-                        calledSave = othe == CGame.gameManager.helicopter.gameObject;
+                        calledSave = otherObject == CGame.gameManager.helicopter.gameObject;
                     }
                     else if (!hS)
                     {
@@ -118,13 +118,13 @@ public class SafeZone : MonoBehaviour
                         if ( h.ropeSoldierCollector1 != null && !h.ropeSoldierCollector1.isEmpty)
                         {
                             h.ropeSoldierCollector1.StartSave(transform);
-                            calledSave = othe == CGame.gameManager.helicopter.gameObject;
+                            calledSave = otherObject == CGame.gameManager.helicopter.gameObject;
                             valid = false;
                         }
                         if (h.ropeSoldierCollector2 != null && !h.ropeSoldierCollector2.isEmpty)
                         {
                             h.ropeSoldierCollector2.StartSave(transform);
-                            calledSave = othe == CGame.gameManager.helicopter.gameObject;
+                            calledSave = otherObject == CGame.gameManager.helicopter.gameObject;
                             valid = false;
                         }
 
@@ -196,16 +196,16 @@ public class SafeZone : MonoBehaviour
 	{
         // Cleared on every exit, so the next stay fetches the component again.
         hS = null;
-		GameObject othe = other.gameObject;
+		GameObject otherObject = other.gameObject;
 		if ( other.transform.parent )
-			othe = other.transform.parent.gameObject;
+			otherObject = other.transform.parent.gameObject;
 
-		if ( othe.tag == "Player" )
+		if ( otherObject.tag == "Player" )
 		{
 			allowCheckpoint = isCheckpoint;
-			Helicopter s = CGame.gameManager.helicopter;
-			if ( s.soldierCollector != null)
-				s.soldierCollector.CancelSave();
+			Helicopter heli = CGame.gameManager.helicopter;
+			if ( heli.soldierCollector != null)
+				heli.soldierCollector.CancelSave();
 			calledSave = false;
 			CGame.gameManager.InSafeZone( false, this );
 			CGame.gameManager.InBaseZone( false );            

@@ -72,8 +72,8 @@ public class SaveableObject : MonoBehaviour
 			{
 			}
 		}
-		// Ammo is stored flat in the order main, inner, middle... actually main, inner, outer,
-		// middle; SavedAmmo reads it back in that same order, so both must change together.
+		// Ammo is stored flat in the order main, inner, outer, middle; SavedAmmo reads it back in
+		// that same order, so both must change together.
 		savedammo.Clear();
 		for (int j = 0; j < CGame.gameManager.helicopter.mainWeapons.Count; j++)
 		{
@@ -129,34 +129,34 @@ public class SaveableObject : MonoBehaviour
 	/// </summary>
 	public static void SavedAmmo()
 	{
-		int num = 0;
-		int num2 = 0;
-		while (num2 < CGame.gameManager.helicopter.mainWeapons.Count)
+		int ammoIndex = 0;
+		int main = 0;
+		while (main < CGame.gameManager.helicopter.mainWeapons.Count)
 		{
-			CGame.gameManager.helicopter.mainWeapons[num2].CurrentAmmo = savedammo[num];
-			num2++;
-			num++;
+			CGame.gameManager.helicopter.mainWeapons[main].CurrentAmmo = savedammo[ammoIndex];
+			main++;
+			ammoIndex++;
 		}
-		int num3 = 0;
-		while (num3 < CGame.gameManager.helicopter.wingInnerWeapons.Count)
+		int inner = 0;
+		while (inner < CGame.gameManager.helicopter.wingInnerWeapons.Count)
 		{
-			CGame.gameManager.helicopter.wingInnerWeapons[num3].CurrentAmmo = savedammo[num];
-			num3++;
-			num++;
+			CGame.gameManager.helicopter.wingInnerWeapons[inner].CurrentAmmo = savedammo[ammoIndex];
+			inner++;
+			ammoIndex++;
 		}
-		int num4 = 0;
-		while (num4 < CGame.gameManager.helicopter.wingOuterWeapons.Count)
+		int outer = 0;
+		while (outer < CGame.gameManager.helicopter.wingOuterWeapons.Count)
 		{
-			CGame.gameManager.helicopter.wingOuterWeapons[num4].CurrentAmmo = savedammo[num];
-			num4++;
-			num++;
+			CGame.gameManager.helicopter.wingOuterWeapons[outer].CurrentAmmo = savedammo[ammoIndex];
+			outer++;
+			ammoIndex++;
 		}
-		int num5 = 0;
-		while (num5 < CGame.gameManager.helicopter.wingMiddleWeapons.Count)
+		int middle = 0;
+		while (middle < CGame.gameManager.helicopter.wingMiddleWeapons.Count)
 		{
-			CGame.gameManager.helicopter.wingMiddleWeapons[num5].CurrentAmmo = savedammo[num];
-			num5++;
-			num++;
+			CGame.gameManager.helicopter.wingMiddleWeapons[middle].CurrentAmmo = savedammo[ammoIndex];
+			middle++;
+			ammoIndex++;
 		}
 		CGame.gameManager.health = savedhealth;
 	}

@@ -94,9 +94,9 @@ public class Soldier : SaveableObject
 			enabled = false;
         else
         {
-            DisableIfNotVisible l = this.GetComponentInChildren<DisableIfNotVisible>();
-            if (l != null)
-                Destroy(l);
+            DisableIfNotVisible disabler = this.GetComponentInChildren<DisableIfNotVisible>();
+            if (disabler != null)
+                Destroy(disabler);
         }
 
         
@@ -207,9 +207,9 @@ public class Soldier : SaveableObject
 
 	}
 	
-	public void GoToHeli( bool i )
+	public void GoToHeli( bool go )
 	{
-		goToHeli = i;
+		goToHeli = go;
         if(goToHeli)
         {
             SoundManager.Instance.SoldierOnTheGround();
@@ -220,12 +220,12 @@ public class Soldier : SaveableObject
 	/// true starts waving at the helicopter; false returns to walking toward the zone and never
 	/// waves again.
 	/// </summary>
-	public void Wave( bool i )
+	public void Wave( bool goodBye )
 	{
-		waveGoodBye = i;
-		goToSave = !i;
+		waveGoodBye = goodBye;
+		goToSave = !goodBye;
 		timer = 0;
-		if ( i )
+		if ( goodBye )
 			GetComponent< Animation >().CrossFade( animWave.name, 0.2f );
 		else
 		{
@@ -238,7 +238,7 @@ public class Soldier : SaveableObject
 	/// Parents the soldier to slot t with physics and collider off, and highlights every zone that
 	/// can take it.
 	/// </summary>
-	public void GrabSlot( bool i, Transform t )
+	public void GrabSlot( bool standing, Transform t )
 	{
 		if ( flare )
 			flare.SetActive( false );
@@ -251,15 +251,15 @@ public class Soldier : SaveableObject
 		tr.localPosition = Vector3.zero;
 		takePlace = true;
         // for zöld nyíl
-        for(int a = 0; a < safeZones.Count; a++)
+        for(int i = 0; i < safeZones.Count; i++)
         {
-            safeZones[a].GetComponent<SafeZone>().SetHighlighted();
+            safeZones[i].GetComponent<SafeZone>().SetHighlighted();
         }
-		DisableIfNotVisible l = this.GetComponentInChildren<DisableIfNotVisible>();
-		Destroy(l);
+		DisableIfNotVisible disabler = this.GetComponentInChildren<DisableIfNotVisible>();
+		Destroy(disabler);
 		if ( CGame.gameManager.mission.Mode == Mission.eMissionMode.DeployFastRope )
 			GetComponent< Animation >().CrossFade( "pilot", 0.2f );
-		else if ( i )
+		else if ( standing )
 			GetComponent<Animation>().CrossFade("stand", 0.2f);
 		else
 			GetComponent<Animation>().CrossFade("sit", 0.2f);

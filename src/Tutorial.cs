@@ -371,7 +371,7 @@ public class Tutorial : MonoBehaviour
 				currentTimeScale = goalTimeScale;
 			TimeScaling.TimeScale(currentTimeScale);
 		}
-		ToucheCount();
+		TouchCount();
 	}
 
 	void UpdateInputHold()
@@ -554,7 +554,7 @@ public class Tutorial : MonoBehaviour
 	/// Called when the checkpoint purchase is finished; the next CheckpointMethod frame closes the
 	/// menus and moves to Radar1.
 	/// </summary>
-	public void ChecckpointDone()
+	public void CheckpointDone()
 	{
 	    checkpoint_done = true;
 	    ammo_help_timer = ammo_help_time;
@@ -1340,7 +1340,7 @@ public class Tutorial : MonoBehaviour
 	/// frame takes one from touch_down, and the result is floored at zero so later gates compare
 	/// against a non-negative count.
 	/// </summary>
-	void ToucheCount()
+	void TouchCount()
 	{
 		touch_timer -= Time.deltaTime;
         if(touch_timer < 0)
