@@ -212,7 +212,7 @@ public class CameraManager : MonoBehaviour {
 	}
 	private void CameraUpdate () {
 		hV = hR.velocity;
-		float d = hR.velocity.magnitude;
+		float speed = hR.velocity.magnitude;
 		last_hit = hit.point;
 		float cur_elevation = Mathf.Min (CGame.gameManager.helicopter.altitude, 20.0f);
 		// Close to the ground, the actual y height is used instead of the reported altitude.
@@ -222,7 +222,7 @@ public class CameraManager : MonoBehaviour {
 
 		// Enemy framing is tried only while airborne, at 20 or less altitude and 10 or less speed.
 		// Otherwise the plain follow camera below runs.
-		if (!CGame.gameManager.landed && CGame.gameManager.helicopter.altitude <= 20 && d <= 10) {
+		if (!CGame.gameManager.landed && CGame.gameManager.helicopter.altitude <= 20 && speed <= 10) {
 			if (TargetCamera ()) {
 				prevY = hT.position.y;
 				return;
@@ -230,7 +230,7 @@ public class CameraManager : MonoBehaviour {
 		}
 
 
-		float x_factor = Mathf.Min(d/15.0f,1);
+		float x_factor = Mathf.Min(speed/15.0f,1);
 		float y_factor = Mathf.Clamp(hV.y/15.0f,-1,1);
 		elevation_factor = Mathf.Min(cur_elevation/20.0f,1);
 

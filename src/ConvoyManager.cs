@@ -20,7 +20,7 @@ public class ConvoyManager : SaveableObject
 
     public int index;
 
-    List<GameObject> allWayponts = new List<GameObject>();
+    List<GameObject> allWaypoints = new List<GameObject>();
 
     [SerializeField]
     GameObject newConvoy = null;
@@ -42,12 +42,12 @@ public class ConvoyManager : SaveableObject
         Transform wpts = transform.FindChild("waypoints");
         if (wpts)
             for (int i = 0; i < wpts.childCount; i++)
-                allWayponts.Add(wpts.GetChild(i).gameObject);
+                allWaypoints.Add(wpts.GetChild(i).gameObject);
     }
 
     public bool HasWaypoint(GameObject wp)
     {
-        return allWayponts.IndexOf(wp) >= 0;
+        return allWaypoints.IndexOf(wp) >= 0;
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ public class ConvoyManager : SaveableObject
     protected int saved_respawnCount;
     protected int saved_index;
     protected GameObject[] saved_members;
-    protected bool saved_activeInHeirarchy;
+    protected bool saved_activeInHierarchy;
 
     override protected void Save()
     {
@@ -169,7 +169,7 @@ public class ConvoyManager : SaveableObject
         // list.
         saved_members = new GameObject[members.Length];
         members.CopyTo(saved_members, 0);
-        saved_activeInHeirarchy = gameObject.activeInHierarchy;
+        saved_activeInHierarchy = gameObject.activeInHierarchy;
     }
 
 
@@ -182,6 +182,6 @@ public class ConvoyManager : SaveableObject
         // Requires Save to have run first, since saved_members is null until then.
         members = new GameObject[saved_members.Length];
         saved_members.CopyTo(members, 0);
-        gameObject.SetActive(saved_activeInHeirarchy);
+        gameObject.SetActive(saved_activeInHierarchy);
     }
 }

@@ -365,22 +365,22 @@ public class EnemyController : SaveableObject
 
         if (goForward)
         {
-            // d is forward speed and d2 sideways speed along the body's axes.
-            float d = Vector3.Dot(body.velocity, tr.forward);
-            float d2 = Vector3.Dot(body.velocity, tr.right);
+            // Forward and sideways speed along the body's axes.
+            float forwardSpeed = Vector3.Dot(body.velocity, tr.forward);
+            float sideSpeed = Vector3.Dot(body.velocity, tr.right);
 
             // Forward speed under 0.01 counts as stuck for this step.
-            if (d < 0.01f)
+            if (forwardSpeed < 0.01f)
                 stuck++;
             else
                 stuck = 0;
 
-            var dif = actualSpeed - d;
+            var speedError = actualSpeed - forwardSpeed;
             // Force that cancels the speed error in one physics step: mass times error over
             // fixedDeltaTime; for mass 10, error 1.75 and step 0.02 that is 875.
-            body.AddForce(tr.forward * (dif * body.mass / Time.fixedDeltaTime));
+            body.AddForce(tr.forward * (speedError * body.mass / Time.fixedDeltaTime));
             // Cancels sideways drift in one step the same way.
-            body.AddForce(tr.right * (-d2 * body.mass / Time.fixedDeltaTime));
+            body.AddForce(tr.right * (-sideSpeed * body.mass / Time.fixedDeltaTime));
 
             if (stuck > 0)
                 body.AddForce(-Physics.gravity * (body.mass * 2.0f));
@@ -396,7 +396,7 @@ public class EnemyController : SaveableObject
         return goingToWaypoint;
     }
 
-    public void SetConvojConvoj(ConvoyManager value)
+    public void SetConvoj(ConvoyManager value)
     {
         myConvoj = value;
     }
@@ -500,8 +500,8 @@ public class EnemyController : SaveableObject
         shootTarget = null;
         goingToWaypoint = false;
         go = 0;
-        RocketShooter r = transform.GetComponentInChildren<RocketShooter>(true);
-        if (r)
-            r.ResetWeapon();
+        RocketShooter rocketShooter = transform.GetComponentInChildren<RocketShooter>(true);
+        if (rocketShooter)
+            rocketShooter.ResetWeapon();
     }
 }

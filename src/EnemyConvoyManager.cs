@@ -61,7 +61,7 @@ public class EnemyConvoyManager : ConvoyManager
 
                 EnemyController enemy = members[i].GetComponent<EnemyController>();
                 enemies[i] = enemy;
-                enemy.SetConvojConvoj(this);
+                enemy.SetConvoj(this);
 
                 if (stopInOrder)
                 {

@@ -168,9 +168,9 @@ public class EnemyMG : MonoBehaviour
             StartCoroutine(Muzzle());
             if (audio_shot != null)
             {
-                float a = 0.0f;
-                audio_shot.getVolume(out a);
-                Debug.Log(a);
+                float volume = 0.0f;
+                audio_shot.getVolume(out volume);
+                Debug.Log(volume);
             }
         }
     }

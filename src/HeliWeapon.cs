@@ -274,11 +274,11 @@ public class HeliWeapon : MonoBehaviour {
     
     void OnTriggerEnter(Collider other) {
         if(other.gameObject.tag == "Tank" || other.gameObject.tag == "Jeep" || other.gameObject.tag == "Convoy" || other.gameObject.tag == "Cage") {
-            EnemyController c = other.gameObject.GetComponent<EnemyController>();
-            if(c) {
+            EnemyController enemy = other.gameObject.GetComponent<EnemyController>();
+            if(enemy) {
                 // Only enemies in the helicopter's own cave are added, so the weapon never aims at
                 // ones on the other side of cave walls.
-                if(c.caveID == CGame.gameManager.helicopter.caveID) {
+                if(enemy.caveID == CGame.gameManager.helicopter.caveID) {
                     availableTargets.Add(other.transform);
                 }
             }

@@ -163,7 +163,7 @@ public class RocketShooter : MonoBehaviour
             if (layer == 0)
             {
                 layer = (int)CGame.gameManager.helicopter.groundLayer
-                    | (int)LayerMask.GetMask("Player");
+                    | LayerMask.GetMask("Player");
             }
 
             isShooting = true;
@@ -179,9 +179,9 @@ public class RocketShooter : MonoBehaviour
             {
                 if (hit.transform.tag == "Player")
                 {
-                    int cC = ammoBox.childCount;
+                    int rocketCount = ammoBox.childCount;
 
-                    if (cC > 0)
+                    if (rocketCount > 0)
                     {
                         // The first child of the ammo box is the next rocket; it must leave the
                         // box when fired, or the same rocket is used again.

@@ -145,7 +145,7 @@ public class TankController : EnemyController
             }
             // The tank is also destroyed when tipped over. A dot product below 0.1 means its up
             // axis is more than about 84 degrees from vertical.
-            if ((float) this.life <= 0f || Vector3.Dot(this.tr.up, Vector3.up) < 0.1f)
+            if (this.life <= 0f || Vector3.Dot(this.tr.up, Vector3.up) < 0.1f)
             {
                 this.KillTank();
             }
