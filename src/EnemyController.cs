@@ -186,7 +186,7 @@ public class EnemyController : SaveableObject
                 SetTarget(null, float.MaxValue);
                 SetShootTarget(null, float.MaxValue);
                 StartCoroutine(AttackHeli(false));
-                CGame.gameManager.helicopter.RemoveTrarget(transform);
+                CGame.gameManager.helicopter.RemoveTarget(transform);
             }
             else
             {
@@ -256,7 +256,7 @@ public class EnemyController : SaveableObject
     /// <summary>
     /// Empty base coroutine; subclasses start or stop their attack here.
     /// </summary>
-    public virtual IEnumerator AttackHeli(bool i)
+    public virtual IEnumerator AttackHeli(bool attack)
     {
         yield return new WaitForSeconds(0.0f);
     }

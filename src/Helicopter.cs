@@ -153,7 +153,7 @@ public class Helicopter : MonoBehaviour
 		}
 	}
 
-	public void RemoveTrarget(Transform t)
+	public void RemoveTarget(Transform t)
 	{
 		for (int i = 0; i < mainWeapons.Count; i++){
 			mainWeapons[i].RemoveTarget(t);

@@ -119,13 +119,13 @@ public class JeepController : EnemyController
         }
     }
 
-    public override IEnumerator AttackHeli(bool i)
+    public override IEnumerator AttackHeli(bool attack)
     {
         // Jeeps farther than 15 units from z = 0 start or stop their gun half a second late.
         if (Mathf.Abs(transform.position.z) > 15f)
             yield return new WaitForSeconds(0.5f);
 
-        if (i)
+        if (attack)
         {
             // attackStarted stops repeated calls from reactivating a gun that is already firing.
             if (!attackStarted)

@@ -205,14 +205,14 @@ public class JeepConvoy : SaveableObject
     }
 
 
-    public IEnumerator AttackHeli(bool i)
+    public IEnumerator AttackHeli(bool attack)
     {
         if (Mathf.Abs(transform.position.z) > 15f)
             yield return new WaitForSeconds(0.5f);
 
         if (enemyMG)
         {
-            if (i)
+            if (attack)
             {
                 if (!attackStarted)
                 {

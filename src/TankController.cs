@@ -169,13 +169,13 @@ public class TankController : EnemyController
     /// Coroutine that starts or stops the rocket shooter. A tank far out in z (beyond 15) waits
     /// half a second first, which delays its reaction.
     /// </summary>
-    public override IEnumerator AttackHeli(bool i)
+    public override IEnumerator AttackHeli(bool attack)
     {
         if (Mathf.Abs(base.transform.position.z) > 15f)
         {
             yield return new WaitForSeconds(0.5f);
         }
-        if (i)
+        if (attack)
         {
             // The attackStarted flag keeps repeated calls, made every physics step from trigger
             // stay, from reactivating the shooter.
@@ -196,7 +196,7 @@ public class TankController : EnemyController
                 this.rocketShooter.Activate(false);
             }
             // A convoy member keeps its go value; a lone tank stops.
-            this.go = this.go = (this.myConvoj ? this.go : 0f);
+            this.go = (this.myConvoj ? this.go : 0f);
             yield return new WaitForSeconds(5f);
         }
         yield break;
