@@ -527,7 +527,7 @@ public class CheckpointGUI : GUIPopup
 		}
 		else
 		{
-			CGame.popupLayer.ShowStoreNotAvaliablePopup();
+			CGame.popupLayer.ShowStoreNotAvailablePopup();
 		}
 		RefreshButtons();
 	}

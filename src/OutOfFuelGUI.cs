@@ -146,7 +146,7 @@ public class OutOfFuelGUI : GUIPopup
             PluginManager.iap.PurchaseProduct(eIAP.Fuel);
         }
         else
-            CGame.popupLayer.ShowStoreNotAvaliablePopup();
+            CGame.popupLayer.ShowStoreNotAvailablePopup();
     }
 
     private void OnPurchaseSuccess(eIAP id)

@@ -81,7 +81,7 @@ public class PopupLayer : MonoBehaviour {
 		missionCompletedGUIInstance.gameObject.SetActive(false);
 	}
 
-	public void ShowStoreNotAvaliablePopup()
+	public void ShowStoreNotAvailablePopup()
 	{
 		ShowDialogGUI(
 				    Localization.Localize("error"),

@@ -119,7 +119,7 @@ public class ShopPopupGUI : GUIPopup
         }
         else
         {
-            CGame.popupLayer.ShowStoreNotAvaliablePopup();
+            CGame.popupLayer.ShowStoreNotAvailablePopup();
         }
 
         PluginManager.iap.OnPurchaseSuccess += OnPurchaseSuccess;
@@ -219,7 +219,7 @@ public class ShopPopupGUI : GUIPopup
             }
             else
             {
-                CGame.popupLayer.ShowStoreNotAvaliablePopup();
+                CGame.popupLayer.ShowStoreNotAvailablePopup();
             }
 
             refresh();
@@ -237,7 +237,7 @@ public class ShopPopupGUI : GUIPopup
         }
         else
         {
-            CGame.popupLayer.ShowStoreNotAvaliablePopup();
+            CGame.popupLayer.ShowStoreNotAvailablePopup();
         }
 
         refresh();

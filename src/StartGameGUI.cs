@@ -1132,7 +1132,7 @@ public class StartGameGUI : GUIMenu
             }
             else
             {
-                CGame.popupLayer.ShowStoreNotAvaliablePopup();
+                CGame.popupLayer.ShowStoreNotAvailablePopup();
             }
         }
     }
