@@ -54,10 +54,6 @@ public class Ammo : MonoBehaviour
         tr.parent = null;
 
         isActive = true;
-        if (type == WeaponInfo.eType.Enemy_Rocket)
-        {
-            audio_rocket_sound = SoundManager.Instance.GetEvent(SoundManager.eSoundType.Enemy_Rocket);
-        }
 
         // The squared radius is cached so AreaDamage can compare squared distances without a
         // square root. A radius of 0 gives 0 here, and AreaDamage is only called when the radius
