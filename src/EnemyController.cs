@@ -71,10 +71,13 @@ public class EnemyController : SaveableObject
         collider = GetComponent<Collider>();
     }
 
+    // An enemy the mission needs destroyed shows on radar as wanted.
+    eRelation RadarRelation => mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy;
+
     void OnEnable()
     {
         if (CGame.gameManager)
-            CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, RadarRelation);
     }
 
     class TransformSave
@@ -130,7 +133,7 @@ public class EnemyController : SaveableObject
         
         myCoins = destroyed.transform.GetComponentsInChildren<Coin>(true);
 
-        CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
+        CGame.gameManager.radar.Add(gameObject, RadarRelation);
 
         GetTransforms(destroyed.transform);
 
@@ -487,7 +490,7 @@ public class EnemyController : SaveableObject
         // Alive and active enemies go back on the radar as at start, marked when they must be
         // destroyed; others are removed.
         if (!isKilled && saved_active)
-            CGame.gameManager.radar.Add(gameObject, mustBeDestroyed ? eRelation.eR_WantedEnemy : eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, RadarRelation);
         else
             CGame.gameManager.radar.Remove(gameObject.transform);
 

@@ -78,12 +78,16 @@ public class JeepConvoy : SaveableObject
         
         InitVoices();
 
-        // In Escort missions a player-tagged convoy shows on radar as a friend; in other modes it
-        // shows as neutral.
-        if (CGame.gameManager.mission.Mode == Mission.eMissionMode.Escort)
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Friendly : eRelation.eR_Enemy);
-        else
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? eRelation.eR_Neutral : eRelation.eR_Enemy);          
+        CGame.gameManager.radar.Add(gameObject, RadarRelation());
+    }
+
+    // In Escort missions a player-tagged convoy shows on radar as a friend; in other modes it
+    // shows as neutral.
+    eRelation RadarRelation()
+    {
+        if (tag != "Player")
+            return eRelation.eR_Enemy;
+        return CGame.gameManager.mission.Mode == Mission.eMissionMode.Escort ? eRelation.eR_Friendly : eRelation.eR_Neutral;
     }
 
     private Rigidbody body;
@@ -467,10 +471,9 @@ public class JeepConvoy : SaveableObject
         life = savedLife;
         wpIdx = saved_wpIdx;
 
-        // When restored, the radar shows a player-tagged convoy as at Start: a friend in Escort
-        // mode, neutral otherwise.
+        // When restored, the radar shows the convoy as at Start.
         if (!isKilled && saved_active)            
-            CGame.gameManager.radar.Add(gameObject, tag == "Player" ? (CGame.gameManager.mission.Mode == Mission.eMissionMode.Escort ? eRelation.eR_Friendly : eRelation.eR_Neutral) : eRelation.eR_Enemy);
+            CGame.gameManager.radar.Add(gameObject, RadarRelation());
         else
             CGame.gameManager.radar.Remove(gameObject.transform);
 
